@@ -1,0 +1,7 @@
+/// <summary>
+/// Ignores the facing direction given in its parameters.
+/// </summary>
+public class ArcherBlinkStartEffect : OneShotEffect
+{
+	protected override void SetDirection(bool rightDirection) { }
+}

@@ -1,0 +1,4 @@
+public class ArcherTrapExplosion : OneShotEffect
+{
+	protected override void SetDirection(bool rightDirection) { }
+}

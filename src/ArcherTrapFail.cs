@@ -1,0 +1,4 @@
+public class ArcherTrapFail : OneShotEffect
+{
+	protected override void SetDirection(bool rightDirection) { }
+}

@@ -1,0 +1,12 @@
+namespace ChartboostSDK {
+	public enum CBLevelType {
+		/// <summary>
+		/// Values start at 1, so 0 matches no named level.
+		/// </summary>
+		HIGHEST_LEVEL_REACHED	= 1,
+		CURRENT_AREA			= 2,
+		CHARACTER_LEVEL			= 3,
+		OTHER_SEQUENTIAL		= 4,
+		OTHER_NONSEQUENTIAL		= 5
+	}
+}

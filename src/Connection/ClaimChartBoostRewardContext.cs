@@ -1,0 +1,17 @@
+namespace Connection
+{
+	using Advertisements;
+	
+	public class ClaimChartBoostRewardContext : ConnectionHandlerContext
+	{
+		/// <summary>
+		/// Only the reward type is sent for an ad reward.
+		/// </summary>
+		public readonly Advertisements.RewardType RewardType;
+
+		public ClaimChartBoostRewardContext(RewardType rewardType, System.Action<ConnectionHandlerContext> handler) : base(handler)
+		{
+			RewardType = rewardType;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// One-shot effect played where an illusion appears or dies.
+/// </summary>
+public class GoblinIllusionSpawnEffect : OneShotEffect
+{
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker type for the pool; behaviour comes from OneShotEffect.
+/// </summary>
+public class HealEffect : OneShotEffect 
+{}

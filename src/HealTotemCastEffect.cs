@@ -1,0 +1,5 @@
+/// <summary>
+/// One-shot visual played on each heal pulse.
+/// </summary>
+public class HealTotemCastEffect : OneShotEffect {
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker type for the pool; behaviour comes from OneShotEffect.
+/// </summary>
+public class ReviveEffect : OneShotEffect 
+{
+	
+}

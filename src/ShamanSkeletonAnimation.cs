@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Skeleton animation controller for shaman
+/// </summary>
+public class ShamanSkeletonAnimation : BaseCharacterSkeletonAnimation 
+{
+}

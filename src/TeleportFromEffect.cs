@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// One-shot effect played at the goblin's position when a teleport begins.
+/// </summary>
+public class TeleportFromEffect : OneShotEffect
+{
+
+}

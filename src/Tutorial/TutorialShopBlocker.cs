@@ -1,0 +1,25 @@
+namespace Tutorial
+{
+public class TutorialShopBlocker : MainMenuButtonBlocker
+{
+    #region Overrides
+
+    /// <summary>
+    /// Ignores tutorial state and Check. It is blocked only while the shop has no items.
+    /// </summary>
+    protected override bool CheckRemoveBlockStatus()
+    {
+        return !IsBlocked();
+    }
+
+    #endregion
+
+    public static bool IsBlocked()
+    {
+        var shopItems = ItemsDB.GetAllShopItems();
+
+        var result = (shopItems.Count != 0);
+        return !result;
+    }
+}
+}

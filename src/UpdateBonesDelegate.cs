@@ -1,0 +1,4 @@
+/// <summary>
+/// Handler signature for the bone-update events of ISkeletonAnimation.
+/// </summary>
+public delegate void UpdateBonesDelegate(SkeletonRenderer skeletonRenderer);

@@ -1,0 +1,5 @@
+public class YetiSoundsList : EnemyCastersSoundsList
+{
+	public GRAudioClip HadoukenCarge;
+	public GRAudioClip HadoukenSuperHitBlast;
+}
