@@ -1,0 +1,104 @@
+// Stand-in for the Unity engine: Component and Behaviour.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        GameObject owner;
+        internal bool awoken, started;
+
+        internal void Attach(GameObject go) { owner = go; }
+
+        /// <summary>A field-by-field copy on another object, as Instantiate makes it.</summary>
+        internal virtual Component CloneFor(GameObject go)
+        {
+            var copy = (Component)MemberwiseClone();
+            copy.destroyed = false;
+            copy.owner = go;
+            copy.awoken = copy.started = false;
+            copy.ResetLifecycle();
+            return copy;
+        }
+
+        internal virtual void ResetLifecycle() { }
+
+        public GameObject gameObject { get { return owner; } }
+        public Transform transform { get { return owner.transform; } }
+
+        public override string name
+        {
+            get { return owner != null ? owner.name : base.name; }
+            set { if (owner != null) owner.name = value; else base.name = value; }
+        }
+
+        public string tag
+        {
+            get { return owner.tag; }
+            set { owner.tag = value; }
+        }
+
+        public bool CompareTag(string tag) { return owner.CompareTag(tag); }
+
+        public T GetComponent<T>() { return owner.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return owner.GetComponent(type); }
+        public Component GetComponent(string type) { return owner.GetComponent(type); }
+        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
+        public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
+        public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
+        public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { owner.GetComponentsInChildren(includeInactive, result); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return owner.GetComponentsInChildren(type, includeInactive); }
+        public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }
+
+        public void SendMessage(string methodName) { owner.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
+        public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
+        public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
+        public void BroadcastMessage(string methodName, object parameter) { owner.BroadcastMessage(methodName, parameter); }
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { owner.BroadcastMessage(methodName, parameter, options); }
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { owner.BroadcastMessage(methodName, options); }
+
+        internal override void DestroyNow()
+        {
+            if (destroyed) return;
+            if (this is Transform)
+            {
+                owner.DestroyNow();
+                return;
+            }
+            PlayerLoop.Dispose(this);
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        bool enabledValue = true;
+
+        /// <summary>Turning a behaviour on or off on an active object runs OnEnable or OnDisable.</summary>
+        public bool enabled
+        {
+            get { return enabledValue; }
+            set
+            {
+                if (enabledValue == value) return;
+                bool live = gameObject != null && gameObject.inScene && gameObject.activeInHierarchy && PlayerLoop.IsAwake(this);
+                if (live && !value) PlayerLoop.Call(this, "OnDisable");
+                enabledValue = value;
+                if (live && value)
+                {
+                    PlayerLoop.Call(this, "OnEnable");
+                    PlayerLoop.QueueStart(this);
+                }
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return enabledValue && gameObject != null && gameObject.activeInHierarchy; } }
+    }
+}
