@@ -1,5 +1,4 @@
 using System;
-using Car.Scripts.Reencode;
 using Spine;
 
 public class AzmadeaSkeletonAnimation : BaseCharacterSkeletonAnimation

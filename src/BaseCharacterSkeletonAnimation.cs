@@ -1,5 +1,4 @@
 using System;
-using SimpleFramework;
 using Spine;
 using Spine.Unity;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Core.Player.Stats;
 using UnityEngine;
 
 namespace MainMenu.Inventory
