@@ -321,7 +321,7 @@ public abstract class BaseHeroController : PlayersTeammate
     /// </summary>
     public virtual bool IsInAttackingState()
     {
-		return BodyAnimator.CurrentState != CharacterAnimationState.None &&
+		return BodyAnimator.CurrentState != CharacterAnimationState.Idle &&
 				BodyAnimator.CurrentState != CharacterAnimationState.Move && 
 				!IsAttackTransition;
     }

@@ -1,4 +1,3 @@
-using Assets.Scripts.Gameplay.Units.Heroes;
 using Gameplay.Scripts.EffectManager;
 using Gameplay.Scripts.Enemies;
 using UnityBone;

@@ -286,7 +286,7 @@ public class VikingHeroController : BaseHeroController
         }
 
         // This effect plays even when nothing was hit.
-        EffectsManager.PlayEffect(VikingEffects.ComboFinishHit, attackPoint.transform.position, new BerserkerComboFinishHit.BerserkerComboFinishHitParams(isTurnedRight: true, hitPosition: attackPoint.transform.position));
+        EffectsManager.PlayEffect(VikingEffects.ComboFinishHit, attackPoint.transform.position, new BerserkerComboFinishHit.BerserkerComboFinishHitParams(rightDirection: true, position: attackPoint.transform.position));
 
         base.makeComboFinishAttack();
     }

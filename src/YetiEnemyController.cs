@@ -54,7 +54,7 @@ public class YetiEnemyController : BasicMeleeController
 		base.onDamageDealed(target, damageDealed, crit, attackType);
 
         if (target && !target.IsDead() && damageDealed > 0
-            && (attackType & DamageAttackType.BaseAttack) != DamageAttackType.Null
+            && (attackType & DamageAttackType.BaseAttack) != DamageAttackType.None
             && yetiStats.DecreaseArmorChance > 0.0f)
 		{
 			if (UnityEngine.Random.value < yetiStats.DecreaseArmorChance)

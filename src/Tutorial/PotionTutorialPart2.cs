@@ -1,6 +1,5 @@
 using Common.States;
 using Gameplay.Scripts.Bubbles;
-using Gameplay.Scripts.Unit;
 using Tutorial.Common;
 using UnityEngine;
 
