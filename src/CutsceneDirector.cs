@@ -187,7 +187,7 @@ public class CutsceneDirector : MonoBehaviour
         return animatorActor;
     }
 
-    protected CutsceneActorEnemy SpawnEnemy(string enemyId, string skinName, int level, SpawnerInfo spawner, Vector3 spawnPositionOffset, bool excludedFromRewards, bool auto = true)
+    protected CutsceneActorEnemy SpawnEnemy(string enemyId, string skinName, int level, SpawnerInfo spawner, Vector3 spawnPositionOffset, bool excludedFromRewards = false, bool auto = true)
     {
         var packMember = new MissionsDB.PackMember() { EnemyId = enemyId,
                                                         SkinName = skinName, 
