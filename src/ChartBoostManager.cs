@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Advertisements;
+using static Advertisements;
 using ChartboostSDK;
 using System;
 using Connection;

@@ -1,6 +1,6 @@
 namespace Connection
 {
-	using Advertisements;
+	using static Advertisements;
 	public class ClaimUnityAdsRewardContext : ConnectionHandlerContext
 	{
 		/// <summary>

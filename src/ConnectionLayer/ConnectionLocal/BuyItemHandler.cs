@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using Connection;
-using ItemsDB;
+using static ItemsDB;
 using ConnectionLayer.ConnectionLocal;
 
 namespace ConnectionLayer.ConnectionLocal

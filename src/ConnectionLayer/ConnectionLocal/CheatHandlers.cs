@@ -1,6 +1,6 @@
 using System.Collections;
 using Connection;
-using GameLoader;
+using static GameLoader;
 using UnityEngine;
 
 namespace ConnectionLayer.ConnectionLocal

@@ -1,5 +1,5 @@
 using System.Collections;
-using Advertisements;
+using static Advertisements;
 using System.Collections.Generic;
 
 namespace ConnectionLayer.ConnectionLocal

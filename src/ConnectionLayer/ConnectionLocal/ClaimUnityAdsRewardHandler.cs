@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Advertisements;
+using static Advertisements;
 
 namespace ConnectionLayer.ConnectionLocal
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Connection;
-using ItemsDB;
+using static ItemsDB;
 using System.Xml.Serialization;
 using ConnectionLayer.ConnectionLocal;
 using System;

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using Connection;
-using GameLoader;
+using static GameLoader;
 using Spine;
 using UnityEngine;
 using Debug = UnityEngine.Debug;

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Connection;
-using ItemsDB;
+using static ItemsDB;
 using System.Xml.Serialization;
 using ConnectionLayer.ConnectionLocal;
 
