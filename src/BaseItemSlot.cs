@@ -26,7 +26,7 @@ public abstract class BaseItemSlot : MonoBehaviourExt
 
     protected abstract int ObservedItemCount { get; }
     protected abstract int ObservedItemLevel { get; }
-    protected abstract MainMenu.Inventory.ItemsDB.Rarity ObservedItemRarity { get; }
+    protected abstract ItemsDB.Rarity ObservedItemRarity { get; }
 
     /// <summary>
     /// Runs the per-frame check at once instead of waiting for the next frame.

@@ -195,7 +195,7 @@ public static class CsvReader
     ///</summary>
     ///<param name="csvValue">строка в ячейке</param>
     ///<param name="defaultValue">значение по умолчанию в случае, если не удалось разобрать строку как число</param>
-    public static int csvValueToInt(string csvValue, int defaultValue)
+    public static int csvValueToInt(string csvValue, int defaultValue = 0)
     {
         int outValue;
         return int.TryParse(csvValue, out outValue) ? outValue : defaultValue;
@@ -207,7 +207,7 @@ public static class CsvReader
     /// <param name="defaultValue">значение по умолчанию в случае, если не удалось разобрать строку как число</param>
     /// <return>число с плавающей точкой</return>
     ///</summary>
-    public static float csvValueToFloat(string csvValue, float defaultValue)
+    public static float csvValueToFloat(string csvValue, float defaultValue = 0f)
     {
         try
         {

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using CymeVik;
 using BansheeGz.BGSpline.Components;
-using CymeVik.DB;
-using CymeVik.GameServices;
 
 /// <summary>
 /// Основной скрипт, отвечающий за запуск и остановку боевой части игры, сохранение прогресса. 

@@ -1,10 +1,7 @@
 using UnityEngine;
 
-using SV = StatsDB.StatsValues;
 using DB = StatsDB;
-using SF = StatsDB.StatsFields;
 
-using EV = ItemsDB.EquipValues;
 
 using System;
 using System.Linq;

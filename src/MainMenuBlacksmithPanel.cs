@@ -73,7 +73,7 @@ public class MainMenuBlacksmithPanel : MainMenuPanelBase
 	/// This only records the request, and Update starts it on a later frame. A second call before
 	/// then replaces the first.
 	/// </summary>
-	public void SwitchContainer(ContainerType type, int itemToUseGuid)
+	public void SwitchContainer(ContainerType type, int itemToUseGuid = -1)
 	{
 		typeForSwitch = type;
 		itemForSwitch = itemToUseGuid;

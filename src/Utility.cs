@@ -120,7 +120,7 @@ public static class Utility
     /// Convert.ChangeType throws when the value cannot be converted, such as a non-numeric string,
     /// and rounds a double.
     /// </summary>
-    public static int jsonReadInt( Dictionary<string, object> serializedObject, string valueName, int defaultValue )
+    public static int jsonReadInt( Dictionary<string, object> serializedObject, string valueName, int defaultValue = 0 )
     {
         if( serializedObject != null && serializedObject.ContainsKey( valueName ) )
         {
@@ -162,7 +162,7 @@ public static class Utility
         return defaultValue;
     }
 
-    public static T jsonReadEnum<T>( Dictionary<string, object> serializedObject, string valueName, T defaultValue )
+    public static T jsonReadEnum<T>( Dictionary<string, object> serializedObject, string valueName, T defaultValue = default(T) )
     {
         string buff = ( serializedObject != null && serializedObject.ContainsKey( valueName ) ) ? serializedObject[ valueName ] as string : null;
         return EnumFromString( buff, defaultValue );

@@ -1,6 +1,4 @@
 using System;
-using Common.Content.Scripts;
-using Connection.OfflineMode;
 using UnityEngine;
 
 namespace Connection

@@ -33,7 +33,7 @@ namespace ConnectionLayer.ConnectionLocal
                     continue;
                 }
 
-                BoostInfo info = ItemsDB.ItemsDB.GetBoostInfo(boostType); 
+                BoostInfo info = ItemsDB.GetBoostInfo(boostType); 
                 if (info == null)
                 {
                     yield break;

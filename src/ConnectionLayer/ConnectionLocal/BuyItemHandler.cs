@@ -12,7 +12,7 @@ namespace ConnectionLayer.ConnectionLocal
         {
             yield return LocalConnection.EmulateConnectionLatency();
 
-            var shopItemInfo = ItemsDB.ItemsDB.GetShopItem(context.ShopItemId);
+            var shopItemInfo = ItemsDB.GetShopItem(context.ShopItemId);
 
             if ((shopItemInfo.SuitableHeroes & PlayerInfo.ActiveHero.HeroId) == 0)
             {

@@ -32,7 +32,7 @@ namespace ConnectionLayer.ConnectionLocal
                 yield break;
             }
 
-            DisassembleSettings settings = ItemsDB.ItemsDB.GetDisassembleSettings();
+            DisassembleSettings settings = ItemsDB.GetDisassembleSettings();
 
             context.RewardsSacks = new List<RewardItemInfo>(3);
 

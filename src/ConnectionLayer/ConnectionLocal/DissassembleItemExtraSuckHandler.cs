@@ -21,7 +21,7 @@ namespace ConnectionLayer.ConnectionLocal
                 yield break;
             }
 
-            ItemsDB.DisassembleSettings settings = ItemsDB.ItemsDB.GetDisassembleSettings();
+            ItemsDB.DisassembleSettings settings = ItemsDB.GetDisassembleSettings();
 
             if (PlayerInfo.Instance.Crystals < settings.ExtraSuckCrystalsCost)
             {

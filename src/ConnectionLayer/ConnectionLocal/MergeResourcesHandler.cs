@@ -15,7 +15,7 @@ namespace ConnectionLayer.ConnectionLocal
         {
             yield return LocalConnection.EmulateConnectionLatency();
 
-            MergeResourcesSettings settings = ItemsDB.ItemsDB.GetMergeResourcesSettings(context.Rarity);
+            MergeResourcesSettings settings = ItemsDB.GetMergeResourcesSettings(context.Rarity);
             if (settings == null || settings.Gold < 0)
             {
                 context.ErrorCode = ErrorCode.InternalError;
@@ -37,7 +37,7 @@ namespace ConnectionLayer.ConnectionLocal
 
             PlayerInfo.Instance.HACK_AddGold(-settings.Gold);
 
-            string requiredItemId = ItemsDB.ItemsDB.GetResourceItemData(context.Rarity).ItemId;
+            string requiredItemId = ItemsDB.GetResourceItemData(context.Rarity).ItemId;
 
             resourcesCount = settings.ResourceCount;
             while(resourcesCount > 0)
@@ -71,7 +71,7 @@ namespace ConnectionLayer.ConnectionLocal
                 }
             }
 
-            var newItemData = ItemsDB.ItemsDB.GetResourceItemData(context.Rarity + 1);
+            var newItemData = ItemsDB.GetResourceItemData(context.Rarity + 1);
             var newItem = InventoryItem.FromItemData(newItemData);
             newItem.Count = 1;
             PlayerInfo.Inventory.HACK_AddItem(newItem);

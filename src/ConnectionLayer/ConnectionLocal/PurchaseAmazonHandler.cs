@@ -15,7 +15,7 @@ namespace ConnectionLayer.ConnectionLocal
             yield return LocalConnection.EmulateConnectionLatency();
 
             ShopItemInfo shopItemInfo = null;
-            foreach (ShopItemInfo item in ItemsDB.ItemsDB.GetAllShopItems())
+            foreach (ShopItemInfo item in ItemsDB.GetAllShopItems())
             {
                 if (item.GetSku() == context._purchase.Sku)
                 {

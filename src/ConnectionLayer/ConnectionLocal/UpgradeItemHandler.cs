@@ -26,7 +26,7 @@ namespace ConnectionLayer.ConnectionLocal
                 yield break;
             }
 
-            UpgradeSettings settings = ItemsDB.ItemsDB.GetUpgradeSettings(upgradingItem.Level);
+            UpgradeSettings settings = ItemsDB.GetUpgradeSettings(upgradingItem.Level);
 
             if (!BlacksmithUpgrade.CheckCanUpgradeItem(upgradingItem, context.WithCristalls, true))
             {
@@ -44,7 +44,7 @@ namespace ConnectionLayer.ConnectionLocal
             }
 
             int resourcesCount = settings.ResourceCount;
-            var requiredResItemId = ItemsDB.ItemsDB.GetResourceItemData(settings.ResourceRarity).ItemId;
+            var requiredResItemId = ItemsDB.GetResourceItemData(settings.ResourceRarity).ItemId;
             while (resourcesCount > 0)
             {
                 bool check = false;

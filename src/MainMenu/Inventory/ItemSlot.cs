@@ -46,7 +46,7 @@ namespace MainMenu.Inventory
             }
         }
 
-        protected override MainMenu.Inventory.ItemsDB.Rarity ObservedItemRarity
+        protected override ItemsDB.Rarity ObservedItemRarity
         {
             // An empty slot reports Common, so the Common frame shows on empty slots.
             get { return cachedItem != null ? cachedItem.Rarity : ItemsDB.Rarity.Common; }

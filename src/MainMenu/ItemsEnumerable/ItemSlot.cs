@@ -17,7 +17,7 @@ namespace MainMenu.ItemsEnumerable
 
     protected abstract void UpdateInfo();
 
-    public virtual void Init(IItemStorage dataProvider, int slotIndex)
+    public virtual void Init(IItemStorage dataProvider, int slotIndex = 0)
     {
       this.dataProvider = dataProvider;
       this.slotIndex = slotIndex;
