@@ -59,9 +59,9 @@ public class BlacksmithMergeResources : BlacksmithContainerWithTable
         if (!isFromStorage)
             return false;
 
-        // SuperGold and above are excluded because the merge output is Rarity + 1, and there is no
+        // Epic and above are excluded because the merge output is Rarity + 1, and there is no
         // higher tier to produce.
-        if (item.Data.ItemType == InventoryItem.Type.Resources && item.Rarity < ItemsDB.Rarity.SuperGold)
+        if (item.Data.ItemType == InventoryItem.Type.Resources && item.Rarity < ItemsDB.Rarity.Epic)
             return true;
 
         return false;
@@ -71,8 +71,8 @@ public class BlacksmithMergeResources : BlacksmithContainerWithTable
 
     public static bool CanBeMerged(ResourceItemData resData)
     {
-        // Must stay in step with CheckItemOnSuitable, which applies the same SuperGold bound.
-        return resData.Rarity < ItemsDB.Rarity.SuperGold;
+        // Must stay in step with CheckItemOnSuitable, which applies the same Epic bound.
+        return resData.Rarity < ItemsDB.Rarity.Epic;
     }
 
     //======================================    Events    =====================================//

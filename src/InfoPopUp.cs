@@ -11,7 +11,7 @@ public class InfoPopUp : ModalWindow<InfoPopUp.InfoPopUpContext>
         public readonly string Text;
         public readonly System.Action DialogResultCallback;
 
-        public InfoPopUpContext(string header, string text, System.Action dialogResultCallback)
+        public InfoPopUpContext(string header, string text, System.Action dialogResultCallback = null)
         {
             Header = header;
             Text = text;

@@ -273,7 +273,7 @@ public class NavigationPanel : MonoBehaviour
         ShowShopInCategory(cat, false);
     }
 
-    public void ShowShopInCategory(ItemsDB.ShopCategory cat, bool locked)
+    public void ShowShopInCategory(ItemsDB.ShopCategory cat, bool locked = false)
     {
         TopPanel.ShowTokensPanel(false);
         
