@@ -120,6 +120,9 @@ namespace Spine
             while (tracks.Count <= trackIndex) tracks.Add(null);
             var current = tracks[trackIndex];
             if (current != null) EndEntry(trackIndex, current);
+            // An End handler may have set another entry meanwhile; it ends in turn.
+            var other = tracks[trackIndex];
+            if (other != null && other != current) EndEntry(trackIndex, other);
             tracks[trackIndex] = entry;
             if (Start != null) Start(this, trackIndex);
         }
