@@ -53,6 +53,7 @@ namespace ChartboostSDK
         public static event Action<CBLocation, CBImpressionError> didFailToLoadInPlay;
         public static event Action didPauseClickForConfirmation;
         public static event Action<CBLocation> willDisplayVideo;
+        public static event Action<CBLocation, CBClickError> didFailToRecordClick;
 #pragma warning restore 0067
 
         public static void setAutoCacheAds(bool autoCacheAds)
