@@ -7,10 +7,7 @@ using Tutorial.Gameplay;
 using Common.States;
 using Connection;
 using Common;
-using Battle;
-using UI;
 using System;
-using UI.Dialogs;
 using CymeVik;
 using System.Collections.Generic;
 
@@ -103,7 +100,7 @@ namespace Tutorial
 			{
 				++numSlot;
 
-				if (potion != null && potion.PotionData.Type == PotionTypes.Health)
+				if (potion != null && potion.PotionData.Type == PotionItemData.PotionType.Health)
 				{
 					slot = numSlot;
 					break;

@@ -212,7 +212,7 @@ namespace Tutorial
             for (int i = 0, iMax = PlayerInfo.Inventory.AvailableItemsCount; i < iMax; i++)
             {
                 targetItem = PlayerInfo.Inventory[i] as EquipmentItem;
-                if (targetItem != null && targetItem.Rarity != ItemRarity.Common)
+                if (targetItem != null && targetItem.Rarity != ItemsDB.Rarity.Common)
                 {
                     break;
                 }

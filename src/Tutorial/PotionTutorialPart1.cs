@@ -36,7 +36,7 @@ namespace Tutorial
                     continue;
 
                 var potionInfo = PlayerInfo.ActiveHero.GetEquippedPotionInfo(slot);
-                if (potionInfo != null && potionInfo.PotionData.Type == PotionType.Hp)
+                if (potionInfo != null && potionInfo.PotionData.Type == PotionItemData.PotionType.Health)
                 {
                     ConnectionManager.Instance.EquipPotion(
                         new EquipPotionContext(potionInfo.PotionData.ItemId, EquipmentSlot.PotionSlotType.Bottle1,
@@ -58,7 +58,7 @@ namespace Tutorial
                 {
                     var candidate = item as PotionItem;
 
-                    if (candidate != null && candidate.PotionData.Type == PotionType.Hp)
+                    if (candidate != null && candidate.PotionData.Type == PotionItemData.PotionType.Health)
                     {
                         potion = candidate;
                         break;

@@ -1,7 +1,6 @@
 using Common.States;
 using Gameplay.Scripts.Bubbles;
 using Gameplay.Scripts.Unit;
-using Tutorial.Common;
 using UnityEngine;
 
 namespace Tutorial
@@ -26,7 +25,7 @@ namespace Tutorial
             foreach (var potionInfo in GameLoader.Game.SpawnedPlayer.EquippedPotions)
             {
                 ++i;
-                if (potionInfo != null && potionInfo.PotionData.Type == HeroStats.PotionType.Health)
+                if (potionInfo != null && potionInfo.PotionData.Type == PotionItemData.PotionType.Health)
                 {
                     healthPotionSlot = i;
                     break;

@@ -69,7 +69,7 @@ namespace Tutorial
         /// <summary>
         /// The arrow appears only for a non-null target, but the popup is always shown.
         /// </summary>
-        public void ShowInfo(TutorialMessagePopup.TutorialMessageContext context, Transform target)
+        public void ShowInfo(TutorialMessagePopup.TutorialMessageContext context, Transform target = null)
         {
             ShowInfo(target);
             InfoPopup.Show(context);

@@ -18,6 +18,11 @@ namespace Tutorial
 
         }
 
+        /// <summary>
+        /// Yielded from DoWork to go on in the next frame.
+        /// </summary>
+        protected const int CoroutineContinue = 0;
+
         protected bool IsPopupClose;
 
         protected bool IsCompleteCallback;

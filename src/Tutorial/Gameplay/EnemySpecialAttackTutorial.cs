@@ -4,7 +4,6 @@ using System.Collections;
 
 using Common.States;
 using UnityEngine;
-using UI;
 
 namespace Tutorial.Gameplay
 {

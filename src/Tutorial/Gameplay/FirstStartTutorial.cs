@@ -32,7 +32,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
             yield return 0;
         }
 
-        if (GameLoader.Game.UI.HUD.SelectedControllMode == GameController.ControlMode.Joystick)
+        if (GameLoader.Game.UI.HUD.SelectedControllMode == GamepadController.ControllMode.Joystick)
         {
             GameLoader.Game.UI.HUD.Gamepad.SetJoyStickPosition(new UnityEngine.Vector2(0.2f, 0.2f));
             GameLoader.Game.UI.HUD.Gamepad.ForceShowJoystick = true;
@@ -49,13 +49,13 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
         yield return 0;
         SwitchMask(Mask.Hero, true);
         SwitchMask(Mask.MovePoint, true);
-        if (GameLoader.Game.UI.HUD.SelectedControllMode == GameController.ControlMode.Joystick)
+        if (GameLoader.Game.UI.HUD.SelectedControllMode == GamepadController.ControllMode.Joystick)
         {
             SwitchMask(Mask.MoveArea, true);
             ShowTargetArrow(GameLoader.Game.UI.HUD.Gamepad.jtSpriteCenter.transform);
         }
         GameLoader.Game.UI.HUD.Gamepad.Disable = false;
-        if (GameLoader.Game.UI.HUD.SelectedControllMode == GameController.ControlMode.Joystick)
+        if (GameLoader.Game.UI.HUD.SelectedControllMode == GamepadController.ControllMode.Joystick)
         {
             Context.ShowInfo(new TutorialMessagePopup.TutorialMessageContext(string.Empty, CymeVik.Localization.LocalizedString("UI_TUTORIAL_GAMEPLAY_FIRST_START_MOVE"), null, true));
         }
@@ -98,14 +98,14 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
         SwitchMask(Mask.Hero, false);
         HideInfo();
 
-        if (GameLoader.Game.UI.HUD.SelectedControllMode == GameController.ControlMode.Joystick)
+        if (GameLoader.Game.UI.HUD.SelectedControllMode == GamepadController.ControllMode.Joystick)
         {
             GameLoader.Game.UI.HUD.Gamepad.ForceShowJoystick = false;
         }
 
         // The attack step differs by control mode: the joystick waits for an attack, while the
         // command pad waits for a target to be chosen.
-        if (GameLoader.Game.UI.HUD.SelectedControllMode == GameController.ControlMode.Joystick)
+        if (GameLoader.Game.UI.HUD.SelectedControllMode == GamepadController.ControllMode.Joystick)
         {
             GameLoader.Game.UI.HUD.Gamepad.Disable = true;
             GameLoader.Game.UI.HUD.Gamepad.SetAttackButtonEnabled(true);

@@ -2,7 +2,6 @@ using Connection;
 using Common.States;
 using Gameplay.Scripts.Missions;
 using Gameplay.Scripts.Unit;
-using Tutorial.Common;
 using UnityEngine;
 
 namespace Tutorial.Gameplay

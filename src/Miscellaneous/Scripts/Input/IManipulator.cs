@@ -1,0 +1,37 @@
+using UnityEngine;
+
+namespace Miscellaneous.Scripts.Input
+{
+    /// <summary>
+    /// Read-only view of a touch or mouse button captured by InputManager.
+    /// </summary>
+    public interface IManipulator
+    {
+        /// <summary>
+        /// Current position of touch in pixel coordinates.
+        /// </summary>
+        Vector3 Position { get; }
+
+        /// <summary>
+        /// Delta position in pixels.
+        /// </summary>
+        Vector3 DeltaPosition { get; }
+
+        float PathTraveled { get; }
+
+        ManipulatorPhase Phase { get; }
+
+        bool IsDoubleTap { get; }
+
+        bool IsPossibleFisrtTapInDoubleTap { get; }
+
+        float TimeStart { get; }
+
+        Vector3 PositionStart { get; }
+
+        /// <summary>
+        /// True if the current phase is one of the given phases.
+        /// </summary>
+        bool CheckPhase(ManipulatorPhase phase);
+    }
+}
