@@ -8,13 +8,18 @@ public class GamepadController : MonoBehaviour
 {
     /// <summary>
     /// Joystick reads touches in the move-area collider as an analog stick; any other mode goes
-    /// through the command pad, which taps enemies or ground to set an AI target.
+    /// through the command pad, which taps enemies or ground to set an AI target. AI is the mode
+    /// while auto-battle is on. Count, the value read when no mode is saved yet, is None; Static
+    /// is the joystick.
     /// </summary>
     public enum ControllMode
     {
         Joystick,
         Commandpad,
+        AI,
         None,
+        Count = None,
+        Static = Joystick,
     }
 
     /// <summary>
