@@ -75,7 +75,7 @@ namespace CymeVik
 			return true;
 		}
 
-		public static string LocalizedString(string key)
+		public static string LocalizedString(this string key)
 		{
 			if (AllLocalizedStrings.ContainsKey(key))
 			{
@@ -94,14 +94,14 @@ namespace CymeVik
 			return LoadingTips[UnityEngine.Random.Range(0, LoadingTips.Count)];
 		}
 
-		public static string LocalizedItemRarity(ItemsDB.Rarity r)
+		public static string LocalizedItemRarity(this ItemsDB.Rarity r)
 		{
 			// The key is built from the enum member name upper-cased, so renaming a member changes
 			// the key the sheet must hold.
 			return LocalizedString("UI_ITEM_RARITY_" + r.ToString().ToUpper());
 		}
 
-		public static string LocalizedItemName(string itemId)
+		public static string LocalizedItemName(this string itemId)
 		{
 			if (!Items.ContainsKey(itemId))
 			{
@@ -111,7 +111,7 @@ namespace CymeVik
 			return Items[itemId].Name;
 		}
 
-		public static string LocalizedItemDescription(string itemId)
+		public static string LocalizedItemDescription(this string itemId)
 		{
 			if (!Items.ContainsKey(itemId))
 			{

@@ -1,6 +1,5 @@
 using Connection;
 using Common.States;
-using Gameplay.Scripts.Missions;
 using Gameplay.Scripts.Unit;
 using UnityEngine;
 
