@@ -192,7 +192,7 @@ public class DungeonInstance
     {
     }
 
-    public static DungeonInstance HACK_CreateDungeonInstance(string dungeonId, int level)
+    public static DungeonInstance HACK_CreateDungeonInstance(string dungeonId, int level = 0)
     {
         var inst = new DungeonInstance();
         inst.DungeonInfo = DungeonsDB.GetDungeonInfo(dungeonId);

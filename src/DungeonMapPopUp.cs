@@ -228,7 +228,7 @@ public class DungeonMapPopup : MonoBehaviour
 
         // The dungeon counts as needing a reset when it was never generated, or when its collapse
         // or upgrade time has passed on the local clock, before any server update comes in.
-        if (dungeon.CurrentState == DungeonInstance.DungeonState.NotGenerated || (dungeon.CurrentState == DungeonInstance.DungeonState.Generated && dungeon.DungeonCollapseTime <= DateTime.Now) || (dungeon.CurrentState == DungeonInstance.DungeonState.Upgrading && dungeon.DungeonUpgradeFinishTime <= DateTime.Now))
+        if (dungeon.CurrentState == DungeonInstance.DungeonState.Collapsed || (dungeon.CurrentState == DungeonInstance.DungeonState.Generated && dungeon.DungeonCollapseTime <= DateTime.Now) || (dungeon.CurrentState == DungeonInstance.DungeonState.Upgrading && dungeon.DungeonUpgradeFinishTime <= DateTime.Now))
         {
             ResetDungeonPopup.SetActive(true);
             UpgradingDungeonPopup.SetActive(false);
@@ -339,7 +339,7 @@ public class DungeonMapPopup : MonoBehaviour
             {
                 // button Yes
                 HidePopup();
-                PopupWindowManager.Instance.ShowShop(crystals ? ItemsDB.ShopCategory.IAP : ItemsDB.ShopCategory.Consumable, false, null);
+                PopupWindowManager.Instance.ShowShop(crystals ? ItemsDB.ShopCategory.Crystals : ItemsDB.ShopCategory.Gold, false, null);
             }
         }));
     }

@@ -264,7 +264,7 @@ public class GameResultsPopup : MonoBehaviourExt
 			foreach (KeyValuePair<string, int> kvp in GameLoader.Game.KillStats)
 			{
 				MissionsDB.EnemyType type = MissionsDB.Instance.GetEnemyType(kvp.Key);
-				if (type == MissionsDB.EnemyType.Regular)
+				if (type == MissionsDB.EnemyType.regular)
 				{
 					unitsKilled += kvp.Value;
 				}

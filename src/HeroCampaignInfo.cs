@@ -125,7 +125,7 @@ public class HeroCampaignInfo
         return lastMission != null ? lastMission.MissionId : firstMission.MissionId;
     }
 
-    public string GetLastCampaignMission(int tier)
+    public string GetLastCampaignMission(int tier = -1)
     {
         if (StatsDB.StartMissions.Count < 1)
         {

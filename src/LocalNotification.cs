@@ -163,7 +163,7 @@ class LocalNotification
                 // send Daily notification
                 foreach (Quest quest in hero.Quests.Values)
                 {
-                    if ((Quest.QueuePolicy.Daily & quest.Policy) != 0)
+                    if ((Quest.QuestPolicyFlags.daily & quest.Policy) != 0)
                     {
                         // Expiry is measured on the server clock, then added to local time.
                         TimeSpan period = quest.Expire - Connection.ConnectionManager.Instance.GetServerTime();

@@ -180,7 +180,7 @@ public class LoginScreen : MonoBehaviour
     {
         Connection.ConnectionManager.Instance.LogEvent("Login", "LoginFacebookStart", string.Empty, 0);
 
-        Connection.ConnectionManager.Instance.LoginFacebook(new Connection.LoginFacebookContext(OnLoginDone, bAccountKit: false));
+        Connection.ConnectionManager.Instance.LoginFacebook(new Connection.LoginFacebookContext(OnLoginDone));
     }
 
     public void DoLoginGuest()

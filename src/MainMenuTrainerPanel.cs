@@ -59,7 +59,7 @@ public class MainMenuTrainerPanel: MainMenuPanelBase
     /// <summary>
     /// Undefined means nothing is selected; every update method branches on this value.
     /// </summary>
-    private HeroStats.TalantId selectedTalantId = HeroStats.TalantId.Undefined;
+    private HeroStats.TalantId selectedTalantId = HeroStats.TalantIdNone;
     
     /// <summary>
     /// Set by updateUpgradeTalantInfo while an upgrade is running so Update redraws the timer and
@@ -174,9 +174,9 @@ public class MainMenuTrainerPanel: MainMenuPanelBase
         this.HeroInfoContainer.SetHero(PlayerInfo.ActiveHero);
 		// A locked talent is treated like no selection, so the stats preview falls back to the
 		// hero's base stats.
-		if (selectedTalantId == HeroStats.TalantId.Undefined || isTalantLocked(selectedTalantId))
+		if (selectedTalantId == HeroStats.TalantIdNone || isTalantLocked(selectedTalantId))
 		{
-			HeroStatsContainer.UpdateStats(HeroStats.TalantId.Undefined);	
+			HeroStatsContainer.UpdateStats(HeroStats.TalantIdNone);	
 		}
 		else
 		{
@@ -187,7 +187,7 @@ public class MainMenuTrainerPanel: MainMenuPanelBase
     private void updateSelectedTalantInfo()
     {
         // A locked talent counts as unselected, so the prompt label shows instead of the details.
-        bool isTalantSelected = this.selectedTalantId != HeroStats.TalantId.Undefined && !this.isTalantLocked(this.selectedTalantId);
+        bool isTalantSelected = this.selectedTalantId != HeroStats.TalantIdNone && !this.isTalantLocked(this.selectedTalantId);
         this.SelectedTalantSelectLabel.gameObject.SetActive(!isTalantSelected);
         this.SelectedTalantNameLabel.gameObject.SetActive(isTalantSelected);
         this.SelectedTalantLevelLabel.gameObject.SetActive(isTalantSelected);
@@ -251,7 +251,7 @@ public class MainMenuTrainerPanel: MainMenuPanelBase
         this.autoUpdateUpgradeBlock = false;
         // A running upgrade takes priority over the selection; this block then shows the upgrading
         // talent, whatever is selected.
-        if (heroStats.UpgradingTalantId != HeroStats.TalantId.Undefined)
+        if (heroStats.UpgradingTalantId != HeroStats.TalantIdNone)
         {
             this.autoUpdateUpgradeBlock = true;
             // When the timer reaches zero, a refresh is requested once; IsInProgress keeps this
@@ -279,7 +279,7 @@ public class MainMenuTrainerPanel: MainMenuPanelBase
             float progress = heroStats.UpgradingTalantProgress();
             this.UpgradeTalantProgress.value = progress;
         }
-        else if (this.selectedTalantId != HeroStats.TalantId.Undefined)
+        else if (this.selectedTalantId != HeroStats.TalantIdNone)
         {
             this.UpgradeTalantSelectLabel.gameObject.SetActive(false);
             this.UpgradeTalantProgress.gameObject.SetActive(false);
@@ -349,7 +349,7 @@ public class MainMenuTrainerPanel: MainMenuPanelBase
                     icon.UpgradeableIndicator.SetActive(heroStats.CanUpgradeTalant(talantId) && (heroStats.UpgradingTalantId != talantId));
                     // Only the icon whose TalantId matches the running upgrade shows the
                     // in-progress marker.
-                    icon.InProgressIndicator.SetActive((heroStats.UpgradingTalantId != HeroStats.TalantId.Undefined) && (icon.TalantId == heroStats.UpgradingTalantId));
+                    icon.InProgressIndicator.SetActive((heroStats.UpgradingTalantId != HeroStats.TalantIdNone) && (icon.TalantId == heroStats.UpgradingTalantId));
                 }
                 else
                 {
@@ -397,7 +397,7 @@ public class MainMenuTrainerPanel: MainMenuPanelBase
     
     public void OnUpgradeForGoldButtonClick()
     {
-        if (this.selectedTalantId != HeroStats.TalantId.Undefined)
+        if (this.selectedTalantId != HeroStats.TalantIdNone)
         {
             HeroStats heroStats = PlayerInfo.ActiveHero;
             int cost = heroStats.UpgradeTalantCost(this.selectedTalantId);
@@ -442,11 +442,11 @@ public class MainMenuTrainerPanel: MainMenuPanelBase
         HeroStats.TalantId talantId = heroStats.UpgradingTalantId;
         // While an upgrade is running, this button finishes it instead of starting a new one on
         // the selected talent.
-        bool isFinishUpgradingCaller = talantId != HeroStats.TalantId.Undefined;
+        bool isFinishUpgradingCaller = talantId != HeroStats.TalantIdNone;
         if (!isFinishUpgradingCaller)
         {
             talantId = this.selectedTalantId;
-            if (talantId == HeroStats.TalantId.Undefined)
+            if (talantId == HeroStats.TalantIdNone)
             {
                 return;
             }

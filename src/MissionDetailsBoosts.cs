@@ -184,7 +184,7 @@ public class MissionDetailsBoosts : MonoBehaviour
         HenchmanPopup.Hide();
 
         // The ad-reward button stays enabled only while the hero has no free boost yet.
-        FreeBoostButton.isEnabled = PlayerInfo.ActiveHero.FreeBoost == HeroStats.ScrollType.NONE;
+        FreeBoostButton.isEnabled = PlayerInfo.ActiveHero.FreeBoost == HeroStats.ScrollTypeNone;
         Initialize();
     }
 

@@ -354,9 +354,9 @@ public class MissionsDB
         
         foreach (PlayerInfo.HeroId heroId in Enum.GetValues(typeof(PlayerInfo.HeroId)))
         {
-            // All and Invalid are not real heroes and have no reward files. Every other HeroId
+            // All and None are not real heroes and have no reward files. Every other HeroId
             // needs both of its files, or Reload returns false.
-            if (heroId == PlayerInfo.HeroId.All || heroId == PlayerInfo.HeroId.Invalid)
+            if (heroId == PlayerInfo.HeroId.All || heroId == PlayerInfo.HeroId.None)
             {
                 continue;
             }

@@ -442,7 +442,7 @@ public class NavigationPanel : MonoBehaviour
         ShowPanel(PanelId.Blacksmith);
     }
 
-    public void ShowBlacksmithOnUpgrade(InventoryItem item)
+    public void ShowBlacksmithOnUpgrade(InventoryItem item = null)
     {
         ShowBlacksmith();
         // -1 is passed when no item is given.

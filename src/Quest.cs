@@ -53,6 +53,54 @@ public class Quest {
 		{QuestBaseTask.TaskType.bs, typeof(QuestBaseTask)},
 	};
 
+	public const int OneDaySeconds = 24 * 60 * 60;
+
+	/// <summary>
+	/// Reads a quest as the server sends it: "state" is a QuestState name, "expire" a date,
+	/// "policy" the QuestPolicyFlags value, "quests" the ids of the quests this one groups,
+	/// "rewards" objects with ItemId, Count and Rarity (as a number), and "tasks" an object of
+	/// task type names, each an object of task keys to [count, progress, missionId].
+	/// </summary>
+	public Quest(JToken data)
+	{
+		QuestId = data[jsonQuestIdStr].Value<string>();
+		State = Utility.EnumFromString(data[jsonStateStr].Value<string>(), QuestState.active);
+		Expire = DateTime.Parse(data[jsonExpireStr].Value<string>());
+		Policy = (QuestPolicyFlags)data[jsonPolicyStr].Value<int>();
+		Guid = data[jsonGuidStr] != null ? data[jsonGuidStr].Value<int>() : 0;
+
+		Tasks = new List<QuestBaseTask>();
+		var tasks = data[jsonTasksStr] as JObject;
+		if (tasks != null) {
+			foreach (var typePair in tasks) {
+				var taskType = (QuestBaseTask.TaskType)Enum.Parse(typeof(QuestBaseTask.TaskType), typePair.Key);
+				foreach (var taskPair in (JObject)typePair.Value) {
+					Tasks.Add((QuestBaseTask)Activator.CreateInstance(TaskTypesDict[taskType], taskType, taskPair.Key, (JArray)taskPair.Value));
+				}
+			}
+		}
+
+		Quests = new List<string>();
+		var quests = data[jsonQuestsStr] as JArray;
+		if (quests != null) {
+			foreach (var quest in quests) {
+				Quests.Add(quest.Value<string>());
+			}
+		}
+
+		Rewards = new List<ItemsDB.RewardItemInfo>();
+		var rewards = data[jsonRewardsStr] as JArray;
+		if (rewards != null) {
+			foreach (var reward in rewards) {
+				Rewards.Add(new ItemsDB.RewardItemInfo {
+					ItemId = reward["ItemId"].Value<string>(),
+					Count = reward["Count"].Value<int>(),
+					Rarity = (ItemsDB.Rarity)reward["Rarity"].Value<int>(),
+				});
+			}
+		}
+	}
+
 	public void Progress()
 	{
 	}

@@ -66,7 +66,7 @@ public class QuestsPopup : MainMenuPanelBase
 		bool hasQuests = false;
 		foreach (var quest in PlayerInfo.ActiveHero.Quests.Values)
 		{
-			if ((quest.Policy & 1) != 0)
+			if ((quest.Policy & Quest.QuestPolicyFlags.daily) != 0)
 			{
 				hasQuests = true;
 				Quest mainQuest = PlayerInfo.ActiveHero.Quests[quest.Quests[0]];
@@ -107,7 +107,7 @@ public class QuestsPopup : MainMenuPanelBase
 	{
 		foreach (var quest in PlayerInfo.ActiveHero.Quests.Values)
 		{
-			if ((quest.Policy & 1) != 0)
+			if ((quest.Policy & Quest.QuestPolicyFlags.daily) != 0)
 			{
 				Quest mainQuest = PlayerInfo.ActiveHero.Quests[quest.Quests[0]];
 				PlayerPrefs.SetInt(PlayerPrefsLastSeenQuestGuidKey, mainQuest.Guid);
@@ -165,7 +165,7 @@ public class QuestsPopup : MainMenuPanelBase
 	    Cards = new List<GameObject>();
 		foreach (var quest in PlayerInfo.ActiveHero.Quests.Values)
 		{
-			if ((quest.Policy & 1) != 0)
+			if ((quest.Policy & Quest.QuestPolicyFlags.daily) != 0)
 			{
 				// QuestId holds the root quest; the timer and progress read from it.
 				QuestId = quest.QuestId;

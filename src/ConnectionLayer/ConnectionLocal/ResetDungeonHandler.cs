@@ -30,8 +30,8 @@ namespace ConnectionLayer.ConnectionLocal
             }
             else
             {
-                // A free reset is allowed only for a completed dungeon.
-                if (dungeon.GetCurrentState() != DungeonInstance.DungeonState.Completed)
+                // A free reset is allowed only for a collapsed dungeon.
+                if (dungeon.GetCurrentState() != DungeonInstance.DungeonState.Collapsed)
                 {
                     context.ErrorCode = ErrorCode.InternalError;
                     yield break;

@@ -36,8 +36,8 @@ namespace MainMenu.Inventory
 
         public void UpdateStats(HeroStats.TalantId testTalantId)
         {
-            // TalantId.None works like a null item and ends the talent preview.
-            if (testTalantId == HeroStats.TalantId.None)
+            // TalantIdNone works like a null item and ends the talent preview.
+            if (testTalantId == HeroStats.TalantIdNone)
             {
                 DummyStats = PlayerInfo.ActiveHero;
             }

@@ -229,7 +229,7 @@ public class PopupWindowManager : MonoBehaviourExt
 	/// The shop panel is created once and reused; the caller's callback runs before the optional
 	/// destroy so it can still reach the panel.
 	/// </summary>
-	public void ShowShop(ItemsDB.ShopCategory categoty, bool lockedInCategory, System.Action oPopupClosed = null)
+	public void ShowShop(ItemsDB.ShopCategory categoty, bool lockedInCategory = false, System.Action oPopupClosed = null)
 	{
 		if(!shopPanelInstance)
         {
