@@ -380,9 +380,9 @@ namespace ConnectionLayer.Obsavo
 				
 				DebugLog(false, "Initializing GoogleAnalytics...");
 				GATracker.otherTrackingCode = GATrackingCodeSanbox;
-				GATracker.androidTrackingCode = ClientEnvironment == ClientEnvironmentType.Production ? GATrackingCodeAndroid : GATrackingCodeSanbox;
-				GATracker.IOSTrackingCode = ClientEnvironment == ClientEnvironmentType.Production ? GATrackingCodeIOS : GATrackingCodeSanbox;
-				GATracker.IOSTrackingCode = ClientEnvironment == ClientEnvironmentType.Production ? GATrackingCodeIOS : GATrackingCodeSanbox;
+				GATracker.androidTrackingCode = ClientEnvironment == Enviroment.Production ? GATrackingCodeAndroid : GATrackingCodeSanbox;
+				GATracker.IOSTrackingCode = ClientEnvironment == Enviroment.Production ? GATrackingCodeIOS : GATrackingCodeSanbox;
+				GATracker.IOSTrackingCode = ClientEnvironment == Enviroment.Production ? GATrackingCodeIOS : GATrackingCodeSanbox;
 				
 				if (!string.IsNullOrEmpty(LastPlayerId))
 				{
