@@ -48,6 +48,10 @@ namespace UnityEngine
         public AddComponentMenu(string menuName) { }
     }
 
+    /// <summary>Base of the attributes that pick how the editor draws a field.</summary>
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+    public abstract class PropertyAttribute : Attribute { }
+
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute { }
 }

@@ -159,11 +159,12 @@ namespace UnityEngine
                     yield return b;
         }
 
-        /// <summary>Advances one frame: FixedUpdate, Start, Update, Invoke, coroutines, LateUpdate, end of frame, destroys, scene load.</summary>
+        /// <summary>Advances one frame: FixedUpdate, physics, Start, Update, Invoke, coroutines, LateUpdate, end of frame, destroys, scene load.</summary>
         public static void Step()
         {
             Time.Advance(FrameTime);
             foreach (var b in Running()) Call(b, "FixedUpdate");
+            Physics.Simulate(Time.deltaTime);
             ResumeCoroutines(c => c.waitingOn is WaitForFixedUpdate);
             RunStarts();
             foreach (var b in Running()) Call(b, "Update");
