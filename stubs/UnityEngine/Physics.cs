@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         /// <summary>Enabled colliders on active objects.</summary>
         static List<Collider> LiveColliders()
@@ -89,28 +89,31 @@ namespace UnityEngine
         static void SendTriggers()
         {
             var colliders = LiveColliders();
-            var now = new HashSet<KeyValuePair<Collider, Collider>>();
+            var boxes = colliders.Select(c => c.bounds).ToArray();
+            var bodies = colliders.Select(c => c.attachedRigidbody).ToArray();
+            var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
-                    Collider a = colliders[i], b = colliders[j];
-                    if (!(a.isTrigger || b.isTrigger)) continue;
-                    if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
-                    if (a.attachedRigidbody != null && a.attachedRigidbody == b.attachedRigidbody) continue;
-                    if (a.bounds.Intersects(b.bounds)) now.Add(new KeyValuePair<Collider, Collider>(a, b));
+                    if (!(colliders[i].isTrigger || colliders[j].isTrigger)) continue;
+                    if (bodies[i] == null && bodies[j] == null) continue;
+                    if (bodies[i] != null && bodies[i] == bodies[j]) continue;
+                    if (boxes[i].Intersects(boxes[j])) now.Add((colliders[i], colliders[j]));
                 }
             var before = touching;
             touching = now;
             foreach (var pair in now)
                 Send(pair, before.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
             foreach (var pair in before)
-                if (!now.Contains(pair) && pair.Key && pair.Value) Send(pair, "OnTriggerExit");
+                if (!now.Contains(pair)) Send(pair, "OnTriggerExit");
         }
 
-        static void Send(KeyValuePair<Collider, Collider> pair, string message)
+        static void Send((Collider, Collider) pair, string message)
         {
-            Messages.Send(pair.Key.gameObject, message, pair.Value);
-            if (pair.Value && pair.Key) Messages.Send(pair.Value.gameObject, message, pair.Key);
+            var (a, b) = pair;
+            if (!a || !b) return;
+            Messages.Send(a.gameObject, message, b);
+            if (a && b) Messages.Send(b.gameObject, message, a);
         }
     }
 
@@ -172,6 +175,12 @@ namespace UnityEngine
         {
             get { return new Bounds(Vector3.zero, new Vector3(radius * 2f, Math.Max(height, radius * 2f), radius * 2f)); }
         }
+    }
+
+    /// <summary>Holds its anchor; nothing is simulated between the bodies.</summary>
+    public class Joint : Component
+    {
+        public Vector3 connectedAnchor { get; set; }
     }
 
     public class Rigidbody : Component
