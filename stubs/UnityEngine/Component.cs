@@ -16,6 +16,7 @@ namespace UnityEngine
         {
             var copy = (Component)MemberwiseClone();
             copy.destroyed = false;
+            copy.TakeNewId();
             copy.owner = go;
             copy.awoken = copy.started = false;
             copy.ResetLifecycle();

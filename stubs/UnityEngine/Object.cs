@@ -10,7 +10,7 @@ namespace UnityEngine
     public class Object
     {
         static int nextId = 1;
-        readonly int instanceId = nextId++;
+        int instanceId = nextId++;
         internal bool destroyed;
         string objectName = "";
 
@@ -68,6 +68,8 @@ namespace UnityEngine
 
         internal virtual void DestroyNow() { destroyed = true; }
 
+        internal void TakeNewId() { instanceId = nextId++; }
+
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -116,6 +118,7 @@ namespace UnityEngine
             if (sourceGo == null)
             {
                 var copy = (Object)original.MemberwiseClone();
+                copy.instanceId = nextId++;
                 copy.destroyed = false;
                 copy.name = original.name + "(Clone)";
                 return copy;
