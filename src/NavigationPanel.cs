@@ -273,7 +273,7 @@ public class NavigationPanel : MonoBehaviour
         ShowShopInCategory(cat, false);
     }
 
-    public void ShowShopInCategory(ItemsDB.ShopCategory cat, bool locked)
+    public void ShowShopInCategory(ItemsDB.ShopCategory cat, bool locked = false)
     {
         TopPanel.ShowTokensPanel(false);
         
@@ -442,7 +442,7 @@ public class NavigationPanel : MonoBehaviour
         ShowPanel(PanelId.Blacksmith);
     }
 
-    public void ShowBlacksmithOnUpgrade(InventoryItem item)
+    public void ShowBlacksmithOnUpgrade(InventoryItem item = null)
     {
         ShowBlacksmith();
         // -1 is passed when no item is given.

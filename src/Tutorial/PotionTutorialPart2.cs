@@ -1,6 +1,5 @@
 using Common.States;
 using Gameplay.Scripts.Bubbles;
-using Tutorial.Common;
 using UnityEngine;
 
 namespace Tutorial
@@ -25,7 +24,7 @@ namespace Tutorial
             foreach (var potionInfo in GameLoader.Game.SpawnedPlayer.EquippedPotions)
             {
                 ++i;
-                if (potionInfo != null && potionInfo.PotionData.Type == HeroStats.PotionType.Health)
+                if (potionInfo != null && potionInfo.PotionData.Type == PotionItemData.PotionType.Health)
                 {
                     healthPotionSlot = i;
                     break;

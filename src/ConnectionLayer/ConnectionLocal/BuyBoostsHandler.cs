@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Connection;
-using ItemsDB;
+using static ItemsDB;
 using System.Xml.Serialization;
 using ConnectionLayer.ConnectionLocal;
 
@@ -33,7 +33,7 @@ namespace ConnectionLayer.ConnectionLocal
                     continue;
                 }
 
-                BoostInfo info = ItemsDB.ItemsDB.GetBoostInfo(boostType); 
+                BoostInfo info = ItemsDB.GetBoostInfo(boostType); 
                 if (info == null)
                 {
                     yield break;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Connection;
-using ItemsDB;
+using static ItemsDB;
 using System.Xml.Serialization;
 using ConnectionLayer.ConnectionLocal;
 using System;
@@ -32,7 +32,7 @@ namespace ConnectionLayer.ConnectionLocal
                 yield break;
             }
 
-            DisassembleSettings settings = ItemsDB.ItemsDB.GetDisassembleSettings();
+            DisassembleSettings settings = ItemsDB.GetDisassembleSettings();
 
             context.RewardsSacks = new List<RewardItemInfo>(3);
 

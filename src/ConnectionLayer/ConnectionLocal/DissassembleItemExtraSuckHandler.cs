@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Connection;
-using ItemsDB;
+using static ItemsDB;
 using System.Xml.Serialization;
 using ConnectionLayer.ConnectionLocal;
 
@@ -21,7 +21,7 @@ namespace ConnectionLayer.ConnectionLocal
                 yield break;
             }
 
-            ItemsDB.DisassembleSettings settings = ItemsDB.ItemsDB.GetDisassembleSettings();
+            ItemsDB.DisassembleSettings settings = ItemsDB.GetDisassembleSettings();
 
             if (PlayerInfo.Instance.Crystals < settings.ExtraSuckCrystalsCost)
             {

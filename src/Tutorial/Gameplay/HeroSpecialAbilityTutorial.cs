@@ -1,7 +1,5 @@
 using System.Linq;
 using Common.States;
-using Gameplay.Scripts.Missions;
-using Tutorial.Common;
 using UnityEngine;
 
 namespace Tutorial.Gameplay
