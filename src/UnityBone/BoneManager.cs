@@ -5,34 +5,25 @@ using UnityEngine;
 namespace UnityBone
 {
     /// <summary>
-    /// Gives a unit's skeleton bones as scene objects (Bone), looked up by Spine bone name. A bone
-    /// object is made the first time it is asked for, as a child of the skeleton's object.
+    /// Finds the bones (Bone objects) under a unit by their skeleton bone name.
     /// </summary>
     public class BoneManager : MonoBehaviour
     {
-        public SkeletonRenderer Skeleton;
-
-        private readonly Dictionary<string, Bone> bones = new Dictionary<string, Bone>();
+        private Dictionary<string, Bone> bones;
 
         /// <summary>
-        /// Null, with an error logged, when the skeleton has no bone of that name.
+        /// Null, with an error logged, when the unit has no bone of that name.
         /// </summary>
         public Bone this[string boneName]
         {
             get
             {
                 Bone bone;
-                if (bones.TryGetValue(boneName, out bone) && bone)
+                if (boneName != null && Bones.TryGetValue(boneName, out bone) && bone)
                     return bone;
 
-                var skeleton = GetSkeleton();
-                var spineBone = skeleton != null ? skeleton.FindBone(boneName) : null;
-                if (spineBone == null)
-                {
-                    Debug.LogError("BoneManager(" + name + "): bone '" + boneName + "' not found!");
-                    return null;
-                }
-                return CreateBone(spineBone);
+                Debug.LogError("BoneManager(" + name + "): bone '" + boneName + "' not found!");
+                return null;
             }
         }
 
@@ -64,42 +55,33 @@ namespace UnityBone
             return nearest;
         }
 
+        private Dictionary<string, Bone> Bones
+        {
+            get
+            {
+                // Collected on first use; the first bone of a name wins.
+                if (bones == null)
+                {
+                    bones = new Dictionary<string, Bone>();
+                    foreach (var bone in GetComponentsInChildren<Bone>(true))
+                    {
+                        if (bone.Name != null && !bones.ContainsKey(bone.Name))
+                            bones.Add(bone.Name, bone);
+                    }
+                }
+                return bones;
+            }
+        }
+
         private List<Bone> GetBones(Func<Bone, bool> filter)
         {
             var result = new List<Bone>();
-            var skeleton = GetSkeleton();
-            if (skeleton == null)
-                return result;
-
-            foreach (var spineBone in skeleton.Bones)
+            foreach (var bone in Bones.Values)
             {
-                Bone bone;
-                if (!bones.TryGetValue(spineBone.Data.Name, out bone) || !bone)
-                    bone = CreateBone(spineBone);
-                else if (!bone.IsActive)
-                    bone.UpdateTransform();
-
-                if (filter == null || filter(bone))
+                if (bone && (filter == null || filter(bone)))
                     result.Add(bone);
             }
             return result;
-        }
-
-        private Spine.Skeleton GetSkeleton()
-        {
-            if (!Skeleton)
-                Skeleton = GetComponentInChildren<SkeletonRenderer>();
-            return Skeleton ? Skeleton.skeleton : null;
-        }
-
-        private Bone CreateBone(Spine.Bone spineBone)
-        {
-            var boneObject = new GameObject(spineBone.Data.Name);
-            boneObject.transform.parent = Skeleton.transform;
-            var bone = boneObject.AddComponent<Bone>();
-            bone.Bind(spineBone, Skeleton.transform);
-            bones[spineBone.Data.Name] = bone;
-            return bone;
         }
     }
 }
