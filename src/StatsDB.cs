@@ -59,7 +59,8 @@ public static class StatsDB
         HealthRegenerate,
         GoldRateBoost,
         DropRateBoost,
-        ExperienceBoost
+        ExperienceBoost,
+        AttackStun
     }
     /// <summary>
     /// Index is the level and the value is the experience needed to reach it. The last index is the

@@ -1,5 +1,6 @@
 using UnityEngine;
 using CymeVik;
+using StatId = StatsDB.StatId;
 
 /// <summary>
 /// Viking hero stats: reads per-level talent values from StatsRaw and folds the Viking passives
