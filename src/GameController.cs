@@ -853,7 +853,7 @@ public class GameController : MonoBehaviour
 
         findSceneBorders();
 
-        if (GameLoader.CurrentMissionInfo.GameType == MissionsDB.GameType.Classic || GameLoader.CurrentMissionInfo.GameType == MissionsDB.GameType.Dungeon)
+        if (GameLoader.CurrentMissionInfo.GameType == MissionsDB.GameType.Campaign || GameLoader.CurrentMissionInfo.GameType == MissionsDB.GameType.Dungeon)
         {
             UI.HUD.ShowGameProgress();
         }

@@ -38,7 +38,8 @@ public class Quest {
 	{
 		none,
 		daily,
-		special
+		special,
+		Momental
 	}
 	#endregion
 

@@ -199,6 +199,71 @@ public static class StatsDB
     }
 
     public static int SettingsDBVersion { get; private set; }
+
+    // The settings archive the online connection downloads: its entry names, the text of each
+    // entry, and SaveDbToCache, which writes them beside the tables CsvReader reads first.
+    public const string UpdatesDatabaseName = "Updates.csv";
+    public const string EffectsDatabaseName = "Effects.csv";
+    public const string ItemsDatabaseName = "Items.csv";
+    public const string DungeonsDatabaseName = "Dungeons.csv";
+    public const string HeroesDatabaseName = "Heroes.csv";
+    public const string MissionsDatabaseName = "Missions.csv";
+    public const string EnemiesDatabaseName = "Enemies.csv";
+    public const string QuestsDatabaseName = "Quests.csv";
+    public const string HeroRanksDatabaseName = "HeroRanks.csv";
+    public const string ReadersDatabaseName = "Readers.csv";
+    public const string TalantsDatabaseName = "Talants.csv";
+    public const string QuestRewardsDatabaseName = "QuestRewards.csv";
+    public const string HeroSpecDatabaseName = "HeroSpec.csv";
+    public const string TutorialMissionsSettingsDBName = "TutorialMissions.csv";
+    public const string GlobalConstantsSettingsDBName = "GlobalConstants.csv";
+    public const string AchivmentsSetingsDBName = "Achivments.csv";
+    public const string MapSettingsDBName = "MapSettings.csv";
+    public static string UpdatesFileContents;
+    public static string EffectsFileContents;
+    public static string ItemsFileContents;
+    public static string DungeonsFileContents;
+    public static string HeroesFileContents;
+    public static string MissionsFileContents;
+    public static string EnemiesFileContents;
+    public static string QuestsFileContents;
+    public static string HeroRanksFileContents;
+    public static string ReadersFileContents;
+    public static string TalantsFileContents;
+    public static string QuestRewardsFileContents;
+    public static string HeroSpecFileContents;
+    public static string TutorialMissionsFileContent;
+    public static string GlobalConstantsFileContent;
+    public static string AchivmentsFileContent;
+    public static string MapSettingsFileContent;
+
+    public static void SaveDbToCache()
+    {
+        System.IO.Directory.CreateDirectory(CsvReader.SettingsDBPath);
+        SaveDbFile(UpdatesDatabaseName, UpdatesFileContents);
+        SaveDbFile(EffectsDatabaseName, EffectsFileContents);
+        SaveDbFile(ItemsDatabaseName, ItemsFileContents);
+        SaveDbFile(DungeonsDatabaseName, DungeonsFileContents);
+        SaveDbFile(HeroesDatabaseName, HeroesFileContents);
+        SaveDbFile(MissionsDatabaseName, MissionsFileContents);
+        SaveDbFile(EnemiesDatabaseName, EnemiesFileContents);
+        SaveDbFile(QuestsDatabaseName, QuestsFileContents);
+        SaveDbFile(HeroRanksDatabaseName, HeroRanksFileContents);
+        SaveDbFile(ReadersDatabaseName, ReadersFileContents);
+        SaveDbFile(TalantsDatabaseName, TalantsFileContents);
+        SaveDbFile(QuestRewardsDatabaseName, QuestRewardsFileContents);
+        SaveDbFile(HeroSpecDatabaseName, HeroSpecFileContents);
+        SaveDbFile(TutorialMissionsSettingsDBName, TutorialMissionsFileContent);
+        SaveDbFile(GlobalConstantsSettingsDBName, GlobalConstantsFileContent);
+        SaveDbFile(AchivmentsSetingsDBName, AchivmentsFileContent);
+        SaveDbFile(MapSettingsDBName, MapSettingsFileContent);
+    }
+
+    static void SaveDbFile(string entryName, string contents)
+    {
+        if (contents != null)
+            System.IO.File.WriteAllText(System.IO.Path.Combine(CsvReader.SettingsDBPath, entryName), contents);
+    }
     public static int HeroSlotCost { get; private set; }
     public static int BuyInventorySlotsCost { get; private set; }
     public static int BuyInventorySlotsCount { get; private set; }

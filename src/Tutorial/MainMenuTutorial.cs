@@ -264,7 +264,7 @@ namespace Tutorial
             {
                 // Any quest with the Momental flag is enough. The loop keeps going after a match,
                 // but the result does not change.
-                if ((quest.Policy & Quest.LifeTimePolicy.Momental) != 0)
+                if ((quest.Policy & Quest.QuestPolicyFlags.Momental) != 0)
                 {
                     hasUnclaimedComplete = true;
                 }
