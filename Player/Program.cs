@@ -1,17 +1,50 @@
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The start: does the engine's part of running the game and no more. It runs the player loop;
-/// the scenes' objects are built where the engine would load them from scene files.
+/// The start: Unity would load the first scene, LoginScreen, and run the scripts in it. This
+/// builds that scene's objects, runs the player loop, delivers what the intro animation and the
+/// player's taps would deliver, and stops once the login has finished and the next scene is asked
+/// for. Usage: Player [--server URL] (with a URL, the online connection talks to that server).
 /// </summary>
 public static class Program
 {
+    const int MaxFrames = 50000;
+
     public static int Main(string[] args)
     {
-        int frames = args.Length > 0 ? int.Parse(args[0]) : 100;
-        PlayerLoop.Run(frames);
-        Console.WriteLine("Ran " + Time.frameCount + " frames, " + Time.time + " seconds of game time.");
+        int serverArg = Array.IndexOf(args, "--server");
+        if (serverArg >= 0) Scenes.ServerUrl = args[serverArg + 1];
+
+        string nextScene = null;
+        SceneManager.sceneLoaded += Scenes.OnSceneLoaded;
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (scene.name != SceneLoader.LoginScreenSceneName) nextScene = scene.name;
+        };
+        Application.LoadLevel(SceneLoader.LoginScreenSceneName);
+        PlayerLoop.Step();
+
+        // The intro animation's last frame tells the login screen that it has ended.
+        PlayerLoop.Run(100);
+        Scenes.LoginScreen.SendMessage("onIntroAnimationFinished");
+
+        // Before the first tutorial is passed the screen offers Play and Login; the player logs in
+        // as a guest from the login popup.
+        if (Scenes.LoginScreen.LoginButton.activeInHierarchy)
+        {
+            UICamera.Click(Scenes.LoginScreen.LoginButton);
+            UICamera.Click(Scenes.LoginScreen.LoginTypePopup.transform.Find("GuestButton").gameObject);
+        }
+
+        if (!PlayerLoop.RunUntil(() => nextScene != null, MaxFrames))
+        {
+            Console.WriteLine("No next scene was asked for within " + MaxFrames + " frames.");
+            return 1;
+        }
+        Console.WriteLine("Login finished as " + PlayerInfo.Instance.PlayerName + "; next scene: " + SceneLoader.SceneToLoad
+            + " (through " + nextScene + "), after " + Time.frameCount + " frames.");
         return 0;
     }
 }
