@@ -17,28 +17,8 @@ public static class Program
         int serverArg = Array.IndexOf(args, "--server");
         if (serverArg >= 0) Scenes.ServerUrl = args[serverArg + 1];
 
-        string nextScene = null;
-        SceneManager.sceneLoaded += Scenes.OnSceneLoaded;
-        SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            if (scene.name != SceneLoader.LoginScreenSceneName) nextScene = scene.name;
-        };
-        Application.LoadLevel(SceneLoader.LoginScreenSceneName);
-        PlayerLoop.Step();
-
-        // The intro animation's last frame tells the login screen that it has ended.
-        PlayerLoop.Run(100);
-        Scenes.LoginScreen.SendMessage("onIntroAnimationFinished");
-
-        // Before the first tutorial is passed the screen offers Play and Login; the player logs in
-        // as a guest from the login popup.
-        if (Scenes.LoginScreen.LoginButton.activeInHierarchy)
-        {
-            UICamera.Click(Scenes.LoginScreen.LoginButton);
-            UICamera.Click(Scenes.LoginScreen.LoginTypePopup.transform.Find("GuestButton").gameObject);
-        }
-
-        if (!PlayerLoop.RunUntil(() => nextScene != null, MaxFrames))
+        var nextScene = Login();
+        if (nextScene == null)
         {
             Console.WriteLine("No next scene was asked for within " + MaxFrames + " frames.");
             return 1;
@@ -46,5 +26,42 @@ public static class Program
         Console.WriteLine("Login finished as " + PlayerInfo.Instance.PlayerName + "; next scene: " + SceneLoader.SceneToLoad
             + " (through " + nextScene + "), after " + Time.frameCount + " frames.");
         return 0;
+    }
+
+    /// <summary>
+    /// Loads the LoginScreen scene and plays it: the intro ends, and before the first tutorial is
+    /// passed the player logs in as a guest from the login popup; afterwards the screen logs in on
+    /// its own. Returns the scene asked for next, or null if none was within MaxFrames.
+    /// </summary>
+    public static string Login()
+    {
+        string nextScene = null;
+        UnityEngine.Events.UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) =>
+        {
+            if (scene.name == SceneLoader.LoginScreenSceneName) Scenes.BuildLoginScreen();
+            else nextScene = scene.name;
+        };
+        SceneManager.sceneLoaded += onLoaded;
+        try
+        {
+            Application.LoadLevel(SceneLoader.LoginScreenSceneName);
+            PlayerLoop.Step();
+
+            // The intro animation's last frame tells the login screen that it has ended.
+            PlayerLoop.Run(100);
+            Scenes.LoginScreen.SendMessage("onIntroAnimationFinished");
+
+            if (Scenes.LoginScreen.LoginButton.activeInHierarchy)
+            {
+                UICamera.Click(Scenes.LoginScreen.LoginButton);
+                UICamera.Click(Scenes.LoginScreen.LoginTypePopup.transform.Find("GuestButton").gameObject);
+            }
+            PlayerLoop.RunUntil(() => nextScene != null, MaxFrames);
+            return nextScene;
+        }
+        finally
+        {
+            SceneManager.sceneLoaded -= onLoaded;
+        }
     }
 }

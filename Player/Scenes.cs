@@ -16,13 +16,6 @@ public static class Scenes
 
     public static LoginScreen LoginScreen { get; private set; }
 
-    /// <summary>Builds the objects of a scene when the engine has loaded it.</summary>
-    public static void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
-    {
-        if (scene.name == SceneLoader.LoginScreenSceneName)
-            BuildLoginScreen();
-    }
-
     static GameObject NewObject(string name, Transform parent = null)
     {
         var go = new GameObject(name);
