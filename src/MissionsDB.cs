@@ -970,15 +970,16 @@ public class MissionsDB
         }
         
         var waves = new List<WaveInfo>();
-        // GetLength(1) counts rows including the header row, so this is the number of data rows.
+        // GetLength(1) counts the header row and the empty row SplitCsvGrid adds after the last
+        // line, so this is the index of that last row; the spacer check below skips it.
         // Cells are addressed as vars[column, row].
         int wavesMaxCount = vars.GetLength(1) - 1;
         
         // Row 0 holds the headers, so wave index N lives at row N + 1; for example, startWaveIndex
-        // 2 starts reading at row 3. A wavesCount of zero or less leaves the window capped only by
-        // the number of data rows.
+        // 2 starts reading at row 3, and wavesCount 2 reads rows 3 and 4. A wavesCount of zero or
+        // less leaves the window capped only by the number of data rows.
         for (int i = 1 + startWaveIndex, 
-                 maxWave = wavesCount > 0 ? Mathf.Min(wavesMaxCount, startWaveIndex + wavesCount) : wavesMaxCount; i < maxWave - 1; ++i)
+                 maxWave = wavesCount > 0 ? Mathf.Min(wavesMaxCount, startWaveIndex + wavesCount) : wavesMaxCount; i <= maxWave; ++i)
         {
             // Rows whose first column is empty are spreadsheet spacers and produce no wave.
             if (vars[0, i] == null || vars[0, i].Length == 0)

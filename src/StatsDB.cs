@@ -443,7 +443,7 @@ public static class StatsDB
     }
 
     /// <summary>
-    /// Two-row table: row 0 holds the key and row 1 the value, one setting per column. A missing
+    /// One setting per row: the key in column 0 and its value in column 1, no header row. A missing
     /// key, duplicate key or bad ReviveCost entry throws and is reported as failure. Properties
     /// assigned before the throw keep their new values.
     /// </summary>
