@@ -76,10 +76,11 @@ public abstract class PurchaseManager : MonoBehaviour
 
 	protected void OnDestroy()
 	{
-		// Only the live instance clears Instance, so destroying a rejected duplicate leaves the
-		// reference intact.
+		// Only the live instance clears Instance and detaches its store handlers, so destroying a
+		// rejected duplicate (which never attached any) leaves the reference intact.
 		if (Instance == this)
 		{
+			Cleanup();
 			Instance = null;
 		}
 	}

@@ -36,6 +36,7 @@ namespace ConnectionLayer.ConnectionLocal
                 BoostInfo info = ItemsDB.GetBoostInfo(boostType); 
                 if (info == null)
                 {
+                    context.ErrorCode = ErrorCode.UnknownId;
                     yield break;
                 }
 
@@ -72,6 +73,7 @@ namespace ConnectionLayer.ConnectionLocal
 
             PlayerInfo.ActiveHero.FreeBoost = (HeroStats.ScrollType)(-1);
 
+            LocalConnection.SavePlayerLocal();
             context.Success = true;
         }
     }

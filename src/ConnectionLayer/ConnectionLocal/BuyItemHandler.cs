@@ -13,8 +13,14 @@ namespace ConnectionLayer.ConnectionLocal
             yield return LocalConnection.EmulateConnectionLatency();
 
             var shopItemInfo = ItemsDB.GetShopItem(context.ShopItemId);
+            if (shopItemInfo == null)
+            {
+                context.ErrorCode = ErrorCode.UnknownId;
+                yield break;
+            }
 
-            if ((shopItemInfo.SuitableHeroes & PlayerInfo.ActiveHero.HeroId) == 0)
+            // Offers sold for real money are granted only through the store purchase handlers.
+            if (!shopItemInfo.IsLocalShop() || (shopItemInfo.SuitableHeroes & PlayerInfo.ActiveHero.HeroId) == 0)
             {
                 context.ErrorCode = ErrorCode.CantBuyItem;
                 yield break;
