@@ -15,14 +15,14 @@ namespace ConnectionLayer.ConnectionLocal
         {
             yield return LocalConnection.EmulateConnectionLatency();
 
-            if  (PlayerInfo.Instance.Crystals < 1)
+            if  (PlayerInfo.Instance.Crystals < StatsDB.BuyInventorySlotsCost)
             {
                 context.ErrorCode = ErrorCode.NotEnoughCrystals;
                 yield break;
             }
 
-            PlayerInfo.Inventory.HACK_SetAvailableSlotsCount(PlayerInfo.Inventory.AvailableSlotsCount + 8);
-            PlayerInfo.Instance.HACK_AddCrystals(-1);
+            PlayerInfo.Inventory.HACK_SetAvailableSlotsCount(PlayerInfo.Inventory.AvailableSlotsCount + StatsDB.BuyInventorySlotsCount);
+            PlayerInfo.Instance.HACK_AddCrystals(-StatsDB.BuyInventorySlotsCost);
 
             LocalConnection.SavePlayerLocal();
             context.Success = true;

@@ -85,8 +85,13 @@ namespace ConnectionLayer.ConnectionLocal
                 yield break;
             }
             PlayerInfo.Instance.Heroes.RemoveAt(heroIndex);
-            // Keeps the active index in range after removal. Removing the last hero passes -1.
-            if (PlayerInfo.Instance.ActiveHeroIndex >= PlayerInfo.Instance.Heroes.Count)
+            // A hero removed before the active one shifts it down a place; otherwise the index is
+            // kept in range after removal. Removing the last hero passes -1.
+            if (heroIndex < PlayerInfo.Instance.ActiveHeroIndex)
+            {
+                PlayerInfo.Instance.HACK_SetActiveHero(PlayerInfo.Instance.ActiveHeroIndex - 1);
+            }
+            else if (PlayerInfo.Instance.ActiveHeroIndex >= PlayerInfo.Instance.Heroes.Count)
             {
                 PlayerInfo.Instance.HACK_SetActiveHero(PlayerInfo.Instance.Heroes.Count - 1);
             }
