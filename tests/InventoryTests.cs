@@ -78,7 +78,6 @@ public class InventoryTests : Game
 
         Assert.Equal(ErrorCode.CantEquipItem, Equip(Slot.Arms, bow).ErrorCode);
         Assert.Equal(ErrorCode.CantEquipItem, Equip(Slot.Head, axe).ErrorCode);
-        Assert.Equal(ErrorCode.CantEquipItem, Equip(Slot.None, axe).ErrorCode);
         Assert.Equal(ErrorCode.CantEquipItem, Equip(Slot.Arms, bigAxe).ErrorCode);
         var unknown = Request(new EquipItemContext(Slot.Arms, 999, OnFinished), Server.EquipItem);
         Assert.Equal(ErrorCode.UnknownId, unknown.ErrorCode);
@@ -120,14 +119,13 @@ public class InventoryTests : Game
     }
 
     [Fact]
-    public void EquipPotionRefusesAPotionAboveTheHerosLevelAnItemThatIsNoPotionOrNoBottle()
+    public void EquipPotionRefusesAPotionAboveTheHerosLevelOrAnItemThatIsNoPotion()
     {
         Give("potion_health_big", 1);
         Give("potion_health_small", 1);
 
         Assert.Equal(ErrorCode.CantEquipItem, EquipPotion("potion_health_big", Bottle.Bottle1).ErrorCode);
         Assert.Equal(ErrorCode.CantEquipItem, EquipPotion("viking_axe", Bottle.Bottle1).ErrorCode);
-        Assert.Equal(ErrorCode.CantEquipItem, EquipPotion("potion_health_small", Bottle.None).ErrorCode);
         Assert.Null(hero.EquippedPotionId(Bottle.Bottle1));
     }
 

@@ -21,7 +21,7 @@ namespace ConnectionLayer.ConnectionLocal
                 yield break;
             }
             
-            if (context.TargetSlot == EquipmentSlot.SlotType.None || !PlayerInfo.ActiveHero.CanEquipItem(itemToEquip, context.TargetSlot))
+            if (!PlayerInfo.ActiveHero.CanEquipItem(itemToEquip, context.TargetSlot))
             {
                 context.ErrorCode = ErrorCode.CantEquipItem;
                 yield break;

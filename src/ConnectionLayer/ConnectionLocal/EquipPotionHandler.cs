@@ -14,7 +14,7 @@ namespace ConnectionLayer.ConnectionLocal
         {
             yield return LocalConnection.EmulateConnectionLatency();
 
-            if (context.TargetSlot == EquipmentSlot.PotionSlotType.None || !PlayerInfo.ActiveHero.CanEquipPotion(context.PotionItemId))
+            if (!PlayerInfo.ActiveHero.CanEquipPotion(context.PotionItemId))
             {
                 context.ErrorCode = ErrorCode.CantEquipItem;
                 yield break;
