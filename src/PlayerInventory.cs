@@ -58,7 +58,7 @@ public class PlayerInventory {
 	public int GetAvailableResourceCount (ItemsDB.Rarity rarity) { 
 		string resourceItemId = ItemsDB.GetResourceItemData (rarity).ItemId;
 		int result = 0;
-		for (int i = 0, endI = OccupiedSlotsCount; i < endI; ++i) { 
+		for (int i = 0, endI = AvailableItemsCount; i < endI; ++i) { 
 			InventoryItem inventoryItem = this[i];
 			if (inventoryItem != null && inventoryItem.Data.ItemId == resourceItemId) { 
 				result += inventoryItem.Count;

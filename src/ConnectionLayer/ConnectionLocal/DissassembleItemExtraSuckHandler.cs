@@ -33,6 +33,7 @@ namespace ConnectionLayer.ConnectionLocal
             PlayerInfo.Inventory.HACK_AddItem(Helpers.CreateRewardItem(LocalConnection.LastDisassemblySacks.SecondSackReward));
 
             LocalConnection.LastDisassemblySacks = null;
+            LocalConnection.SavePlayerLocal();
             context.Success = true;
         }
     }

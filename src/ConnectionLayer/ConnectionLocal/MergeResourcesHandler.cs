@@ -76,6 +76,7 @@ namespace ConnectionLayer.ConnectionLocal
             newItem.Count = 1;
             PlayerInfo.Inventory.HACK_AddItem(newItem);
 
+            LocalConnection.SavePlayerLocal();
             context.Success = true;
         }
     }

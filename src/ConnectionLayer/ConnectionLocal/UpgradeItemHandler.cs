@@ -76,7 +76,7 @@ namespace ConnectionLayer.ConnectionLocal
                 }
             }
 
-            context.UpgradeSuccess = context.WithCristalls || settings.Chance < 1.0f ? Random.value < settings.Chance : true;
+            context.UpgradeSuccess = context.WithCristalls || (settings.Chance < 1.0f ? Random.value < settings.Chance : true);
             if (context.UpgradeSuccess)
             {
                 upgradingItem.HACK_SetLevel(upgradingItem.Level + 1);
