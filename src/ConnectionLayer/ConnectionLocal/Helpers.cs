@@ -397,8 +397,8 @@ namespace ConnectionLayer.ConnectionLocal
 
 		/// <summary>
 		/// The count is value × the tier multiplier, rounded up. Resources are one rarity below the
-		/// item ("res +1" uses the same rarity; a Common item's "res" gives no sack), and gold
-		/// scales by (rarity+1)×(tier+1). For example, rarity 2 and tier 1 give 3×2 = 6 × value.
+		/// item ("res +1" uses the same rarity), and gold scales by (rarity+1)×(tier+1). For
+		/// example, rarity 2 and tier 1 give 3×2 = 6 × value.
 		/// </summary>
 		public static ItemsDB.RewardItemInfo RollDisassembleRewardItem(string rewardInfoId, ItemsDB.DisassembleSettings.RewardInfo rewardInfo, ItemsDB.DisassembleSettings settings, EquipmentItem disassemblingItem) {
 			float value =  UnityEngine.Random.Range(rewardInfo.ValueMin, rewardInfo.ValueMax);
@@ -412,10 +412,6 @@ namespace ConnectionLayer.ConnectionLocal
 						resourceRarity += 1;
 					}
 					var resourceItemData = ItemsDB.GetResourceItemData(resourceRarity);
-					if (resourceItemData == null) {
-						Debug.LogWarning("No resource of rarity " + resourceRarity + " for a disassemble reward!");
-						return null;
-					}
 					float count1 = settings.ResourcesCount[disassemblingItem.EquipmentData.Tier];
 					float count = value*count1;
 					if (rewardInfoId == "res x3") {
