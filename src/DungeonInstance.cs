@@ -244,7 +244,7 @@ public class DungeonInstance
             }
         }
 
-        IsUpgradeAllowed = !(Level >= DungeonInfo.Levels.Count - 1 || !(CurrentState == DungeonState.Generated && DungeonCollapseTime > DateTime.Now && Rooms == null)) || LastRoom == null || LastRoom.IsCleared &&
+        IsUpgradeAllowed = !(Level >= DungeonInfo.Levels.Count - 1 || !(CurrentState == DungeonState.Generated && DungeonCollapseTime > DateTime.Now && Rooms != null) || LastRoom == null) && LastRoom.IsCleared &&
             (String.IsNullOrEmpty(DungeonInfo.Levels[Level].RequiredMissionId) ||
              PlayerInfo.ActiveHero.CampaignInfo.IsMissionAccomplished(DungeonInfo.Levels[Level].RequiredMissionId));
     }

@@ -451,7 +451,7 @@ public class MissionsDB
             var dropItemInfos = new List<MissionRewardsData.DropItemInfo>();
 
             // Same five-cell layout as the mission rewards: id, min, max, weight, rarity.
-            for (int index = headers["ItemId"]; index + 3 < vars.Length; index += 5)
+            for (int index = headers["ItemId"]; index + 4 < vars.Length; index += 5)
             {
                 var itemId = vars[index];
                 if (string.IsNullOrEmpty(itemId))
@@ -660,7 +660,7 @@ public class MissionsDB
             
             // Drop items come in groups of five cells starting at ItemId: id, min, max, weight,
             // rarity. A blank id skips that group.
-            for (int index = headers["ItemId"]; index + 3 < vars.Length; index += 5)
+            for (int index = headers["ItemId"]; index + 4 < vars.Length; index += 5)
             {
                 var itemId = vars[index];
                 if (string.IsNullOrEmpty(itemId))
