@@ -25,5 +25,4 @@ public class LoginTests : World
         Assert.Equal(gold, Player.Gold);
     }
 
-    static PlayerInfo Player { get { return PlayerInfo.Instance; } }
 }

@@ -13,7 +13,6 @@ using Xunit;
 public abstract class Online : World
 {
     protected readonly GameServer Server;
-    ConnectionHandlerContext finished;
 
     protected Online()
     {
@@ -36,19 +35,4 @@ public abstract class Online : World
         PlayerLoop.Step();
         return connection;
     }
-
-    /// <summary>The OnFinishedHandler every request of a test is given.</summary>
-    protected void OnFinished(ConnectionHandlerContext context) { finished = context; }
-
-    /// <summary>Sends a request as the menus do and runs the player loop until it has finished.</summary>
-    protected T Request<T>(T context, System.Action<T> send) where T : ConnectionHandlerContext
-    {
-        finished = null;
-        send(context);
-        Assert.True(PlayerLoop.RunUntil(() => finished != null, 10000), "the request did not finish");
-        Assert.Same(context, finished);
-        return context;
-    }
-
-    protected static PlayerInfo Player { get { return PlayerInfo.Instance; } }
 }

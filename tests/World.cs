@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Connection;
 using UnityEngine;
 using Xunit;
 
@@ -7,11 +8,12 @@ using Xunit;
 
 /// <summary>
 /// A fresh start for each test: the engine's objects and clocks cleared, and a PlayerPrefs folder
-/// of the test's own.
+/// of the test's own; requests are sent as the menus send them.
 /// </summary>
 public abstract class World : IDisposable
 {
     protected readonly string DataPath;
+    ConnectionHandlerContext finished;
 
     protected World()
     {
@@ -26,4 +28,19 @@ public abstract class World : IDisposable
         PlayerLoop.Reset();
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
     }
+
+    /// <summary>The OnFinishedHandler every request of a test is given.</summary>
+    protected void OnFinished(ConnectionHandlerContext context) { finished = context; }
+
+    /// <summary>Sends a request as the menus do and runs the player loop until it has finished.</summary>
+    protected T Request<T>(T context, System.Action<T> send) where T : ConnectionHandlerContext
+    {
+        finished = null;
+        send(context);
+        Assert.True(PlayerLoop.RunUntil(() => finished != null, 10000), "the request did not finish");
+        Assert.Same(context, finished);
+        return context;
+    }
+
+    protected static PlayerInfo Player { get { return PlayerInfo.Instance; } }
 }
