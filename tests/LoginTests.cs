@@ -24,5 +24,4 @@ public class LoginTests : World
         Assert.Equal(name, Player.PlayerName);
         Assert.Equal(gold, Player.Gold);
     }
-
 }
