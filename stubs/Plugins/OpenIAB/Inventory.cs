@@ -1,45 +1,40 @@
-// Stand-in for OpenIAB (OnePF): Inventory, the answer to an inventory query (owned purchases and product details).
+// Stand-in for OpenIAB (OnePF): Inventory, the answer to an inventory query (this stand-in's store owns and lists nothing).
 using System.Collections.Generic;
-using System.Linq;
 
 namespace OnePF
 {
     public class Inventory
     {
-        readonly Dictionary<string, Purchase> purchases = new Dictionary<string, Purchase>();
-
-        internal Inventory(IEnumerable<Purchase> ownedPurchases)
+        internal Inventory()
         {
-            foreach (var purchase in ownedPurchases)
-                purchases[purchase.Sku] = purchase;
         }
 
-        /// <summary>Empty: this stand-in's store lists no products.</summary>
+        /// <summary>Empty: the store lists no products.</summary>
         public List<SkuDetails> GetAllAvailableSkus()
         {
             return new List<SkuDetails>();
         }
 
+        /// <summary>Empty: nothing was ever paid for.</summary>
         public List<string> GetAllOwnedSkus()
         {
-            return purchases.Keys.ToList();
+            return new List<string>();
         }
 
+        /// <summary>Null: nothing was ever paid for.</summary>
         public Purchase GetPurchase(string sku)
         {
-            Purchase purchase;
-            return purchases.TryGetValue(sku, out purchase) ? purchase : null;
+            return null;
         }
 
-        /// <summary>Forgets the purchase in this answer only; the store still holds it until it is consumed.</summary>
+        /// <summary>There is no purchase to forget.</summary>
         public void ErasePurchase(string sku)
         {
-            purchases.Remove(sku);
         }
 
         public override string ToString()
         {
-            return "{purchases: [" + string.Join(", ", purchases.Values.Select(p => p.ToString()).ToArray()) + "], skuDetails: []}";
+            return "{purchases: [], skuDetails: []}";
         }
     }
 }

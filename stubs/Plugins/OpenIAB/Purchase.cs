@@ -1,7 +1,4 @@
-// Stand-in for OpenIAB (OnePF): Purchase, one paid order (made only through the test hook in OpenIAB).
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-
+// Stand-in for OpenIAB (OnePF): Purchase, one paid order (this stand-in's store never makes one).
 namespace OnePF
 {
     public class Purchase
@@ -12,23 +9,11 @@ namespace OnePF
         public string Token { get; private set; }
         /// <summary>The order as the store's JSON text.</summary>
         public string OriginalJson { get; private set; }
-        /// <summary>The App Store receipt; empty for these orders.</summary>
+        /// <summary>The App Store receipt.</summary>
         public string Receipt { get; private set; }
 
-        internal Purchase(string sku, string orderId, string token, string developerPayload)
+        Purchase()
         {
-            ItemType = "inapp";
-            Sku = sku;
-            OrderId = orderId;
-            Token = token;
-            Receipt = string.Empty;
-            OriginalJson = new JObject
-            {
-                { "orderId", orderId },
-                { "productId", sku },
-                { "purchaseToken", token },
-                { "developerPayload", developerPayload }
-            }.ToString(Formatting.None);
         }
 
         public override string ToString()
