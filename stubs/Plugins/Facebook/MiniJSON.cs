@@ -1,23 +1,8 @@
-// Stand-in for the Facebook SDK: Facebook.MiniJSON.Json, the same reader and writer as MiniJSON.Json.
-using System.IO;
-
+// Stand-in for the Facebook SDK: the Facebook.MiniJSON namespace, which src/ imports but whose members it never calls.
 namespace Facebook.MiniJSON
 {
-    public static class Json
+    /// <summary>Holds the namespace so that `using Facebook.MiniJSON;` resolves.</summary>
+    internal static class NamespaceMarker
     {
-        public static object Deserialize(string json)
-        {
-            return global::MiniJSON.Json.Deserialize(json);
-        }
-
-        public static object Deserialize(TextReader json)
-        {
-            return global::MiniJSON.Json.Deserialize(json);
-        }
-
-        public static string Serialize(object obj)
-        {
-            return global::MiniJSON.Json.Serialize(obj);
-        }
     }
 }

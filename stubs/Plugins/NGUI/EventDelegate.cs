@@ -1,6 +1,5 @@
-// Stand-in for NGUI: EventDelegate (a callback, or a target's method called by name; the event lists that widgets raise).
+// Stand-in for NGUI: EventDelegate (a callback; the event lists that widgets raise).
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 public class EventDelegate
@@ -8,41 +7,19 @@ public class EventDelegate
     public delegate void Callback();
 
     readonly Callback callback;
-    readonly MonoBehaviour target;
-    readonly string methodName;
 
     public EventDelegate(Callback call)
     {
         callback = call;
     }
 
-    /// <summary>Calls the target's parameterless method of that name, of any visibility, as an inspector-wired delegate does.</summary>
-    public EventDelegate(MonoBehaviour target, string methodName)
+    /// <summary>Calls the callback, unless the object it would be called on is destroyed.</summary>
+    void Execute()
     {
-        this.target = target;
-        this.methodName = methodName;
-    }
-
-    /// <summary>False when there is nothing to call or the object it would be called on is destroyed.</summary>
-    public bool Execute()
-    {
-        if (callback != null)
-        {
-            var owner = callback.Target as Object;
-            if (!ReferenceEquals(owner, null) && owner == null) return false;
-            callback();
-            return true;
-        }
-        if (target == null || string.IsNullOrEmpty(methodName)) return false;
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var method = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
-            if (method == null) continue;
-            method.Invoke(target, null);
-            return true;
-        }
-        Debug.LogError("EventDelegate: " + target.GetType().Name + " has no method " + methodName);
-        return false;
+        if (callback == null) return;
+        var owner = callback.Target as Object;
+        if (!ReferenceEquals(owner, null) && owner == null) return;
+        callback();
     }
 
     /// <summary>Adds the callback unless the list already holds it; returns the list's entry.</summary>

@@ -8,11 +8,11 @@ public static class NGUITools
         get { return new Vector2(Screen.width, Screen.height); }
     }
 
-    /// <summary>The camera of the first enabled UICamera whose eventReceiverMask holds the layer, or null.</summary>
+    /// <summary>The camera of the first enabled UICamera, or null: each sends events to every layer.</summary>
     public static Camera FindCameraForLayer(int layer)
     {
         foreach (var uiCamera in Object.FindObjectsOfType<UICamera>())
-            if (uiCamera.enabled && (uiCamera.eventReceiverMask & (1 << layer)) != 0)
+            if (uiCamera.enabled)
             {
                 var cam = uiCamera.GetComponent<Camera>();
                 if (cam != null) return cam;

@@ -1,19 +1,4 @@
-// Stand-in for NGUI: TweenScale (tweens the local scale from one value to another).
-using UnityEngine;
-
+// Stand-in for NGUI: TweenScale (a tween of the local scale; the scales it moves between belong to its prefab, so it changes none).
 public class TweenScale : UITweener
 {
-    public Vector3 from = Vector3.one;
-    public Vector3 to = Vector3.one;
-
-    public Vector3 value
-    {
-        get { return transform.localScale; }
-        set { transform.localScale = value; }
-    }
-
-    protected override void OnUpdate(float factor, bool isFinished)
-    {
-        value = Vector3.Lerp(from, to, factor);
-    }
 }

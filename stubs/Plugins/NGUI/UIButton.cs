@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UIButtonColor : MonoBehaviour
 {
-    public enum State { Normal, Hover, Pressed, Disabled }
+    public enum State { Normal, Pressed, Disabled }
 
     State mState = State.Normal;
 
@@ -24,12 +24,6 @@ public class UIButtonColor : MonoBehaviour
     {
         if (!enabled) return;
         SetState(isPressed ? State.Pressed : State.Normal, false);
-    }
-
-    protected virtual void OnHover(bool isOver)
-    {
-        if (!enabled || mState == State.Pressed) return;
-        SetState(isOver ? State.Hover : State.Normal, false);
     }
 }
 

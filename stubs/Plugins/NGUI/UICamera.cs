@@ -16,9 +16,6 @@ public class UICamera : MonoBehaviour
         public ClickNotification clickNotification = ClickNotification.Always;
     }
 
-    /// <summary>The layers whose objects this camera sends events to; NGUITools.FindCameraForLayer goes by it.</summary>
-    public LayerMask eventReceiverMask = -1;
-
     /// <summary>The touch of the event being delivered; null between events.</summary>
     public static MouseOrTouch currentTouch;
     /// <summary>Its id: -1 for the left mouse button, 0 and up for fingers.</summary>

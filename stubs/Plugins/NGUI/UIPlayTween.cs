@@ -1,13 +1,9 @@
-// Stand-in for NGUI: UIPlayTween (plays the tweens of a target object from their start, and raises onFinished once they have all ended).
+// Stand-in for NGUI: UIPlayTween (plays the tweens of its object from their start, and raises onFinished once they have all ended).
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIPlayTween : MonoBehaviour
 {
-    /// <summary>The object whose tweens are played; this object when unset.</summary>
-    public GameObject tweenTarget;
-    public bool includeChildren;
-
     OwnedEventList mOnFinished;
     UITweener[] mPlaying;
 
@@ -18,8 +14,7 @@ public class UIPlayTween : MonoBehaviour
 
     public void Play(bool forward)
     {
-        var go = tweenTarget != null ? tweenTarget : gameObject;
-        mPlaying = includeChildren ? go.GetComponentsInChildren<UITweener>(true) : go.GetComponents<UITweener>();
+        mPlaying = GetComponents<UITweener>();
         foreach (var tween in mPlaying)
         {
             tween.Play(forward);

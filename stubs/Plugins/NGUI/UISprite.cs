@@ -1,6 +1,5 @@
-// Stand-in for NGUI: UISprite (holds its atlas and sprite name; no drawing).
+// Stand-in for NGUI: UISprite (holds its atlas; no drawing).
 public class UISprite : UIBasicSprite
 {
     public UIAtlas atlas;
-    public string spriteName = "";
 }

@@ -1,4 +1,4 @@
-// Stand-in for NGUI: UIToggle (holds its state and raises onChange when it changes; a click flips it, or in a group turns it on and the group's others off).
+// Stand-in for NGUI: UIToggle (holds its state and raises onChange when it changes; a click flips it).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,8 +7,6 @@ public class UIToggle : MonoBehaviour
     /// <summary>The toggle whose onChange is running.</summary>
     public static UIToggle current;
 
-    /// <summary>Toggles with the same non-zero group are exclusive: at most one is on.</summary>
-    public int group;
     /// <summary>The state taken at Start, unless the value was set before.</summary>
     public bool startsActive;
 
@@ -39,7 +37,6 @@ public class UIToggle : MonoBehaviour
     protected virtual void OnClick()
     {
         if (!enabled) return;
-        if (group != 0 && mIsActive) return;
         value = !mIsActive;
     }
 
@@ -47,9 +44,6 @@ public class UIToggle : MonoBehaviour
     {
         if (mIsActive == state) return;
         mIsActive = state;
-        if (state && group != 0)
-            foreach (var other in FindObjectsOfType<UIToggle>())
-                if (other != this && other.group == group && other.mIsActive) other.value = false;
         var previous = current;
         current = this;
         try

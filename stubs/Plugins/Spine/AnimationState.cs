@@ -157,6 +157,6 @@ namespace Spine
     {
         public EventData Data { get; }
 
-        public Event(EventData data) { Data = data; }
+        Event() { }
     }
 }

@@ -1,16 +1,13 @@
-// Stand-in for the Spine runtime: Skeleton, Bone and Slot (hold the values set on them; nothing is posed or drawn).
+// Stand-in for the Spine runtime: Skeleton and Slot (hold the values set on them; nothing is posed or drawn).
 using System.Collections.Generic;
 
 namespace Spine
 {
     public class Skeleton
     {
-        readonly List<Bone> bones = new List<Bone>();
         readonly List<Slot> slotList = new List<Slot>();
 
         public SkeletonData Data { get; }
-
-        internal Skin Skin { get; private set; }
 
         public Skeleton(SkeletonData data)
         {
@@ -28,10 +25,9 @@ namespace Spine
             }
         }
 
-        /// <summary>Takes the skin of that name from the data (made there if new).</summary>
+        /// <summary>Nothing is drawn here, so the skin the skeleton wears changes nothing.</summary>
         public void SetSkin(string skinName)
         {
-            Skin = Data.FindSkin(skinName);
         }
 
         public void SetSlotsToSetupPose()
@@ -41,41 +37,20 @@ namespace Spine
 
         void Sync()
         {
-            while (bones.Count < Data.Bones.Count) bones.Add(new Bone(Data.Bones[bones.Count]));
-            while (slotList.Count < Data.Slots.Count)
-            {
-                var slotData = Data.Slots[slotList.Count];
-                slotList.Add(new Slot(slotData, bones.Find(b => b.Data == slotData.BoneData)));
-            }
+            while (slotList.Count < Data.Slots.Count) slotList.Add(new Slot());
         }
-    }
-
-    public class Bone
-    {
-        public BoneData Data { get; }
-        public float X { get; set; }
-        public float Y { get; set; }
-        public float Rotation { get; set; }
-        public float ScaleX { get; set; } = 1f;
-        public float ScaleY { get; set; } = 1f;
-
-        internal Bone(BoneData data) { Data = data; }
     }
 
     public class Slot
     {
-        public SlotData Data { get; }
-        public Bone Bone { get; }
         public float R { get; set; } = 1f;
         public float G { get; set; } = 1f;
         public float B { get; set; } = 1f;
         public float A { get; set; } = 1f;
         public Attachment Attachment { get; set; }
 
-        internal Slot(SlotData data, Bone bone)
+        internal Slot()
         {
-            Data = data;
-            Bone = bone;
         }
 
         /// <summary>White and without attachment: data with no files names no setup attachment or colour.</summary>

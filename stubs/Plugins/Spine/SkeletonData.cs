@@ -1,4 +1,4 @@
-// Stand-in for the Spine runtime: SkeletonData and its parts; with no data files, a slot, skin or animation asked for by name is made then and kept (slots sit on one root bone; an animation lasts 1 s and keys no events).
+// Stand-in for the Spine runtime: SkeletonData and its parts; with no data files, a slot, skin or animation asked for by name is made then and kept (an animation lasts 1 s and keys no events).
 using System;
 using System.Collections.Generic;
 
@@ -10,7 +10,6 @@ namespace Spine
         internal const float DefaultAnimationDuration = 1f;
 
         readonly AttachmentLoader attachmentLoader;
-        internal readonly List<BoneData> Bones = new List<BoneData>();
         internal readonly List<SlotData> Slots = new List<SlotData>();
         internal readonly List<Animation> Animations = new List<Animation>();
 
@@ -19,7 +18,6 @@ namespace Spine
         internal SkeletonData(AttachmentLoader attachmentLoader)
         {
             this.attachmentLoader = attachmentLoader;
-            Bones.Add(new BoneData("root"));
         }
 
         /// <summary>The skin of that name, made empty the first time it is asked for; null for no name.</summary>
@@ -33,13 +31,13 @@ namespace Spine
             return made;
         }
 
-        /// <summary>The index of the slot of that name, made on the root bone the first time; -1 for no name.</summary>
+        /// <summary>The index of the slot of that name, made the first time; -1 for no name.</summary>
         public int FindSlotIndex(string slotName)
         {
             if (string.IsNullOrEmpty(slotName)) return -1;
             for (int i = 0; i < Slots.Count; i++)
                 if (Slots[i].Name == slotName) return i;
-            Slots.Add(new SlotData(slotName, Bones[0]));
+            Slots.Add(new SlotData(slotName));
             return Slots.Count - 1;
         }
 
@@ -55,22 +53,13 @@ namespace Spine
         }
     }
 
-    public class BoneData
-    {
-        public string Name { get; }
-
-        internal BoneData(string name) { Name = name; }
-    }
-
     public class SlotData
     {
         public string Name { get; }
-        public BoneData BoneData { get; }
 
-        internal SlotData(string name, BoneData boneData)
+        internal SlotData(string name)
         {
             Name = name;
-            BoneData = boneData;
         }
     }
 
@@ -90,7 +79,7 @@ namespace Spine
     {
         public string Name { get; }
 
-        public EventData(string name) { Name = name; }
+        EventData() { }
     }
 
     /// <summary>Attachments by slot index and name; one not held yet is asked of the asset's loader as a region and kept.</summary>
