@@ -23,33 +23,17 @@ namespace UnityEngine
             {
                 var path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
                 if (string.IsNullOrEmpty(path))
-                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "unity3d", companyName, productName);
+                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "unity3d", "DefaultCompany", "Player");
                 Directory.CreateDirectory(path);
                 return path;
             }
         }
 
-        public static string temporaryCachePath { get { return Path.GetTempPath(); } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-
-        public static string companyName = "DefaultCompany";
-        public static string productName = "Player";
-        public static string version = "1.0";
-        public static string bundleIdentifier = "com.company.player";
-        public static string unityVersion = "5.3.4f1";
-
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-        public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; } = -1;
 
         public static string loadedLevelName { get; internal set; } = "";
-        public static int loadedLevel { get { return PlayerLoop.SceneIndex(loadedLevelName); } }
 
         /// <summary>The scene loads at the end of the frame: what is not kept is destroyed and sceneLoaded is raised.</summary>
         public static void LoadLevel(string name) { PlayerLoop.RequestScene(name); }
@@ -58,23 +42,11 @@ namespace UnityEngine
 
         /// <summary>Where a script opens a page, the stand-in only logs the address.</summary>
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
-
-        public static bool quitRequested { get; private set; }
-
-        public static void Quit()
-        {
-            quitRequested = true;
-            PlayerLoop.SendToAll("OnApplicationQuit");
-        }
     }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, WebGLPlayer = 17, WSAPlayerX86 = 18
-    }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
     public enum SystemLanguage
     {

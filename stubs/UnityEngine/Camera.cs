@@ -6,6 +6,8 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         const float nearClipPlane = 0.3f;
+        /// <summary>Unity's default vertical field of view, in degrees.</summary>
+        const float fieldOfView = 60f;
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main
@@ -24,7 +26,6 @@ namespace UnityEngine
 
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
         public RenderTexture targetTexture { get; set; }
 
         float pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }

@@ -9,7 +9,8 @@ namespace UnityEngine
 
         public float speed { get; set; } = 3.5f;
         public float radius { get; set; } = 0.5f;
-        public int areaMask { get; set; } = NavMesh.AllAreas;
+        /// <summary>Every area, by default.</summary>
+        public int areaMask { get; set; } = -1;
         public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
         public Vector3 velocity { get; private set; }
         public bool hasPath { get; private set; }
@@ -57,8 +58,6 @@ namespace UnityEngine
 
     public static class NavMesh
     {
-        public const int AllAreas = -1;
-
         static readonly List<string> areas = new List<string> { "Walkable", "Not Walkable", "Jump" };
 
         /// <summary>With no baked mesh the point itself is the nearest point on it, in the first area of the mask.</summary>
@@ -92,6 +91,6 @@ namespace UnityEngine
 
     public enum ObstacleAvoidanceType
     {
-        NoObstacleAvoidance, LowQualityObstacleAvoidance, MedQualityObstacleAvoidance, GoodQualityObstacleAvoidance, HighQualityObstacleAvoidance
+        NoObstacleAvoidance = 0, HighQualityObstacleAvoidance = 4
     }
 }

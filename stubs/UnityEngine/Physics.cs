@@ -128,7 +128,7 @@ namespace UnityEngine
 
         public Collider collider { get; }
         public Vector3 point { get; }
-        public float distance { get; }
+        internal float distance { get; }
     }
 
     public class Collider : Component
@@ -137,7 +137,7 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
 
         /// <summary>The Rigidbody on this object or the nearest one above it.</summary>
-        internal Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+        internal Rigidbody attachedRigidbody { get { return gameObject.GetComponentInParent<Rigidbody>(); } }
 
         /// <summary>The collider's box in its own space.</summary>
         internal virtual Bounds LocalBounds { get { return new Bounds(Vector3.zero, Vector3.zero); } }

@@ -25,7 +25,7 @@ namespace UnityEngine
         /// <summary>Whether the world point (x, y) falls inside the shape of an enabled collider on an active object.</summary>
         public bool OverlapPoint(Vector2 point)
         {
-            if (!isActiveAndEnabled) return false;
+            if (!enabled || !gameObject.activeInHierarchy) return false;
             var local = transform.worldToLocalMatrix.MultiplyPoint3x4(new Vector3(point.x, point.y, transform.position.z));
             return LocalRect.Contains(new Vector2(local.x, local.y));
         }

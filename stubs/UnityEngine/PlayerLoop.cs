@@ -11,29 +11,15 @@ namespace UnityEngine
     public static class PlayerLoop
     {
         /// <summary>Seconds that one frame advances the clocks by.</summary>
-        public static float FrameTime = 0.02f;
+        const float FrameTime = 0.02f;
 
         static readonly List<GameObject> scene = new List<GameObject>();
         static readonly List<Behaviour> live = new List<Behaviour>();
         static readonly List<Behaviour> pendingStart = new List<Behaviour>();
-        static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
+        static readonly List<Object> pendingDestroy = new List<Object>();
         static string pendingScene;
         static AsyncOperation pendingSceneOperation;
         static readonly List<string> sceneNames = new List<string>();
-
-        internal sealed class Invocation
-        {
-            internal readonly string methodName;
-            internal float time;
-            internal readonly float repeatRate;
-
-            internal Invocation(string methodName, float time, float repeatRate)
-            {
-                this.methodName = methodName;
-                this.time = time;
-                this.repeatRate = repeatRate;
-            }
-        }
 
         internal static IEnumerable<GameObject> SceneObjects() { return scene.Where(g => !g.destroyed).ToArray(); }
 
@@ -106,16 +92,16 @@ namespace UnityEngine
             if (c.destroyed) return;
             var go = c.gameObject;
             if (c is Behaviour b && b.enabled && c.awoken && go.inScene && go.activeInHierarchy) Call(c, "OnDisable");
-            if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
+            if (c is MonoBehaviour mb) mb.StopAllCoroutines();
             if (c.awoken) Call(c, "OnDestroy");
             c.destroyed = true;
             go.components.Remove(c);
             if (c is Behaviour lb) { live.Remove(lb); pendingStart.Remove(lb); }
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay)
+        internal static void ScheduleDestroy(Object obj)
         {
-            pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+            pendingDestroy.Add(obj);
         }
 
         static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
@@ -159,7 +145,7 @@ namespace UnityEngine
                     yield return b;
         }
 
-        /// <summary>Advances one frame: FixedUpdate, physics, Start, Update, Invoke, coroutines, LateUpdate, end of frame, destroys, scene load.</summary>
+        /// <summary>Advances one frame: FixedUpdate, physics, Start, Update, coroutines, LateUpdate, end of frame, destroys, scene load.</summary>
         public static void Step()
         {
             Time.Advance(FrameTime);
@@ -168,7 +154,6 @@ namespace UnityEngine
             ResumeCoroutines(c => c.waitingOn is WaitForFixedUpdate);
             RunStarts();
             foreach (var b in Running()) Call(b, "Update");
-            RunInvocations();
             ResumeCoroutines(Ready);
             foreach (var b in Running()) Call(b, "LateUpdate");
             ResumeCoroutines(c => c.waitingOn is WaitForEndOfFrame);
@@ -218,21 +203,6 @@ namespace UnityEngine
                     if (b.destroyed || b.started || !b.enabled || !b.gameObject.activeInHierarchy) continue;
                     b.started = true;
                     Call(b, "Start");
-                }
-            }
-        }
-
-        static void RunInvocations()
-        {
-            foreach (var b in live.ToArray())
-            {
-                if (!(b is MonoBehaviour mb) || mb.destroyed || mb.invocations.Count == 0) continue;
-                foreach (var inv in mb.invocations.ToArray())
-                {
-                    if (inv.time > Time.time || !mb.invocations.Contains(inv)) continue;
-                    if (inv.repeatRate > 0) inv.time += inv.repeatRate;
-                    else mb.invocations.Remove(inv);
-                    if (mb.gameObject.activeInHierarchy) Messages.Invoke(mb, inv.methodName, null, false);
                 }
             }
         }
@@ -295,12 +265,9 @@ namespace UnityEngine
 
         static void RunDestroys()
         {
-            var due = pendingDestroy.Where(p => p.Value <= Time.time).ToArray();
-            foreach (var p in due)
-            {
-                pendingDestroy.Remove(p);
-                p.Key.DestroyNow();
-            }
+            var due = pendingDestroy.ToArray();
+            pendingDestroy.Clear();
+            foreach (var obj in due) obj.DestroyNow();
         }
 
         internal static AsyncOperation RequestScene(string name)
@@ -326,18 +293,20 @@ namespace UnityEngine
             pendingSceneOperation = null;
             foreach (var go in SceneObjects().Where(g => g.transform.parent == null && !g.keepOnLoad).ToArray())
                 go.DestroyNow();
-            foreach (var p in pendingDestroy.ToArray())
-                if (p.Key.destroyed) pendingDestroy.Remove(p);
+            pendingDestroy.RemoveAll(o => o.destroyed);
             Application.loadedLevelName = name;
             Time.OnLevelLoaded();
             int index = SceneIndex(name);
-            SceneManager.RaiseSceneLoaded(new Scene(name, index));
+            SceneManager.RaiseSceneLoaded(new Scene(name));
             foreach (var b in live.ToArray())
                 if (!b.destroyed && b.gameObject.activeInHierarchy) Call(b, "OnLevelWasLoaded", index);
             op.isDone = true;
         }
 
-        /// <summary>Sends a message to every behaviour, as the engine does for application events.</summary>
+        /// <summary>
+        /// Sends a message to every behaviour on an active object, as the engine does for the application's
+        /// events (OnApplicationPause with the paused state, OnApplicationQuit); the start calls it to deliver them.
+        /// </summary>
         public static void SendToAll(string methodName, object arg = null)
         {
             foreach (var b in live.ToArray())

@@ -38,9 +38,7 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { Remove(key); Current.Floats[key] = value; }
         public static void SetString(string key, string value) { Remove(key); Current.Strings[key] = value; }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Current.Ints.TryGetValue(key, out var v) ? v : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { return Current.Floats.TryGetValue(key, out var v) ? v : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Current.Strings.TryGetValue(key, out var v) ? v : defaultValue; }
@@ -49,16 +47,6 @@ namespace UnityEngine
         {
             var s = Current;
             return s.Ints.ContainsKey(key) || s.Floats.ContainsKey(key) || s.Strings.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key) { Remove(key); }
-
-        public static void DeleteAll()
-        {
-            var s = Current;
-            s.Ints.Clear();
-            s.Floats.Clear();
-            s.Strings.Clear();
         }
 
         public static void Save()

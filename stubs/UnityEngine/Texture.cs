@@ -23,8 +23,6 @@ namespace UnityEngine
     {
         readonly Color[] pixels;
 
-        Texture2D() : this(1, 1) { }
-
         public Texture2D(int width, int height) : base(width, height)
         {
             pixels = new Color[width * height];
@@ -54,8 +52,6 @@ namespace UnityEngine
     /// <summary>A render target that nothing is drawn into.</summary>
     public class RenderTexture : Texture
     {
-        RenderTexture() { }
-
         RenderTexture(int width, int height) : base(width, height) { }
 
         public static RenderTexture active { get; set; }

@@ -5,26 +5,19 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad { get; private set; }
-        public static float fixedTime { get; private set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
         internal static void Advance(float step)
         {
             frameCount++;
             unscaledDeltaTime = step;
-            unscaledTime += step;
             realtimeSinceStartup += step;
             deltaTime = step * timeScale;
             time += deltaTime;
-            fixedTime += deltaTime;
             timeSinceLevelLoad += deltaTime;
         }
 
@@ -32,7 +25,7 @@ namespace UnityEngine
 
         internal static void ResetClocks()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = fixedTime = 0f;
+            time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
             frameCount = 0;
             timeScale = 1f;
         }

@@ -18,12 +18,9 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, null, null) { }
 
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
-
         /// <summary>GET without postData, else POST; the headers are sent as given.</summary>
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             responseHeaders = new Dictionary<string, string>();
             var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
             if (postData != null) request.Content = new ByteArrayContent(postData);
@@ -60,7 +57,6 @@ namespace UnityEngine
         /// <summary>The player loop gives the network a moment of real time before it polls again.</summary>
         internal bool WaitDone(int milliseconds) { return done.Wait(milliseconds); }
 
-        public string url { get; private set; }
         public bool isDone { get { return done.IsSet; } }
         public float progress { get { return done.IsSet ? 1f : 0f; } }
         public string error { get; private set; }
@@ -69,8 +65,6 @@ namespace UnityEngine
         public string text { get { return Encoding.UTF8.GetString(body); } }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-
-        public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
 
         public void Dispose() { }
     }
