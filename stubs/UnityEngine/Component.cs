@@ -1,7 +1,4 @@
 // Stand-in for the Unity engine: Component and Behaviour.
-using System;
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Component : Object

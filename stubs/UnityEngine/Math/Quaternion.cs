@@ -21,32 +21,6 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    case 3: return w;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-        }
-
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
         // Euler angles in degrees, each in [0, 360).
@@ -86,30 +60,6 @@ namespace UnityEngine
             return res;
         }
 
-        // Unity's equality is approximate: the rotations' dot product is above 0.999999.
-        public static bool operator ==(Quaternion lhs, Quaternion rhs)
-        {
-            return Dot(lhs, rhs) > 1f - kEpsilon;
-        }
-
-        public static bool operator !=(Quaternion lhs, Quaternion rhs)
-        {
-            return !(lhs == rhs);
-        }
-
-        public static float Dot(Quaternion a, Quaternion b)
-        {
-            return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-        }
-
-        // The angle in degrees between two rotations.
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Dot(a, b);
-            if (dot > 1f - kEpsilon) return 0f;
-            return (float)Math.Acos(Math.Min(Math.Abs(dot), 1f)) * 2f * Mathf.Rad2Deg;
-        }
-
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             float mag = axis.magnitude;
@@ -117,20 +67,6 @@ namespace UnityEngine
             double half = angle * Mathf.Deg2Rad * 0.5;
             float s = (float)Math.Sin(half) / mag;
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
-        }
-
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Math.Abs(w) > 1f ? Normalized(this) : this;
-            double a = 2.0 * Math.Acos(Math.Max(-1.0, Math.Min(1.0, q.w)));
-            angle = (float)(a * (180.0 / Math.PI));
-            if (Mathf.Approximately(angle, 0f))
-            {
-                axis = Vector3.right;
-                return;
-            }
-            double div = 1.0 / Math.Sqrt(1.0 - (double)q.w * q.w);
-            axis = new Vector3((float)(q.x * div), (float)(q.y * div), (float)(q.z * div));
         }
 
         // Rotates z degrees about z, then x degrees about x, then y degrees about y.
@@ -173,16 +109,6 @@ namespace UnityEngine
                 xAxis.x, yAxis.x, z.x,
                 xAxis.y, yAxis.y, z.y,
                 xAxis.z, yAxis.z, z.z);
-        }
-
-        public void SetLookRotation(Vector3 view)
-        {
-            this = LookRotation(view, Vector3.up);
-        }
-
-        public void SetLookRotation(Vector3 view, Vector3 up)
-        {
-            this = LookRotation(view, up);
         }
 
         // The rotation that turns fromDirection onto toDirection (Moller-Hughes, as Unity does it).
@@ -232,57 +158,6 @@ namespace UnityEngine
                 m20 = hvxz - v.y; m21 = hvyz + v.x; m22 = e + hvz * v.z;
             }
             return FromMatrix(m00, m01, m02, m10, m11, m12, m20, m21, m22);
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            float dot = Dot(a, b);
-            if (dot < 0f)
-            {
-                dot = -dot;
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            }
-            if (dot < 0.95f)
-            {
-                double angle = Math.Acos(dot);
-                double sinadiv = 1.0 / Math.Sin(angle);
-                double sinat = Math.Sin(angle * t);
-                double sinaomt = Math.Sin(angle * (1.0 - t));
-                return new Quaternion(
-                    (float)((a.x * sinaomt + b.x * sinat) * sinadiv),
-                    (float)((a.y * sinaomt + b.y * sinat) * sinadiv),
-                    (float)((a.z * sinaomt + b.z * sinat) * sinadiv),
-                    (float)((a.w * sinaomt + b.w * sinat) * sinadiv));
-            }
-            // Nearly the same rotation: a normalized straight blend is accurate enough.
-            return Normalized(new Quaternion(
-                a.x + (b.x - a.x) * t,
-                a.y + (b.y - a.y) * t,
-                a.z + (b.z - a.z) * t,
-                a.w + (b.w - a.w) * t));
-        }
-
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            return Normalized(new Quaternion(
-                a.x + (b.x - a.x) * t,
-                a.y + (b.y - a.y) * t,
-                a.z + (b.z - a.z) * t,
-                a.w + (b.w - a.w) * t));
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f) return to;
-            return SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
         }
 
         private static Quaternion AxisQuat(float degrees, int axis)
@@ -395,15 +270,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
-        }
-
-        public string ToString(string format)
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2}, {3})",
-                x.ToString(format, CultureInfo.InvariantCulture),
-                y.ToString(format, CultureInfo.InvariantCulture),
-                z.ToString(format, CultureInfo.InvariantCulture),
-                w.ToString(format, CultureInfo.InvariantCulture));
         }
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
     public struct Vector3
     {
         private const float kEpsilon = 0.00001f;
-        private const float kEpsilonNormalSqrt = 1e-15f;
 
         public float x;
         public float y;
@@ -54,22 +53,13 @@ namespace UnityEngine
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-        public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
         public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
-        public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public Vector3 normalized { get { return Normalize(this); } }
-
-        public void Set(float newX, float newY, float newZ)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-        }
 
         public void Normalize()
         {
@@ -113,23 +103,9 @@ namespace UnityEngine
             return (a - b).magnitude;
         }
 
-        // Unsigned angle in degrees between two vectors.
-        public static float Angle(Vector3 from, Vector3 to)
-        {
-            float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denominator < kEpsilonNormalSqrt) return 0f;
-            float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-            return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-        }
-
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
             t = Mathf.Clamp01(t);
-            return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        }
-
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
-        {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
@@ -156,18 +132,6 @@ namespace UnityEngine
             return onNormal * (Dot(vector, onNormal) / sqrMag);
         }
 
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-        {
-            float sqrMag = Dot(planeNormal, planeNormal);
-            if (sqrMag < Mathf.Epsilon) return vector;
-            return vector - planeNormal * (Dot(vector, planeNormal) / sqrMag);
-        }
-
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-        {
-            return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
-        }
-
         public static Vector3 Min(Vector3 lhs, Vector3 rhs)
         {
             return new Vector3(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y), Mathf.Min(lhs.z, rhs.z));
@@ -176,127 +140,6 @@ namespace UnityEngine
         public static Vector3 Max(Vector3 lhs, Vector3 rhs)
         {
             return new Vector3(Mathf.Max(lhs.x, rhs.x), Mathf.Max(lhs.y, rhs.y), Mathf.Max(lhs.z, rhs.z));
-        }
-
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-        }
-
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-        }
-
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Mathf.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            Vector3 change = current - target;
-            Vector3 originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            float sqrMag = change.sqrMagnitude;
-            if (sqrMag > maxChange * maxChange)
-            {
-                float mag = (float)Math.Sqrt(sqrMag);
-                change = change / mag * maxChange;
-            }
-            target = current - change;
-            Vector3 temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            Vector3 output = target + (change + temp) * exp;
-            // Do not overshoot the target.
-            if (Dot(originalTo - current, output - originalTo) > 0f)
-            {
-                output = originalTo;
-                currentVelocity = (output - originalTo) / deltaTime;
-            }
-            return output;
-        }
-
-        // Turns current towards target by at most maxRadiansDelta, and changes its length by at most maxMagnitudeDelta.
-        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-        {
-            float currentMag = current.magnitude;
-            float targetMag = target.magnitude;
-            if (currentMag > kEpsilon && targetMag > kEpsilon)
-            {
-                Vector3 currentNorm = current / currentMag;
-                Vector3 targetNorm = target / targetMag;
-                float dot = Dot(currentNorm, targetNorm);
-                if (dot > 1f - kEpsilon)
-                    return MoveTowards(current, target, maxMagnitudeDelta);
-                Vector3 rotated;
-                if (dot < -1f + kEpsilon)
-                {
-                    Vector3 axis = OrthoNormalVectorFast(currentNorm);
-                    rotated = RotateAroundAxis(currentNorm, axis, maxRadiansDelta);
-                }
-                else
-                {
-                    float angle = (float)Math.Acos(dot);
-                    Vector3 axis = Normalize(Cross(currentNorm, targetNorm));
-                    rotated = RotateAroundAxis(currentNorm, axis, Mathf.Min(maxRadiansDelta, angle));
-                }
-                return rotated * ClampedMove(currentMag, targetMag, maxMagnitudeDelta);
-            }
-            return MoveTowards(current, target, maxMagnitudeDelta);
-        }
-
-        // Spherical interpolation: the direction turns evenly, the length is interpolated linearly.
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float aMag = a.magnitude;
-            float bMag = b.magnitude;
-            if (aMag < kEpsilon || bMag < kEpsilon) return LerpUnclamped(a, b, t);
-            float lerpedMagnitude = aMag + (bMag - aMag) * t;
-            float dot = Dot(a, b) / (aMag * bMag);
-            if (dot > 1f - kEpsilon) return LerpUnclamped(a, b, t);
-            Vector3 aNorm = a / aMag;
-            if (dot < -1f + kEpsilon)
-            {
-                Vector3 axis = OrthoNormalVectorFast(aNorm);
-                return RotateAroundAxis(aNorm, axis, Mathf.PI * t) * lerpedMagnitude;
-            }
-            Vector3 crossAxis = Normalize(Cross(a, b));
-            float angle = (float)Math.Acos(dot) * t;
-            return RotateAroundAxis(aNorm, crossAxis, angle) * lerpedMagnitude;
-        }
-
-        private static float ClampedMove(float lhs, float rhs, float clampedDelta)
-        {
-            float delta = rhs - lhs;
-            if (delta > 0f) return lhs + Mathf.Min(delta, clampedDelta);
-            return lhs - Mathf.Min(-delta, clampedDelta);
-        }
-
-        // A unit vector perpendicular to the unit vector n.
-        internal static Vector3 OrthoNormalVectorFast(Vector3 n)
-        {
-            const float k1OverSqrt2 = 0.70710678118654752f;
-            if (Math.Abs(n.z) > k1OverSqrt2)
-            {
-                float a = n.y * n.y + n.z * n.z;
-                float k = 1f / (float)Math.Sqrt(a);
-                return new Vector3(0f, -n.z * k, n.y * k);
-            }
-            else
-            {
-                float a = n.x * n.x + n.y * n.y;
-                float k = 1f / (float)Math.Sqrt(a);
-                return new Vector3(-n.y * k, n.x * k, 0f);
-            }
-        }
-
-        // Rodrigues' rotation of v about the unit axis by angle radians (the same turn as Quaternion.AngleAxis).
-        private static Vector3 RotateAroundAxis(Vector3 v, Vector3 axis, float radians)
-        {
-            float cos = (float)Math.Cos(radians);
-            float sin = (float)Math.Sin(radians);
-            return v * cos + Cross(axis, v) * sin + axis * (Dot(axis, v) * (1f - cos));
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
@@ -332,14 +175,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
-        }
-
-        public string ToString(string format)
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2})",
-                x.ToString(format, CultureInfo.InvariantCulture),
-                y.ToString(format, CultureInfo.InvariantCulture),
-                z.ToString(format, CultureInfo.InvariantCulture));
         }
     }
 }

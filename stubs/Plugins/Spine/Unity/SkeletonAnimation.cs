@@ -1,5 +1,4 @@
 // Stand-in for the Spine runtime's Unity layer: SkeletonAnimation (its AnimationState advances by Time.deltaTime * timeScale each Update and raises its callbacks).
-using Spine;
 using UnityEngine;
 
 public class SkeletonAnimation : SkeletonRenderer
