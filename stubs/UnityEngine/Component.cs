@@ -8,20 +8,6 @@ namespace UnityEngine
 
         internal void Attach(GameObject go) { owner = go; }
 
-        /// <summary>A field-by-field copy on another object, as Instantiate makes it.</summary>
-        internal virtual Component CloneFor(GameObject go)
-        {
-            var copy = (Component)MemberwiseClone();
-            copy.destroyed = false;
-            copy.TakeNewId();
-            copy.owner = go;
-            copy.awoken = copy.started = false;
-            copy.ResetLifecycle();
-            return copy;
-        }
-
-        internal virtual void ResetLifecycle() { }
-
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
 

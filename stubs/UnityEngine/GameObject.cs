@@ -159,7 +159,10 @@ namespace UnityEngine
             PlayerLoop.RemoveFromScene(this);
         }
 
-        /// <summary>Copies this object, its components and its children; map collects each original and its copy.</summary>
+        /// <summary>
+        /// Copies this object and its children, each with a new component of the type of each of its
+        /// components (its fields are copied once the whole hierarchy exists); map collects each original and its copy.
+        /// </summary>
         internal GameObject CloneHierarchy(Dictionary<Object, Object> map)
         {
             var copy = new GameObject(name, false) { tag = tag, layer = layer, activeSelfValue = activeSelfValue };
@@ -169,7 +172,8 @@ namespace UnityEngine
             foreach (var c in components)
             {
                 if (c is Transform) continue;
-                var cc = c.CloneFor(copy);
+                var cc = (Component)Activator.CreateInstance(c.GetType());
+                cc.Attach(copy);
                 copy.components.Add(cc);
                 map[c] = cc;
             }

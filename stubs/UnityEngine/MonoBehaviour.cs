@@ -6,12 +6,7 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        internal List<Coroutine> coroutines = new List<Coroutine>();
-
-        internal override void ResetLifecycle()
-        {
-            coroutines = new List<Coroutine>();
-        }
+        internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
         /// <summary>Runs the routine at once up to its first yield; Unity refuses it on an inactive object.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -62,8 +63,6 @@ namespace UnityEngine
 
         internal virtual void DestroyNow() { destroyed = true; }
 
-        internal void TakeNewId() { instanceId = nextId++; }
-
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -96,7 +95,7 @@ namespace UnityEngine
             var cloneGo = sourceGo.CloneHierarchy(map);
             cloneGo.name = sourceGo.name + "(Clone)";
             foreach (var pair in map)
-                if (pair.Value is Component c && !(c is Transform)) RemapFields(c, map);
+                if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
             if (parent != null) cloneGo.transform.SetParent(parent, false);
             if (position.HasValue) cloneGo.transform.position = position.Value;
             if (rotation.HasValue) cloneGo.transform.rotation = rotation.Value;
@@ -104,33 +103,102 @@ namespace UnityEngine
             return original is Component ? map[original] : cloneGo;
         }
 
-        /// <summary>References to objects inside the copied hierarchy point to their copies, as in Unity.</summary>
-        static void RemapFields(Component c, Dictionary<Object, Object> map)
+        /// <summary>
+        /// Gives the new component the original's state, as Unity's serialization does. A script's
+        /// serialized fields (public or [SerializeField], of a type Unity serializes) are copied, arrays,
+        /// lists and [Serializable] objects as copies of their own; its other fields keep the values its
+        /// constructor gave them. The stand-ins' own components (engine and plug-ins) keep all their
+        /// fields, each collection as a copy. References to objects inside the copied hierarchy point
+        /// to their copies.
+        /// </summary>
+        static void CopyFields(Component original, Component copy, Dictionary<Object, Object> map)
         {
-            for (var type = c.GetType(); type != null && type != typeof(Component); type = type.BaseType)
+            for (var type = original.GetType(); type != typeof(Component); type = type.BaseType)
             {
+                // Its coroutines belong to the original.
+                if (type == typeof(MonoBehaviour)) continue;
+                bool script = type.Assembly != typeof(Object).Assembly && type.Assembly.GetName().Name != "Plugins";
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    var value = f.GetValue(c);
-                    if (value is Object o)
-                    {
-                        if (map.TryGetValue(o, out var mapped)) f.SetValue(c, mapped);
-                    }
-                    else if (value is Array array && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
-                    {
-                        var copy = (Array)array.Clone();
-                        for (int i = 0; i < copy.Length; i++)
-                            if (copy.GetValue(i) is Object e && map.TryGetValue(e, out var m)) copy.SetValue(m, i);
-                        f.SetValue(c, copy);
-                    }
-                    else if (value is IList list && f.FieldType.IsGenericType && typeof(Object).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]))
-                    {
-                        var copy = (IList)Activator.CreateInstance(f.FieldType);
-                        foreach (var e in list) copy.Add(e is Object eo && map.TryGetValue(eo, out var m) ? m : e);
-                        f.SetValue(c, copy);
-                    }
+                    if (script && !IsSerialized(f)) continue;
+                    var value = f.GetValue(original);
+                    f.SetValue(copy, script ? CopySerialized(f.FieldType, value, map, 0) : CopyStandInField(value, map));
                 }
             }
+        }
+
+        static object CopyStandInField(object value, Dictionary<Object, Object> map)
+        {
+            if (value is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
+            if (value is Array array)
+            {
+                var copy = (Array)array.Clone();
+                for (int i = 0; i < copy.Length; i++)
+                    if (copy.GetValue(i) is Object e && map.TryGetValue(e, out var m)) copy.SetValue(m, i);
+                return copy;
+            }
+            if (value is IList list && value.GetType().IsGenericType)
+            {
+                var copy = (IList)Activator.CreateInstance(value.GetType());
+                foreach (var e in list) copy.Add(e is Object eo && map.TryGetValue(eo, out var m) ? m : e);
+                return copy;
+            }
+            if (value is IDictionary || (value != null && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(HashSet<>)))
+                return Activator.CreateInstance(value.GetType(), value);
+            return value;
+        }
+
+        /// <summary>Unity's rule: an instance field, not readonly or [NonSerialized], public or [SerializeField], of a type it serializes.</summary>
+        static bool IsSerialized(FieldInfo f)
+        {
+            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || (f.Attributes & FieldAttributes.NotSerialized) != 0) return false;
+            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) return false;
+            return IsSerializableType(f.FieldType, true);
+        }
+
+        static bool IsSerializableType(Type t, bool collectionAllowed)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            if (t.IsArray) return collectionAllowed && t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType(), false);
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                return collectionAllowed && IsSerializableType(t.GetGenericArguments()[0], false);
+            // The engine's own values: Vector3, Quaternion, Color, Rect and the rest.
+            if (t.Assembly == typeof(Object).Assembly) return t.IsValueType;
+            return !t.IsGenericType && !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t)
+                && t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System");
+        }
+
+        /// <summary>Unity stops serializing [Serializable] objects nested deeper than this.</summary>
+        const int MaxSerializationDepth = 7;
+
+        static object CopySerialized(Type type, object value, Dictionary<Object, Object> map, int depth)
+        {
+            if (value == null) return null;
+            if (value is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
+            if (type.IsPrimitive || type.IsEnum || value is string || type.Assembly == typeof(Object).Assembly) return value;
+            if (type.IsArray)
+            {
+                var elementType = type.GetElementType();
+                var array = (Array)value;
+                var copy = Array.CreateInstance(elementType, array.Length);
+                for (int i = 0; i < array.Length; i++) copy.SetValue(CopySerialized(elementType, array.GetValue(i), map, depth), i);
+                return copy;
+            }
+            if (value is IList list)
+            {
+                var elementType = type.GetGenericArguments()[0];
+                var copy = (IList)Activator.CreateInstance(type);
+                foreach (var e in list) copy.Add(CopySerialized(elementType, e, map, depth));
+                return copy;
+            }
+            if (depth >= MaxSerializationDepth) return null;
+            var result = type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true)
+                : RuntimeHelpers.GetUninitializedObject(type);
+            for (var t = type; t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (IsSerialized(f)) f.SetValue(result, CopySerialized(f.FieldType, f.GetValue(value), map, depth + 1));
+            return result;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object
