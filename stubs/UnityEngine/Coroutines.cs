@@ -12,6 +12,8 @@ namespace UnityEngine
         internal readonly IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingOn;
+        /// <summary>The frame of its last yield: a yield null or WaitForSeconds resumes in a later frame.</summary>
+        internal int yieldFrame;
         internal float resumeTime;
         internal bool finished;
 

@@ -145,10 +145,15 @@ namespace UnityEngine
                     yield return b;
         }
 
-        /// <summary>Advances one frame: FixedUpdate, physics, Start, Update, coroutines, LateUpdate, end of frame, destroys, scene load.</summary>
+        /// <summary>
+        /// Advances one frame in Unity's order: Start (before a behaviour's first FixedUpdate), FixedUpdate,
+        /// physics, Start (for those enabled meanwhile), Update, coroutines, LateUpdate, the destroys of the
+        /// frame (before the frame is drawn), the coroutines waiting for the end of the frame, scene load.
+        /// </summary>
         public static void Step()
         {
             Time.Advance(FrameTime);
+            RunStarts();
             foreach (var b in Running()) Call(b, "FixedUpdate");
             Physics.Simulate(Time.deltaTime);
             ResumeCoroutines(c => c.waitingOn is WaitForFixedUpdate);
@@ -156,8 +161,8 @@ namespace UnityEngine
             foreach (var b in Running()) Call(b, "Update");
             ResumeCoroutines(Ready);
             foreach (var b in Running()) Call(b, "LateUpdate");
-            ResumeCoroutines(c => c.waitingOn is WaitForEndOfFrame);
             RunDestroys();
+            ResumeCoroutines(c => c.waitingOn is WaitForEndOfFrame);
             LoadPendingScene();
         }
 
@@ -210,12 +215,13 @@ namespace UnityEngine
         static bool Ready(Coroutine c)
         {
             var w = c.waitingOn;
-            if (w == null) return true;
-            if (w is WaitForSeconds) return Time.time >= c.resumeTime;
+            if (w is WaitForEndOfFrame || w is WaitForFixedUpdate) return false;
             if (w is Coroutine other) return other.finished;
             if (w is AsyncOperation op) return op.isDone;
             if (w is WWW www) return www.WaitDone(10);
-            return !(w is WaitForEndOfFrame || w is WaitForFixedUpdate);
+            // yield null, WaitForSeconds or any other value: after the Update of a later frame than the yield's.
+            if (Time.frameCount <= c.yieldFrame) return false;
+            return !(w is WaitForSeconds) || Time.time >= c.resumeTime;
         }
 
         static void ResumeCoroutines(Func<Coroutine, bool> ready)
@@ -258,6 +264,7 @@ namespace UnityEngine
                     continue;
                 }
                 c.waitingOn = current;
+                c.yieldFrame = Time.frameCount;
                 if (current is WaitForSeconds wait) c.resumeTime = Time.time + wait.seconds;
                 return;
             }
