@@ -22,16 +22,20 @@ namespace UnityEngine
         /// <summary>A text file under the path gives a TextAsset; any other asset type gets a placeholder, a missing text asset null.</summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
-            var key = systemTypeInstance.FullName + ":" + path;
-            if (cache.TryGetValue(key, out var cached) && cached) return cached;
-            Object result;
             var file = FindFile(path);
+            Type type;
             if (file != null && (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(TextAsset)))
-                result = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+                type = typeof(TextAsset);
             else if (systemTypeInstance == typeof(TextAsset))
                 return null;
             else
-                result = Placeholder(path, systemTypeInstance == typeof(Object) ? typeof(GameObject) : systemTypeInstance);
+                type = systemTypeInstance == typeof(Object) ? typeof(GameObject) : systemTypeInstance;
+            // One asset per path and type, however it is asked for.
+            var key = type.FullName + ":" + path;
+            if (cache.TryGetValue(key, out var cached) && cached) return cached;
+            var result = type == typeof(TextAsset)
+                ? new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) }
+                : Placeholder(path, type);
             cache[key] = result;
             return result;
         }
