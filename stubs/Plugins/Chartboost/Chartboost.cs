@@ -1,16 +1,28 @@
-// Stand-in for the Chartboost SDK: Chartboost (no ad service: no ad loads, none is shown or watched).
+// Stand-in for the Chartboost SDK: Chartboost (no ad service; no ad loads, none is watched, unless a test says so).
 using System;
 
 namespace ChartboostSDK
 {
     /// <summary>
     /// Answers as an ad service with no ads: nothing is ever cached, so a cache or show request
-    /// raises the matching didFailToLoad event at once.
+    /// raises the matching didFailToLoad event at once. Only TestSetAdsWatched, which tests alone
+    /// call, makes ads load and rewarded videos play to their end.
     /// </summary>
     public static class Chartboost
     {
-        // Only the didFailToLoad events are ever raised here: without the service there are no
-        // ads to cache, display, click, dismiss, close or complete, and no dialogs.
+        static bool adsWatched;
+
+        /// <summary>
+        /// Called only by tests. With true every location has an ad ready and a shown rewarded
+        /// video is watched to its end; with false (the only state outside tests) no ad loads.
+        /// </summary>
+        public static void TestSetAdsWatched(bool watched)
+        {
+            adsWatched = watched;
+        }
+
+        // The click, dismiss, more-apps, in-play and confirmation events are never raised here:
+        // there are no such ads, clicks or dialogs without the service.
 #pragma warning disable 0067
         public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial;
         public static event Action<CBLocation> didDismissInterstitial;
@@ -50,32 +62,62 @@ namespace ChartboostSDK
 
         public static bool hasInterstitial(CBLocation location)
         {
-            return false;
+            return adsWatched;
         }
 
         public static bool hasRewardedVideo(CBLocation location)
         {
-            return false;
+            return adsWatched;
         }
 
         public static void cacheInterstitial(CBLocation location)
         {
-            if (didFailToLoadInterstitial != null) didFailToLoadInterstitial(location, CBImpressionError.NoAdFound);
+            if (adsWatched)
+            {
+                if (didCacheInterstitial != null) didCacheInterstitial(location);
+            }
+            else if (didFailToLoadInterstitial != null)
+                didFailToLoadInterstitial(location, CBImpressionError.NoAdFound);
         }
 
         public static void cacheRewardedVideo(CBLocation location)
         {
-            if (didFailToLoadRewardedVideo != null) didFailToLoadRewardedVideo(location, CBImpressionError.NoAdFound);
+            if (adsWatched)
+            {
+                if (didCacheRewardedVideo != null) didCacheRewardedVideo(location);
+            }
+            else if (didFailToLoadRewardedVideo != null)
+                didFailToLoadRewardedVideo(location, CBImpressionError.NoAdFound);
         }
 
+        /// <summary>An ad shown under the test hook is displayed and then closed.</summary>
         public static void showInterstitial(CBLocation location)
         {
-            if (didFailToLoadInterstitial != null) didFailToLoadInterstitial(location, CBImpressionError.NoAdFound);
+            if (!adsWatched)
+            {
+                if (didFailToLoadInterstitial != null) didFailToLoadInterstitial(location, CBImpressionError.NoAdFound);
+                return;
+            }
+            if (shouldDisplayInterstitial != null && !shouldDisplayInterstitial(location))
+                return;
+            if (didDisplayInterstitial != null) didDisplayInterstitial(location);
+            if (didCloseInterstitial != null) didCloseInterstitial(location);
         }
 
+        /// <summary>A video shown under the test hook is displayed, completed and then closed.</summary>
         public static void showRewardedVideo(CBLocation location)
         {
-            if (didFailToLoadRewardedVideo != null) didFailToLoadRewardedVideo(location, CBImpressionError.NoAdFound);
+            if (!adsWatched)
+            {
+                if (didFailToLoadRewardedVideo != null) didFailToLoadRewardedVideo(location, CBImpressionError.NoAdFound);
+                return;
+            }
+            if (shouldDisplayRewardedVideo != null && !shouldDisplayRewardedVideo(location))
+                return;
+            if (willDisplayVideo != null) willDisplayVideo(location);
+            if (didDisplayRewardedVideo != null) didDisplayRewardedVideo(location);
+            if (didCompleteRewardedVideo != null) didCompleteRewardedVideo(location, 0);
+            if (didCloseRewardedVideo != null) didCloseRewardedVideo(location);
         }
     }
 }

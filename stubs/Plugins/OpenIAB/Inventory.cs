@@ -1,40 +1,45 @@
-// Stand-in for OpenIAB (OnePF): Inventory, the answer to an inventory query (this stand-in's store owns and lists nothing).
+// Stand-in for OpenIAB (OnePF): Inventory, the answer to an inventory query (owned purchases and product details).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace OnePF
 {
     public class Inventory
     {
-        internal Inventory()
+        readonly Dictionary<string, Purchase> purchases = new Dictionary<string, Purchase>();
+
+        internal Inventory(IEnumerable<Purchase> ownedPurchases)
         {
+            foreach (var purchase in ownedPurchases)
+                purchases[purchase.Sku] = purchase;
         }
 
-        /// <summary>Empty: the store lists no products.</summary>
+        /// <summary>Empty: this stand-in's store lists no products.</summary>
         public List<SkuDetails> GetAllAvailableSkus()
         {
             return new List<SkuDetails>();
         }
 
-        /// <summary>Empty: nothing was ever paid for.</summary>
         public List<string> GetAllOwnedSkus()
         {
-            return new List<string>();
+            return purchases.Keys.ToList();
         }
 
-        /// <summary>Null: nothing was ever paid for.</summary>
         public Purchase GetPurchase(string sku)
         {
-            return null;
+            Purchase purchase;
+            return purchases.TryGetValue(sku, out purchase) ? purchase : null;
         }
 
-        /// <summary>There is no purchase to forget.</summary>
+        /// <summary>Forgets the purchase in this answer only; the store still holds it until it is consumed.</summary>
         public void ErasePurchase(string sku)
         {
+            purchases.Remove(sku);
         }
 
         public override string ToString()
         {
-            return "{purchases: [], skuDetails: []}";
+            return "{purchases: [" + string.Join(", ", purchases.Values.Select(p => p.ToString()).ToArray()) + "], skuDetails: []}";
         }
     }
 }

@@ -11,12 +11,11 @@ namespace OnePF
         public static event Action<string> billingNotSupportedEvent;
         // Never raised: the inventory query is answered locally.
         public static event Action<string> queryInventoryFailedEvent;
-        // Never raised: nobody pays, so no purchase succeeds and none is consumed.
-        public static event Action<Purchase> purchaseSucceededEvent;
-        public static event Action<Purchase> consumePurchaseSucceededEvent;
 #pragma warning restore 0067
         public static event Action<Inventory> queryInventorySucceededEvent;
+        public static event Action<Purchase> purchaseSucceededEvent;
         public static event Action<int, string> purchaseFailedEvent;
+        public static event Action<Purchase> consumePurchaseSucceededEvent;
         public static event Action<string> consumePurchaseFailedEvent;
 
         internal static void RaiseBillingSupported()
@@ -29,9 +28,19 @@ namespace OnePF
             if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(inventory);
         }
 
+        internal static void RaisePurchaseSucceeded(Purchase purchase)
+        {
+            if (purchaseSucceededEvent != null) purchaseSucceededEvent(purchase);
+        }
+
         internal static void RaisePurchaseFailed(int response, string error)
         {
             if (purchaseFailedEvent != null) purchaseFailedEvent(response, error);
+        }
+
+        internal static void RaiseConsumePurchaseSucceeded(Purchase purchase)
+        {
+            if (consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(purchase);
         }
 
         internal static void RaiseConsumePurchaseFailed(string error)

@@ -1,4 +1,7 @@
-// Stand-in for OpenIAB (OnePF): Purchase, one paid order (this stand-in's store never makes one).
+// Stand-in for OpenIAB (OnePF): Purchase, one paid order (made only through the test hook in OpenIAB).
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
 namespace OnePF
 {
     public class Purchase
@@ -9,11 +12,23 @@ namespace OnePF
         public string Token { get; private set; }
         /// <summary>The order as the store's JSON text.</summary>
         public string OriginalJson { get; private set; }
-        /// <summary>The App Store receipt.</summary>
+        /// <summary>The App Store receipt; empty for these orders.</summary>
         public string Receipt { get; private set; }
 
-        Purchase()
+        internal Purchase(string sku, string orderId, string token, string developerPayload)
         {
+            ItemType = "inapp";
+            Sku = sku;
+            OrderId = orderId;
+            Token = token;
+            Receipt = string.Empty;
+            OriginalJson = new JObject
+            {
+                { "orderId", orderId },
+                { "productId", sku },
+                { "purchaseToken", token },
+                { "developerPayload", developerPayload }
+            }.ToString(Formatting.None);
         }
 
         public override string ToString()
