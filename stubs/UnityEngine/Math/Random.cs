@@ -1,10 +1,23 @@
-// Stand-in for the Unity engine: Random (a System.Random with a fixed seed, so a run is repeatable).
+// Stand-in for the Unity engine: Random (a seeded System.Random, so a run is repeatable for a given seed).
 namespace UnityEngine
 {
     public sealed class Random
     {
         private const int DefaultSeed = 0;
+
+        private static int s_Seed = DefaultSeed;
         private static System.Random s_Rng = new System.Random(DefaultSeed);
+
+        // Setting the seed restarts the sequence.
+        public static int seed
+        {
+            get { return s_Seed; }
+            set
+            {
+                s_Seed = value;
+                s_Rng = new System.Random(value);
+            }
+        }
 
         // A number in [0, 1], both ends included.
         public static float value
