@@ -6,17 +6,30 @@ public class CsvReaderTests : World
 {
     void WriteDownloadedTable(string name, string text)
     {
-        Directory.CreateDirectory(CsvReader.SettingsDBPath);
-        File.WriteAllText(Path.Combine(CsvReader.SettingsDBPath, name + ".csv"), text);
+        var path = Path.Combine(CsvReader.SettingsDBPath, name + ".csv");
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, text);
     }
 
     [Fact]
-    public void LoadLinesReadsTheDownloadedTableWithItsHeaders()
+    public void LoadLinesReadsABundledTableWithItsHeaders()
     {
-        WriteDownloadedTable("Heroes", "Id;Name;Id;Cost\r\nviking;\"Erik; the \"\"Red\"\"\";x;1,5\r\n");
+        Dictionary<string, int> headers;
+        var lines = CsvReader.LoadLines("Maps/Dungeons/DungeonLevels", out headers);
+
+        Assert.Equal(0, headers["DungeonId"]);
+        var row = CsvReader.SplitCsvLine(lines[1]);
+        Assert.Equal("Dungeon_1", row[headers["DungeonId"]]);
+        Assert.Equal(500, CsvReader.csvValueToInt(row[headers["UpgradeCost"]], 0));
+    }
+
+    [Fact]
+    public void ADownloadedTableTakesThePlaceOfTheBundledOne()
+    {
+        WriteDownloadedTable("Maps/Dungeons/DungeonLevels", "Id;Name;Id;Cost\r\nviking;\"Erik; the \"\"Red\"\"\";x;1,5\r\n");
 
         Dictionary<string, int> headers;
-        var lines = CsvReader.LoadLines("Heroes", out headers);
+        var lines = CsvReader.LoadLines("Maps/Dungeons/DungeonLevels", out headers);
 
         Assert.Equal(3, lines.Length);
         Assert.Equal(0, headers["Id"]);
