@@ -156,6 +156,21 @@ public static class DungeonsDB
     }
 
     /// <summary>
+    /// The dungeon the row belongs to, or null for a blank row or an id the levels table lacks
+    /// (logged).
+    /// </summary>
+    private static DungeonInfo readKnownDungeon(string[] vars, Dictionary<string, int> headers, string fileName, int line)
+    {
+        var dungeonId = readDungeonId(vars, headers);
+        DungeonInfo dungeon = null;
+        if (dungeonId != null && !dungeons.TryGetValue(dungeonId, out dungeon))
+        {
+            Debug.LogWarning("Unknown dungeon id ('" + dungeonId + "') in file '" + fileName + "' at line#" + line + " (skipped)!");
+        }
+        return dungeon;
+    }
+
+    /// <summary>
     /// Rows must come in level order, level 0 first, each dungeon's levels without gaps.
     /// </summary>
     private static bool loadLevels()
@@ -220,16 +235,9 @@ public static class DungeonsDB
         for (int i = 1, size = lines.Length; i < size; ++i)
         {
             var vars = CsvReader.SplitCsvLine(lines[i]);
-            var dungeonId = readDungeonId(vars, headers);
-            if (dungeonId == null)
+            var dungeon = readKnownDungeon(vars, headers, csvRoomsFileName, i);
+            if (dungeon == null)
             {
-                continue;
-            }
-
-            DungeonInfo dungeon;
-            if (!dungeons.TryGetValue(dungeonId, out dungeon))
-            {
-                Debug.LogWarning("Unknown dungeon id ('" + dungeonId + "') in file '" + csvRoomsFileName + "' at line#" + i + " (skipped)!");
                 continue;
             }
 
@@ -268,23 +276,16 @@ public static class DungeonsDB
         for (int i = 1, size = lines.Length; i < size; ++i)
         {
             var vars = CsvReader.SplitCsvLine(lines[i]);
-            var dungeonId = readDungeonId(vars, headers);
-            if (dungeonId == null)
+            var dungeon = readKnownDungeon(vars, headers, csvRewardsFileName, i);
+            if (dungeon == null)
             {
-                continue;
-            }
-
-            DungeonInfo dungeon;
-            if (!dungeons.TryGetValue(dungeonId, out dungeon))
-            {
-                Debug.LogWarning("Unknown dungeon id ('" + dungeonId + "') in file '" + csvRewardsFileName + "' at line#" + i + " (skipped)!");
                 continue;
             }
 
             var difficulty = CsvReader.csvValueToInt(vars[headers["Difficulty"]], -1);
             if (difficulty < 0 || dungeon.Rewards.ContainsKey(difficulty))
             {
-                Debug.LogWarning("Wrong or duplicated difficulty of dungeon '" + dungeonId + "' in file '" + csvRewardsFileName + "' at line#" + i + " (skipped)!");
+                Debug.LogWarning("Wrong or duplicated difficulty of dungeon '" + dungeon.DungeonId + "' in file '" + csvRewardsFileName + "' at line#" + i + " (skipped)!");
                 continue;
             }
 
