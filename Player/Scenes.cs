@@ -42,9 +42,8 @@ public static class Scenes
         else
         {
             var obsavo = root.AddComponent<ObsavoConnection>();
-            obsavo.DebugServerPreset = ObsavoConnection.ServerPreset.Custom;
-            obsavo.DebugCustomServerHttpsUrl = ServerUrl;
-            obsavo.DebugCustomServerHttpUrl = ServerUrl;
+            ObsavoConnection.HTTPS_HOST_URL = ServerUrl;
+            ObsavoConnection.HTTP_HOST_URL = ServerUrl;
             obsavo.DownoadingInProgress = NewObject("DownloadingIndicator", root.transform).AddComponent<ConnectionDownloadingIndicator>();
             obsavo.GATracker = root.AddComponent<GoogleAnalyticsV3>();
             obsavo.FBManager = root.AddComponent<FacebookManager>();

@@ -57,7 +57,7 @@ public class MainMenuTrainerPanel: MainMenuPanelBase
     
     
     /// <summary>
-    /// Undefined means nothing is selected; every update method branches on this value.
+    /// TalantIdNone means nothing is selected; every update method branches on this value.
     /// </summary>
     private HeroStats.TalantId selectedTalantId = HeroStats.TalantIdNone;
     

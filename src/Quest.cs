@@ -39,7 +39,7 @@ public class Quest {
 		none,
 		daily,
 		special,
-		Momental
+		Momental = 4
 	}
 	#endregion
 

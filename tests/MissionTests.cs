@@ -126,7 +126,6 @@ public class MissionTests : Game
         var hero = NewHero(PlayerInfo.HeroId.Viking);
         Assert.Equal(ErrorCode.NotEnoughLevel, Start("m1_3").ErrorCode);
         Assert.Equal(ErrorCode.NotEnoughSurvivalTokens, Start("m1_surv").ErrorCode);
-        Assert.Equal(ErrorCode.UnknownId, Start("no_such_mission").ErrorCode);
         Assert.Equal(30, hero.EnergyPoints);
 
         for (int i = 0; i < 6; i++) Assert.True(Start("m1_1").Success);

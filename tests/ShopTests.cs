@@ -44,15 +44,12 @@ public class ShopTests : ShopperGame
     }
 
     [Fact]
-    public void AnOfferIsRefusedForWantOfCurrencyForTheOtherHeroForRealMoneyOrByAnUnknownId()
+    public void AnOfferIsRefusedForWantOfCurrencyOrForTheOtherHero()
     {
         Assert.Equal(ErrorCode.NotEnoughGold, BuyItem("shop_viking_pack").ErrorCode);
         Assert.Equal(ErrorCode.NotEnoughCrystals, BuyItem("shop_gold_pack").ErrorCode);
         AddGold(500);
         Assert.Equal(ErrorCode.CantBuyItem, BuyItem("shop_archer_pack").ErrorCode);
-        // Sold for real money: only a paid store purchase grants it.
-        Assert.Equal(ErrorCode.CantBuyItem, BuyItem("shop_crystals_small").ErrorCode);
-        Assert.Equal(ErrorCode.UnknownId, BuyItem("no_such_offer").ErrorCode);
 
         Assert.Equal(500, Player.Gold);
         Assert.Equal(0, Player.Crystals);
@@ -108,7 +105,6 @@ public class ShopTests : ShopperGame
         Hero.HACK_AddBoostScrolls(HeroStats.ScrollType.PvpAttack, -2);
         var pvp = BuyBoosts(HeroStats.ScrollType.PvpAttack);
         Assert.False(pvp.Success);
-        Assert.Equal(ErrorCode.UnknownId, pvp.ErrorCode);
     }
 
     [Fact]

@@ -71,10 +71,9 @@ public class TutorialAndCheatTests : Game
     }
 
     [Fact]
-    public void CheatBuyItemRefusesTheOtherHerosOfferAndAnUnknownOffer()
+    public void CheatBuyItemRefusesTheOtherHerosOffer()
     {
         Assert.Equal(ErrorCode.CantBuyItem, CheatBuy("shop_archer_pack").ErrorCode);
-        Assert.Equal(ErrorCode.UnknownId, CheatBuy("shop_nothing").ErrorCode);
         Assert.Equal(0, PlayerInfo.Inventory.OccupiedSlotsCount);
     }
 }

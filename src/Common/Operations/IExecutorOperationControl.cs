@@ -1,5 +1,3 @@
-using System;
-
 namespace Common.Operations
 {
     /// <summary>
@@ -7,7 +5,6 @@ namespace Common.Operations
     /// </summary>
     public interface IExecutorOperationControl
     {
-        event EventHandler OperationSkipped;
         bool Finished { get; }
         bool Skipped { get; }
 

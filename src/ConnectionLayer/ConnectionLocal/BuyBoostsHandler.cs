@@ -36,7 +36,6 @@ namespace ConnectionLayer.ConnectionLocal
                 BoostInfo info = ItemsDB.GetBoostInfo(boostType); 
                 if (info == null)
                 {
-                    context.ErrorCode = ErrorCode.UnknownId;
                     yield break;
                 }
 

@@ -15,14 +15,14 @@ namespace ConnectionLayer.ConnectionLocal
         {
             yield return LocalConnection.EmulateConnectionLatency();
 
-            if  (PlayerInfo.Instance.Crystals < StatsDB.BuyInventorySlotsCost)
+            if  (PlayerInfo.Instance.Crystals < 1)
             {
                 context.ErrorCode = ErrorCode.NotEnoughCrystals;
                 yield break;
             }
 
-            PlayerInfo.Inventory.HACK_SetAvailableSlotsCount(PlayerInfo.Inventory.AvailableSlotsCount + StatsDB.BuyInventorySlotsCount);
-            PlayerInfo.Instance.HACK_AddCrystals(-StatsDB.BuyInventorySlotsCost);
+            PlayerInfo.Inventory.HACK_SetAvailableSlotsCount(PlayerInfo.Inventory.AvailableSlotsCount + 8);
+            PlayerInfo.Instance.HACK_AddCrystals(-1);
 
             LocalConnection.SavePlayerLocal();
             context.Success = true;

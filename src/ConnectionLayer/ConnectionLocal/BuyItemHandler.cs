@@ -13,14 +13,8 @@ namespace ConnectionLayer.ConnectionLocal
             yield return LocalConnection.EmulateConnectionLatency();
 
             var shopItemInfo = ItemsDB.GetShopItem(context.ShopItemId);
-            if (shopItemInfo == null)
-            {
-                context.ErrorCode = ErrorCode.UnknownId;
-                yield break;
-            }
 
-            // Offers sold for real money are granted only through the store purchase handlers.
-            if (!shopItemInfo.IsLocalShop() || (shopItemInfo.SuitableHeroes & PlayerInfo.ActiveHero.HeroId) == 0)
+            if ((shopItemInfo.SuitableHeroes & PlayerInfo.ActiveHero.HeroId) == 0)
             {
                 context.ErrorCode = ErrorCode.CantBuyItem;
                 yield break;

@@ -78,11 +78,6 @@ namespace ConnectionLayer.ConnectionLocal
         {
             yield return LocalConnection.EmulateConnectionLatency();
             var shopItemInfo = ItemsDB.GetShopItem(context.ShopItemId);
-            if (shopItemInfo == null)
-            {
-                context.ErrorCode = ErrorCode.UnknownId;
-                yield break;
-            }
             if ((shopItemInfo.SuitableHeroes & PlayerInfo.ActiveHero.HeroId) == 0)
             {
                 context.ErrorCode = ErrorCode.CantBuyItem;

@@ -15,7 +15,7 @@ namespace ConnectionLayer.ConnectionLocal
             // Any other reward type still saves and reports success without granting anything.
             if (context.RewardType == RewardType.Energy)
             {
-                PlayerInfo.ActiveHero.HACK_AddEnergy(StatsDB.UnityAdsEnergyAmount);
+                PlayerInfo.ActiveHero.HACK_AddEnergy(StatsDB.TapjoyEnergyAmount);
             }
             else if (context.RewardType == RewardType.Boost)
             {

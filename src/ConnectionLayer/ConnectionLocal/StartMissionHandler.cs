@@ -16,11 +16,6 @@ namespace ConnectionLayer.ConnectionLocal
         {
             yield return LocalConnection.EmulateConnectionLatency();
             var missionInfo = MissionsDB.Instance.GetMissionInfo(context.MissionId);
-            if (missionInfo == null)
-            {
-                context.ErrorCode = ErrorCode.UnknownId;
-                yield break;
-            }
             // Only Survival and Campaign missions have an entry cost; any other game type skips
             // straight to the level check.
             if (missionInfo.GameType == MissionsDB.GameType.Survival)

@@ -103,7 +103,6 @@ namespace ConnectionLayer.Obsavo
 		
 		protected override void OnStart()
 		{
-			ApplyServerPreset();
 			base.OnStart ();
 			
 			Application.logMessageReceived += LogCallback;
@@ -120,29 +119,6 @@ namespace ConnectionLayer.Obsavo
 			
 			DebugLog(false, "Application did start.");
 			LogEvent("Application", "Start", LastPlayerId, 0);
-		}
-
-		private void ApplyServerPreset()
-		{
-			switch (DebugServerPreset)
-			{
-				case ServerPreset.Prod:
-					HTTPS_HOST_URL = PROD_HOST_HTTPS;
-					HTTP_HOST_URL = PROD_HOST_HTTP;
-					break;
-				case ServerPreset.Stage:
-					HTTPS_HOST_URL = STAGE_HOST_HTTPS;
-					HTTP_HOST_URL = STAGE_HOST_HTTP;
-					break;
-				case ServerPreset.Dev:
-					HTTPS_HOST_URL = DEV_HOST_HTTPS;
-					HTTP_HOST_URL = DEV_HOST_HTTP;
-					break;
-				case ServerPreset.Custom:
-					HTTPS_HOST_URL = DebugCustomServerHttpsUrl;
-					HTTP_HOST_URL = DebugCustomServerHttpUrl;
-					break;
-			}
 		}
 
 		protected override void OnDestroy()

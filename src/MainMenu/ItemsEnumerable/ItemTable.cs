@@ -67,11 +67,6 @@ namespace MainMenu.ItemsEnumerable
       get { return currentPage; }
     }
 
-    public int SelectedIndex
-    {
-      get { return selectedIndex; }
-    }
-
     /// <summary>
     /// Shows the provider's items from the first page with nothing selected; null empties the
     /// table.

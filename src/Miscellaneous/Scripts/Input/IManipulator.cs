@@ -13,23 +13,6 @@ namespace Miscellaneous.Scripts.Input
         Vector3 Position { get; }
 
         /// <summary>
-        /// Delta position in pixels.
-        /// </summary>
-        Vector3 DeltaPosition { get; }
-
-        float PathTraveled { get; }
-
-        ManipulatorPhase Phase { get; }
-
-        bool IsDoubleTap { get; }
-
-        bool IsPossibleFisrtTapInDoubleTap { get; }
-
-        float TimeStart { get; }
-
-        Vector3 PositionStart { get; }
-
-        /// <summary>
         /// True if the current phase is one of the given phases.
         /// </summary>
         bool CheckPhase(ManipulatorPhase phase);
