@@ -44,7 +44,12 @@ public static class Scenes
             var obsavo = root.AddComponent<ObsavoConnection>();
             ObsavoConnection.HTTPS_HOST_URL = ServerUrl;
             ObsavoConnection.HTTP_HOST_URL = ServerUrl;
-            obsavo.DownoadingInProgress = NewObject("DownloadingIndicator", root.transform).AddComponent<ConnectionDownloadingIndicator>();
+            var downloading = NewObject("DownloadingIndicator", root.transform).AddComponent<ConnectionDownloadingIndicator>();
+            downloading.ProgressBar = NewObject("ProgressBar", downloading.transform).AddComponent<UIProgressBar>();
+            downloading.DownloadingHint = NewObject("DownloadingHint", downloading.transform).AddComponent<UILabel>();
+            downloading.ProgressBar.gameObject.SetActive(true);
+            downloading.DownloadingHint.gameObject.SetActive(true);
+            obsavo.DownoadingInProgress = downloading;
             obsavo.GATracker = root.AddComponent<GoogleAnalyticsV3>();
             obsavo.FBManager = root.AddComponent<FacebookManager>();
             obsavo.RetryPopup = NewObject("RetryPopup", root.transform);

@@ -201,14 +201,15 @@ public static class StatsDB
     public static int SettingsDBVersion { get; private set; }
 
     // The settings archive the online connection downloads: its entry names, the text of each
-    // entry, and SaveDbToCache, which writes them beside the tables CsvReader reads first.
-    public const string UpdatesDatabaseName = "Updates.csv";
+    // entry, and SaveDbToCache, which writes them beside the tables CsvReader reads first. An entry
+    // that the loaders read is named after the table it takes the place of.
+    public const string UpdatesDatabaseName = "Version.csv";
     public const string EffectsDatabaseName = "Effects.csv";
-    public const string ItemsDatabaseName = "Items.csv";
-    public const string DungeonsDatabaseName = "Dungeons.csv";
-    public const string HeroesDatabaseName = "Heroes.csv";
-    public const string MissionsDatabaseName = "Missions.csv";
-    public const string EnemiesDatabaseName = "Enemies.csv";
+    public const string ItemsDatabaseName = "Localization/Items.csv";
+    public const string DungeonsDatabaseName = "Maps/Dungeons/DungeonLevels.csv";
+    public const string HeroesDatabaseName = "Stats/HeroStatsRaw.csv";
+    public const string MissionsDatabaseName = "Maps/MissionsDB.csv";
+    public const string EnemiesDatabaseName = "Maps/EnemiesDB.csv";
     public const string QuestsDatabaseName = "Quests.csv";
     public const string HeroRanksDatabaseName = "HeroRanks.csv";
     public const string ReadersDatabaseName = "Readers.csv";
@@ -216,8 +217,8 @@ public static class StatsDB
     public const string QuestRewardsDatabaseName = "QuestRewards.csv";
     public const string HeroSpecDatabaseName = "HeroSpec.csv";
     public const string TutorialMissionsSettingsDBName = "TutorialMissions.csv";
-    public const string GlobalConstantsSettingsDBName = "GlobalConstants.csv";
-    public const string AchivmentsSetingsDBName = "Achivments.csv";
+    public const string GlobalConstantsSettingsDBName = "Settings.csv";
+    public const string AchivmentsSetingsDBName = "Achievements.csv";
     public const string MapSettingsDBName = "MapSettings.csv";
     public static string UpdatesFileContents;
     public static string EffectsFileContents;
@@ -239,7 +240,6 @@ public static class StatsDB
 
     public static void SaveDbToCache()
     {
-        System.IO.Directory.CreateDirectory(CsvReader.SettingsDBPath);
         SaveDbFile(UpdatesDatabaseName, UpdatesFileContents);
         SaveDbFile(EffectsDatabaseName, EffectsFileContents);
         SaveDbFile(ItemsDatabaseName, ItemsFileContents);
@@ -261,8 +261,11 @@ public static class StatsDB
 
     static void SaveDbFile(string entryName, string contents)
     {
-        if (contents != null)
-            System.IO.File.WriteAllText(System.IO.Path.Combine(CsvReader.SettingsDBPath, entryName), contents);
+        if (contents == null)
+            return;
+        string path = System.IO.Path.Combine(CsvReader.SettingsDBPath, entryName);
+        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+        System.IO.File.WriteAllText(path, contents);
     }
     public static int HeroSlotCost { get; private set; }
     public static int BuyInventorySlotsCost { get; private set; }

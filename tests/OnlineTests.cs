@@ -1,4 +1,5 @@
 using System.Collections;
+using System.IO;
 using Connection;
 using ConnectionLayer.Obsavo;
 using StandInServer;
@@ -93,6 +94,32 @@ public class OnlineTests : Online
             Assert.False(connection.RetryPopup.activeSelf);
             Assert.Equal("Player#1", Player.PlayerName);
         }
+    }
+
+    [Fact]
+    public void ANewerSettingsVersionIsDownloadedOnceAndPlayedWith()
+    {
+        int version = StatsDB.SettingsDBVersion + 1;
+        string settings = Path.Combine(DataPath, "SettingsDB");
+        using (var newer = new GameServer(GameServer.FreePort(), version))
+        {
+            newer.Start();
+            Scenes.ServerUrl = newer.Url;
+            Assert.Equal("LoadingScreen", Program.Login());
+            Assert.Equal(version, StatsDB.SettingsDBVersion);
+            Assert.True(File.Exists(Path.Combine(settings, "Maps", "MissionsDB.csv")));
+
+            // The next start reads the kept tables; a second download would bring this one back.
+            File.Delete(Path.Combine(settings, "Settings.csv"));
+            StatsDB.ReloadAll();
+            PlayerLoop.Reset();
+            PlayerInfo.HACK_CreateNewPlayer();
+            Assert.Equal("LoadingScreen", Program.Login());
+            Assert.False(File.Exists(Path.Combine(settings, "Settings.csv")));
+        }
+        // The tests after this one play with the bundled tables.
+        Directory.Delete(settings, true);
+        StatsDB.ReloadAll();
     }
 
     /// <summary>ObsavoRequestHandler (internal to the game's assembly), run once through the player loop.</summary>

@@ -37,6 +37,14 @@ namespace StandInServer
             "/finish_upgrading_talent", "/cheat_add_experience", "/buy_hero_slot", "/cheat_quest",
         };
 
+        // The settings archive (/gamedb.zip): the tables of Resources/SettingsDB under the current
+        // folder that the client knows by entry name (StatsDB's entry names).
+        static readonly string[] GameDbEntries =
+        {
+            "Version.csv", "Settings.csv", "Achievements.csv", "Stats/HeroStatsRaw.csv", "Maps/MissionsDB.csv",
+            "Maps/EnemiesDB.csv", "Maps/Dungeons/DungeonLevels.csv", "Localization/Items.csv",
+        };
+
         // Lists of other players: nobody else plays on the stand-in.
         static readonly HashSet<string> Lists = new HashSet<string> { "/friends", "/find_friends", "/mates" };
 
@@ -126,6 +134,11 @@ namespace StandInServer
             if (path == "/")
             {
                 Text(context.Response, 200, "Stand-in game server.");
+                return;
+            }
+            if (path == "/gamedb.zip")
+            {
+                GameDb(context.Response);
                 return;
             }
 
@@ -367,6 +380,26 @@ namespace StandInServer
                 response.AddHeader("Content-Encoding", "gzip");
             }
             response.ContentType = "application/json; charset=utf-8";
+            response.ContentLength64 = body.Length;
+            response.OutputStream.Write(body, 0, body.Length);
+        }
+
+        /// <summary>The settings archive; its version table holds the version this server announces.</summary>
+        void GameDb(HttpListenerResponse response)
+        {
+            var packed = new MemoryStream();
+            using (var archive = new ZipArchive(packed, ZipArchiveMode.Create, true))
+            {
+                foreach (string entry in GameDbEntries)
+                {
+                    string table = Path.Combine("Resources", "SettingsDB", entry);
+                    if (entry != "Version.csv" && !File.Exists(table)) continue;
+                    using (var writer = new StreamWriter(archive.CreateEntry(entry).Open()))
+                        writer.Write(entry == "Version.csv" ? gameDbVersion + "\n" : File.ReadAllText(table));
+                }
+            }
+            byte[] body = packed.ToArray();
+            response.ContentType = "application/zip";
             response.ContentLength64 = body.Length;
             response.OutputStream.Write(body, 0, body.Length);
         }

@@ -41,7 +41,7 @@ namespace StandInServer
         {
             string table = Path.Combine("Resources", "SettingsDB", "Version.csv");
             if (!File.Exists(table)) return 0;
-            string first = File.ReadAllText(table).Split('\n')[0].Split(',')[0].Trim().Trim('"');
+            string first = File.ReadAllText(table).Split('\n')[0].Split(';')[0].Trim().Trim('"');
             int version;
             return int.TryParse(first, out version) ? version : 0;
         }

@@ -903,6 +903,10 @@ namespace ConnectionLayer.Obsavo
 				}
 
 				StatsDB.SaveDbToCache();
+				StatsDB.ReloadAll();
+				MissionsDB.Instance.Reload();
+				DungeonsDB.Reload();
+				CymeVik.Localization.ReloadAll();
 				
 				CurrentDBVersion = StatsDB.SettingsDBVersion;
 
