@@ -24,7 +24,7 @@ namespace UnityEngine
             }
         }
 
-        public bool orthographic { get; set; }
+        public bool orthographic { get; }
         public float orthographicSize { get; set; } = 5f;
         public RenderTexture targetTexture { get; set; }
 

@@ -8,7 +8,7 @@ namespace UnityEngine
         Vector3 destination;
 
         public float speed { get; set; } = 3.5f;
-        public float radius { get; set; } = 0.5f;
+        public float radius { get; } = 0.5f;
         /// <summary>Every area, by default.</summary>
         public int areaMask { get; set; } = -1;
         public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;

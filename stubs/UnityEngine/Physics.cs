@@ -168,8 +168,8 @@ namespace UnityEngine
     /// <summary>Upright along the local y axis.</summary>
     public class CapsuleCollider : Collider
     {
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
+        public float radius { get; } = 0.5f;
+        public float height { get; } = 2f;
 
         internal override Bounds LocalBounds
         {

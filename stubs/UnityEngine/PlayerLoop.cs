@@ -309,16 +309,6 @@ namespace UnityEngine
                 if (!b.destroyed && b.gameObject.activeInHierarchy) Call(b, "OnLevelWasLoaded", index);
             op.isDone = true;
         }
-
-        /// <summary>
-        /// Sends a message to every behaviour on an active object, as the engine does for the application's
-        /// events (OnApplicationPause with the paused state, OnApplicationQuit); the start calls it to deliver them.
-        /// </summary>
-        public static void SendToAll(string methodName, object arg = null)
-        {
-            foreach (var b in live.ToArray())
-                if (!b.destroyed && b.gameObject.activeInHierarchy) Call(b, methodName, arg);
-        }
     }
 
     static class Messages

@@ -84,7 +84,6 @@ namespace UnityEngine
                 Texture t;
                 return textures.TryGetValue("_MainTex", out t) ? t : null;
             }
-            set { textures["_MainTex"] = value; }
         }
 
         public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }

@@ -11,7 +11,6 @@ public class UIButtonColor : MonoBehaviour
     public State state
     {
         get { return mState; }
-        set { SetState(value, false); }
     }
 
     /// <summary>Sets the state the button shows; with nothing drawn, instant makes no difference.</summary>

@@ -90,9 +90,6 @@ namespace Spine
     public interface AttachmentLoader
     {
         RegionAttachment NewRegionAttachment(Skin skin, string name, string path);
-        MeshAttachment NewMeshAttachment(Skin skin, string name, string path);
-        SkinnedMeshAttachment NewSkinnedMeshAttachment(Skin skin, string name, string path);
-        BoundingBoxAttachment NewBoundingBoxAttachment(Skin skin, string name);
     }
 
     /// <summary>A texture of an atlas: rendererObject is its material, width and height its size in pixels.</summary>

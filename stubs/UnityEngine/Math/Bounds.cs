@@ -13,7 +13,7 @@ namespace UnityEngine
         }
 
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+        public Vector3 size { get { return m_Extents * 2f; } }
         public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
         public Vector3 min { get { return center - extents; } set { SetMinMax(value, max); } }
         public Vector3 max { get { return center + extents; } set { SetMinMax(min, value); } }
@@ -54,23 +54,6 @@ namespace UnityEngine
                 Mathf.Clamp(point.x, lo.x, hi.x),
                 Mathf.Clamp(point.y, lo.y, hi.y),
                 Mathf.Clamp(point.z, lo.z, hi.z));
-        }
-
-        public override bool Equals(object other)
-        {
-            if (!(other is Bounds)) return false;
-            Bounds b = (Bounds)other;
-            return center.Equals(b.center) && extents.Equals(b.extents);
-        }
-
-        public override int GetHashCode()
-        {
-            return center.GetHashCode() ^ (extents.GetHashCode() << 2);
-        }
-
-        public override string ToString()
-        {
-            return string.Format("Center: {0}, Extents: {1}", m_Center, m_Extents);
         }
     }
 }

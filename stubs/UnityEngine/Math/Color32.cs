@@ -28,10 +28,5 @@ namespace UnityEngine
         {
             return (byte)(Mathf.Clamp01(channel) * 255f);
         }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
-        }
     }
 }

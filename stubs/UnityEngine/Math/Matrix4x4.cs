@@ -114,18 +114,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector4 GetColumn(int index)
-        {
-            switch (index)
-            {
-                case 0: return new Vector4(m00, m10, m20, m30);
-                case 1: return new Vector4(m01, m11, m21, m31);
-                case 2: return new Vector4(m02, m12, m22, m32);
-                case 3: return new Vector4(m03, m13, m23, m33);
-                default: throw new IndexOutOfRangeException("Invalid column index!");
-            }
-        }
-
         // Transforms a position by the affine part only (fast, no perspective).
         public Vector3 MultiplyPoint3x4(Vector3 point)
         {
@@ -175,36 +163,6 @@ namespace UnityEngine
                 }
             }
             return res;
-        }
-
-        public override bool Equals(object other)
-        {
-            if (!(other is Matrix4x4)) return false;
-            Matrix4x4 m = (Matrix4x4)other;
-            for (int i = 0; i < 16; i++)
-                if (!this[i].Equals(m[i])) return false;
-            return true;
-        }
-
-        public override int GetHashCode()
-        {
-            return GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2)
-                ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
-        }
-
-        public override string ToString()
-        {
-            return ToString("F5");
-        }
-
-        public string ToString(string format)
-        {
-            CultureInfo ci = CultureInfo.InvariantCulture;
-            return string.Format(ci, "{0}\t{1}\t{2}\t{3}\n{4}\t{5}\t{6}\t{7}\n{8}\t{9}\t{10}\t{11}\n{12}\t{13}\t{14}\t{15}\n",
-                m00.ToString(format, ci), m01.ToString(format, ci), m02.ToString(format, ci), m03.ToString(format, ci),
-                m10.ToString(format, ci), m11.ToString(format, ci), m12.ToString(format, ci), m13.ToString(format, ci),
-                m20.ToString(format, ci), m21.ToString(format, ci), m22.ToString(format, ci), m23.ToString(format, ci),
-                m30.ToString(format, ci), m31.ToString(format, ci), m32.ToString(format, ci), m33.ToString(format, ci));
         }
     }
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get { return ToEulerDegrees(this); }
-            set { this = Euler(value); }
         }
 
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
@@ -253,23 +252,6 @@ namespace UnityEngine
             if (degrees < negativeFlip) degrees += 360.0;
             else if (degrees > positiveFlip) degrees -= 360.0;
             return (float)degrees;
-        }
-
-        public override bool Equals(object other)
-        {
-            if (!(other is Quaternion)) return false;
-            Quaternion q = (Quaternion)other;
-            return x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
-        }
-
-        public override int GetHashCode()
-        {
-            return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
         }
     }
 }

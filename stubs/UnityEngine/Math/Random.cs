@@ -1,12 +1,11 @@
-// Stand-in for the Unity engine: Random (a seeded System.Random, so a run is repeatable for a given seed).
+// Stand-in for the Unity engine: Random (a seeded System.Random, seeded differently at each start as Unity does; a run is repeatable once Random.seed is set).
 namespace UnityEngine
 {
     public sealed class Random
     {
-        private const int DefaultSeed = 0;
-
-        private static int s_Seed = DefaultSeed;
-        private static System.Random s_Rng = new System.Random(DefaultSeed);
+        // A new seed at each start, as Unity's; a test that checks a rolled value sets Random.seed itself.
+        private static int s_Seed = System.Random.Shared.Next();
+        private static System.Random s_Rng = new System.Random(s_Seed);
 
         // Setting the seed restarts the sequence.
         public static int seed
