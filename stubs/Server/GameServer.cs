@@ -37,11 +37,12 @@ namespace StandInServer
             "/finish_upgrading_talent", "/cheat_add_experience", "/buy_hero_slot", "/cheat_quest",
         };
 
-        // The settings archive (/gamedb.zip): the tables of Resources/SettingsDB under the current
-        // folder that the client knows by entry name (StatsDB's entry names).
-        static readonly string[] GameDbEntries =
+        // The settings archive (/gamedb.zip): beside its version table, the tables of
+        // Resources/SettingsDB under the current folder that the client knows by entry name
+        // (StatsDB's entry names).
+        static readonly string[] GameDbTables =
         {
-            "Version.csv", "Settings.csv", "Achievements.csv", "Stats/HeroStatsRaw.csv", "Maps/MissionsDB.csv",
+            "Settings.csv", "Achievements.csv", "Stats/HeroStatsRaw.csv", "Maps/MissionsDB.csv",
             "Maps/EnemiesDB.csv", "Maps/Dungeons/DungeonLevels.csv", "Localization/Items.csv",
         };
 
@@ -390,12 +391,12 @@ namespace StandInServer
             var packed = new MemoryStream();
             using (var archive = new ZipArchive(packed, ZipArchiveMode.Create, true))
             {
-                foreach (string entry in GameDbEntries)
+                using (var writer = new StreamWriter(archive.CreateEntry("Version.csv").Open()))
+                    writer.Write(gameDbVersion + "\n");
+                foreach (string entry in GameDbTables)
                 {
                     string table = Path.Combine("Resources", "SettingsDB", entry);
-                    if (entry != "Version.csv" && !File.Exists(table)) continue;
-                    using (var writer = new StreamWriter(archive.CreateEntry(entry).Open()))
-                        writer.Write(entry == "Version.csv" ? gameDbVersion + "\n" : File.ReadAllText(table));
+                    if (File.Exists(table)) archive.CreateEntryFromFile(table, entry);
                 }
             }
             byte[] body = packed.ToArray();
