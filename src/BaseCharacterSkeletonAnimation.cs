@@ -589,7 +589,6 @@ public class BaseCharacterSkeletonAnimation : SkeletonAnimationWrapper<Character
         else
         {
             newAttachment = TextureToRegionAttachment ( settings, slotName );
-            return;
         }
         ChangeAttachment ( newAttachment, slotName );
     }
