@@ -244,7 +244,7 @@ public abstract class BaseEnemyController : BaseUnitController
 
     /// <summary>
     /// The delay is counted from the attack start, not from the hit frame. Example: AttackDelay
-    /// 1.5, started 0.4 s ago, diff is -0.4, so the new delay is 1.9, which leaves 1.5 s from the
+    /// 1.5, started 0.4 s ago, diff is 0.4, so the new delay is 1.1, which leaves 1.5 s from the
     /// start.
     /// </summary>
     protected virtual void MakeAttack(bool isCritical)
@@ -255,7 +255,7 @@ public abstract class BaseEnemyController : BaseUnitController
             attackStartTime = Time.timeSinceLevelLoad;
         }
         
-        float diff = attackStartTime - Time.timeSinceLevelLoad;
+        float diff = Time.timeSinceLevelLoad - attackStartTime;
         ResetAttackDelay(diff);
     }
 
