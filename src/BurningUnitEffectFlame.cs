@@ -15,8 +15,8 @@ public class BurningUnitEffectFlame : MonoBehaviour
 	
 	public bool IsAlive
 	{
-	    // Counts as alive only while playing and some particle still exists, including child
+	    // Counts as alive while emitting or while some particle still exists, including child
 	    // systems.
-	    get { return ParticlesRoot.isPlaying && ParticlesRoot.IsAlive(true); }
+	    get { return ParticlesRoot.IsAlive(true); }
 	}
 }
