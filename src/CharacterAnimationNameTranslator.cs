@@ -802,6 +802,7 @@ public static class CharacterAnimationNameTranslator
 			case Special4RightName:
 		    case Special1StartRightName:
 		    case Special1StopRightName:
+		    case Special1EndRightName:
             case Special4StartRightName:
             case Special4StopRightName:
             case StunRightName:
