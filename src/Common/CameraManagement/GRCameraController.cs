@@ -170,8 +170,10 @@ namespace Common.CameraManagement
         {
             var t = 0f;
             float distanceBetweenScale = Mathf.Abs(Scale - toZoom01);
-            // Equal scales give an increment of 0 and the loop never ends; a SpeedAutomaticZoom of
+            // Equal scales need no zoom and end at once; a SpeedAutomaticZoom of
             // 0 gives infinity.
+            if (distanceBetweenScale == 0f)
+                yield break;
             var increment = distanceBetweenScale / SpeedAutomaticZoom;
             while (t < 0.999)
             {
