@@ -26,9 +26,9 @@ namespace Common.CameraManagement
         public void Update()
         {
             LastSpeed = Speed;
-            // Divides by the absolute time of the last update, not the elapsed interval, so the
-            // value shrinks as play time grows.
-            Speed = (Source.Position - LastPosition) / lastUpdateTime;
+            // Divides by the time elapsed since the last update.
+            float elapsed = UnityEngine.Time.time - lastUpdateTime;
+            Speed = elapsed > 0f ? (Source.Position - LastPosition) / elapsed : Vector3.zero;
             LastPosition = Source.Position;
             lastUpdateTime = UnityEngine.Time.time; 
         }
