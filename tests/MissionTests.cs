@@ -99,6 +99,7 @@ public class MissionTests : Game
         Assert.Equal(0, hero.Experience);
         Assert.Equal(0, Player.Gold);
         Assert.False(hero.CampaignInfo.IsMissionAccomplished("m1_1"));
+        Assert.DoesNotContain(claim.Rewards.Items, item => item.ItemId == "viking_axe");
         Assert.Equal(3, PlayerInfo.Inventory.Items.Single(item => item.Data.ItemId == "potion_health_small").Count);
     }
 

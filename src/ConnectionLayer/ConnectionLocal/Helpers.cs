@@ -107,7 +107,7 @@ namespace ConnectionLayer.ConnectionLocal
 			if (missionInfo.GameType == MissionsDB.GameType.Campaign) {
 				// Give reward items for defeating volo könig first time
 				var accomplished = PlayerInfo.ActiveHero.CampaignInfo.IsMissionAccomplished(missionData.MissionId);
-			    if (!accomplished) {
+			    if (!accomplished && gameResult == GameResult.victory) {
 			        rewardItems.AddRange(
 			            MissionsDB.Instance.GetHeroRewards(PlayerInfo.ActiveHero.HeroId, missionData.MissionId));
 			    }
@@ -140,7 +140,7 @@ namespace ConnectionLayer.ConnectionLocal
 		}
 
 		public static GameLoader.StartMissionData StartDungeonRoom(DungeonInstance dungeon, DungeonInstance.Room room) {
-			var result = new GameLoader.StartMissionData {GameGuid = new Guid().ToString(), MissionId = dungeon.DungeonInfo.DungeonId, Boosts = new Dictionary<HeroStats.ScrollType, int>(), DifficultyLevel = room.RoomInfo.Difficulty};
+			var result = new GameLoader.StartMissionData {GameGuid = Guid.NewGuid().ToString(), MissionId = dungeon.DungeonInfo.DungeonId, Boosts = new Dictionary<HeroStats.ScrollType, int>(), DifficultyLevel = room.RoomInfo.Difficulty};
 			// Calculate enemies count
 			var curLevelInfo = dungeon.DungeonInfo.Rooms[room.RoomInfo.RoomId];
 			var totalEnemies = RollPacksForMission(result, curLevelInfo.StartWaveOffset, curLevelInfo.WavesCount);
