@@ -146,6 +146,7 @@ public class DungeonMapPopup : MonoBehaviour
         // again with the new content bounds.
         MapScrollView.ResetPosition();
         ClearMap();
+        SelectBranch(-1);
         MapScrollView.ResetPosition();
 
         if (dungeon.Rooms != null)
