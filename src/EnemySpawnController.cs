@@ -70,8 +70,7 @@ public class EnemySpawnController : MonoBehaviour
 	public void RestartWaves(bool manualStartWaves)
 	{
 		needWaveCount = 0;
-		// The list is rebuilt from mission data because spawned members were removed from the
-		// packs.
+		// The list is rebuilt from this room's packs in the mission data.
 		InitializeWaves(RoomIndex);
 		spawningPacks.Clear();
 		nextWaveIndex = 0;
@@ -131,7 +130,7 @@ public class EnemySpawnController : MonoBehaviour
 		currentWaveMinMobs = packInfo.MinEnemies;
 		spawningPacks.Add(new SpawningPack
 		{
-			Members = packInfo.Members,
+			Members = new List<MissionsDB.PackMember>(packInfo.Members),
 			TimeSinceStart = 0f
 		});
 	}
