@@ -66,7 +66,7 @@ public class EquipmentItem : InventoryItem
     /// <summary>
     /// Scales positive adds and multipliers above 1 by levelBonus times the rarity bonus; penalties
     /// (add below 0, mul below 1) are left unscaled. Example with multiplier 1.5: add 10 becomes
-    /// 15, mul 1.2 becomes 1.2 + 0.2*1.5 = 1.5.
+    /// 15, mul 1.2 becomes 1 + 0.2*1.5 = 1.3.
     /// </summary>
     public static void ApplyBonusesToItemStats(Dictionary<StatsDB.StatId, StatsDB.StatModifier> itemStats, int level, ItemsDB.Rarity rarity)
     {
@@ -83,7 +83,7 @@ public class EquipmentItem : InventoryItem
             // Adds are rounded to three decimals, so 1.23456 becomes 1.235.
             itemStats[key] = new StatsDB.StatModifier(
                  itemStats[key].add < 0 ? itemStats[key].add : Mathf.Round(itemStats[key].add * multiplier * 1000.0f) / 1000.0f,
-                 itemStats[key].mul < 1 ? itemStats[key].mul : itemStats[key].mul + (itemStats[key].mul - 1.0f) * multiplier);
+                 itemStats[key].mul < 1 ? itemStats[key].mul : 1.0f + (itemStats[key].mul - 1.0f) * multiplier);
         }
     }
 

@@ -62,6 +62,11 @@ public class InventoryTests : Game
         Assert.False(InInventory(axe));
         Assert.True(hero.AttackPoints > attack);
 
+        // The gloves' AttackSpeed x1.05, as a Common item at level 0, raises the speed by 5%.
+        float speed = hero.StatValue(StatsDB.StatId.AttackSpeed);
+        Assert.True(Equip(Slot.Glove, Give("leather_gloves")).Success);
+        Assert.Equal(speed * 1.05f, hero.StatValue(StatsDB.StatId.AttackSpeed), 3);
+
         Assert.True(Equip(Slot.Arms, betterAxe).Success);
         Reload();
         Assert.Equal(betterAxe.ItemGuid, PlayerInfo.ActiveHero.EquippedItem(Slot.Arms).ItemGuid);
