@@ -130,7 +130,7 @@ public abstract class ExplosionEffect : OneShotEffect
 
     protected float GetHitDamageValue(Vector3 targetPosition)
     {
-        var resultHitDamage = Mathf.Lerp(ExplosionParametrs.DamageMax, ExplosionParametrs.DamageMin, GetCurrentAOEMultiplicator(targetPosition));
+        var resultHitDamage = Mathf.Lerp(ExplosionParametrs.DamageMin, ExplosionParametrs.DamageMax, GetCurrentAOEMultiplicator(targetPosition));
         return resultHitDamage;
     }
 
