@@ -38,7 +38,7 @@ public class FriendProfile
 			// DateTime.Parse follows the current culture and throws on malformed text.
 			seen = DateTime.Parse(data["seen"].Value<string>());
 		}
-		// Stats stay null for missing profiles, so SameAs throws a null reference for them.
+		// Stats stay null for missing profiles.
 		if (!missing)
 		{
 			stats = HeroStats.DeserializeHeroShort(data);
@@ -47,6 +47,6 @@ public class FriendProfile
 
 	public bool SameAs(FriendProfile other)
 	{
-		return player_id == other.player_id && stats.HeroGuid == other.stats.HeroGuid;
+		return player_id == other.player_id && hero_guid == other.hero_guid;
 	}
 }
