@@ -95,6 +95,7 @@ public class FriendsPopup : MainMenuPanelBase
     {
         FriendButtons.SetActive(false);
         RecommendedButtons.SetActive(false);
+        PendingButtons.SetActive(false);
         InfoBlock.SetActive(false);
 
         // Cleared because the old card objects are destroyed; the first new card re-selects below.
