@@ -119,27 +119,32 @@ public class GameController : MonoBehaviour
             // blocks onVictory and onDefeated while the give-up claim is pending.
             gameResult = GameResult.defeated;
 
-            if (GameLoader.CurrentMissionInfo.GameType == MissionsDB.GameType.Dungeon)
-            {
-                // A give-up reports zero kills and empty kill stats, so it earns no kill-based
-                // rewards. Used potions are still reported.
-                var context = new Connection.ClaimDungeonRoomResultsContext(onGiveUpComplete,
-                                GameLoader.CurrentDungeonData.DungeonId,
-                                GameLoader.CurrentDungeonData.DungeonGameGuid,
-                                GameLoader.CurrentMissionData.GameGuid,
-                                GameLoader.CurrentDungeonData.CurrentRoomIdx,
-                                GameResult.defeated,
-                                usedPotions,
-                                0,
-                                new Dictionary<string, int>());
+            claimGiveUp();
+        }
+    }
 
-                Connection.ConnectionManager.Instance.ClaimDungeonRoomResults(context);
-            }
-            else
-            {
-                var context = new Connection.ClaimMissionRewardsContext(GameLoader.CurrentMissionData.GameGuid, GameLoader.CurrentMissionData.MissionId, GameResult.defeated, usedPotions, 0, new Dictionary<string, int>(), onGiveUpComplete);
-                Connection.ConnectionManager.Instance.ClaimMissionResults(context);
-            }
+    private void claimGiveUp()
+    {
+        if (GameLoader.CurrentMissionInfo.GameType == MissionsDB.GameType.Dungeon)
+        {
+            // A give-up reports zero kills and empty kill stats, so it earns no kill-based
+            // rewards. Used potions are still reported.
+            var context = new Connection.ClaimDungeonRoomResultsContext(onGiveUpComplete,
+                            GameLoader.CurrentDungeonData.DungeonId,
+                            GameLoader.CurrentDungeonData.DungeonGameGuid,
+                            GameLoader.CurrentMissionData.GameGuid,
+                            GameLoader.CurrentDungeonData.CurrentRoomIdx,
+                            GameResult.defeated,
+                            usedPotions,
+                            0,
+                            new Dictionary<string, int>());
+
+            Connection.ConnectionManager.Instance.ClaimDungeonRoomResults(context);
+        }
+        else
+        {
+            var context = new Connection.ClaimMissionRewardsContext(GameLoader.CurrentMissionData.GameGuid, GameLoader.CurrentMissionData.MissionId, GameResult.defeated, usedPotions, 0, new Dictionary<string, int>(), onGiveUpComplete);
+            Connection.ConnectionManager.Instance.ClaimMissionResults(context);
         }
     }
 
@@ -650,7 +655,7 @@ public class GameController : MonoBehaviour
         }
         else if (context.ErrorCode == Connection.ErrorCode.ClientNotSync)
         {
-            claimGameResult();
+            claimGiveUp();
         }
         else
         {
@@ -760,9 +765,8 @@ public class GameController : MonoBehaviour
             foreach (var henchman in spawnedHenchmen)
             {
                 henchman.onDie();
-                // This destroys the henchman component, not its GameObject, unlike the enemy and
-                // player cleanup.
-                Destroy(henchman);
+                // This destroys the henchman GameObject, like the enemy and player cleanup.
+                Destroy(henchman.gameObject);
 
                 AllHeroes.Remove(henchman);
             }
