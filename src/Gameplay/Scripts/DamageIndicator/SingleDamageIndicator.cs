@@ -46,9 +46,9 @@ namespace Gameplay.Scripts.DamageIndicator
                 return;
 
             timer += Time.deltaTime;
-            // This moves from the fixed start each frame, with a step that grows over time. For
-            // example, with FlightTimeS 0.3, at 0.15 s it can be at most 0.5 units from the start.
-            transform.position = Vector3.MoveTowards(startPosition, destination, timer/FlightTimeS);
+            // This moves from the fixed start each frame, covering a share of the path that grows over
+            // time. For example, with FlightTimeS 0.3, at 0.15 s it is halfway to the destination.
+            transform.position = Vector3.Lerp(startPosition, destination, timer/FlightTimeS);
             if (timer >= FlightTimeS)
                 Arrive();
         }
