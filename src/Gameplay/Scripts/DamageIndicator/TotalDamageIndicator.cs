@@ -79,7 +79,7 @@ namespace Gameplay.Scripts.DamageIndicator
 
         public void Arrive(int damage, Vector3 destination)
         {
-            if (gameObject)
+            if (this)
             {
                 // The total jumps to where the number landed.
                 transform.position = destination;
