@@ -268,8 +268,8 @@ public class GoblinEnemyController : BasicRangeController
                         EffectsManager.PlayEffect(goblinEffects.TeleportFrom, transform.position, new OneShotEffect.EffectParams(true));
                         EffectsManager.PlayEffect(goblinEffects.TeleportTo, powershotTeleportPosition, new OneShotEffect.EffectParams(true));
                             
-                        // Set until AnimEventOnSpecial2 clears it; while set, stuns and hit
-                        // interrupts are ignored.
+                        // Set until AnimEventOnSpecial2, or the blink end without powershot, clears it;
+                        // while set, stuns and hit interrupts are ignored.
                         isDoingTeleport = true;
                         return true;
                     }
@@ -301,6 +301,10 @@ public class GoblinEnemyController : BasicRangeController
         {
             CancelMovement();
             (((GoblinSkeletonAnimation)BodyAnimator)).Special2();
+        }
+        else
+        {
+            isDoingTeleport = false;
         }
     }
 
