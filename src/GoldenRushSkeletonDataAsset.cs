@@ -210,7 +210,7 @@ public class ResourcesLazyAttachmentLoader : AttachmentLoader
         ret.V2 = 1 - (((float)spriteData.y + spriteData.height) / heightAtlas);
         ret.Rotate = false;
         ret.OffsetX = spriteData.paddingLeft;
-        ret.OffsetY = spriteData.paddingTop;
+        ret.OffsetY = spriteData.paddingBottom;
         ret.Width = spriteData.width;
         ret.Height = spriteData.height;
         // Original size adds the trimmed padding back, e.g. width 128 with 4 left and 4 right
