@@ -14,7 +14,10 @@ public class HeroCampaignInfo
         {
             Dictionary<string,object> serializedObj = new Dictionary<string, object>();
             serializedObj["IsAccomplished"] = IsAccomplished;
-            serializedObj["LastAccomplishedDateTime"] = LastAccomplishedDateTime.ToString();
+            // Stored in server clock time, matching the conversion done in Deserialize.
+            DateTime storedDateTime = LastAccomplishedDateTime == DateTime.MinValue ? LastAccomplishedDateTime :
+                LastAccomplishedDateTime + (Connection.ConnectionManager.Instance.GetServerTime() - DateTime.Now);
+            serializedObj["LastAccomplishedDateTime"] = storedDateTime.ToString();
             return serializedObj;
         }
 
@@ -218,6 +221,11 @@ public class HeroCampaignInfo
                 return false;
             }
             MissionsDB.MissionInfo mission = MissionsDB.Instance.GetMissionInfo(progressPair.Key);
+            if (mission == null)
+            {
+                Debug.LogWarning("Mission '" + progressPair.Key + "' not found in DB! (skipped)");
+                continue;
+            }
 
             // Every key, dungeon entries included, is looked up as a mission id; its GameType
             // decides which collection receives the entry.
