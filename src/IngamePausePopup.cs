@@ -60,7 +60,10 @@ public class IngamePausePopup : MonoBehaviour
 		Connection.ConnectionManager.Instance.LogEvent("Mission", "MissionSettingsRetire", GameLoader.CurrentMissionData.MissionId);
 
 		gameObject.SetActive(false);
-		AudioManager.Instance.StopMusic();
+		if (AudioManager.Instance)
+		{
+			AudioManager.Instance.StopMusic();
+		}
 
 		GameLoader.Game.GiveUp();
 	}
