@@ -54,13 +54,13 @@ public class LightningFromHeavenEffect : OneShotEffect
             foreach (var rawTarget in rawTargets)
             {
                 // Any collider carrying a hero controller is skipped, whoever sent the strike. A
-                // unit with several colliders can be listed, and hit, more than once.
+                // unit with several colliders is listed, and hit, only once.
                 if (rawTarget.GetComponent<BaseHeroController>())
                 {
                     continue;
                 }
                 var damageData = rawTarget.GetComponent<BaseUnitController>();
-                if (damageData != null)
+                if (damageData != null && !targets.Contains(damageData))
                 {
                     targets.Add(damageData);
                 }
