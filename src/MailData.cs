@@ -35,7 +35,7 @@ public class MailData
     {
         mail_id = data["mail_id"].Value<long>();    //Unique id in data base
         // The sender is optional and stays null when absent.
-        if (data["sender"] != null)
+        if (data["sender"] != null && data["sender"].Type != JTokenType.Null)
         {
             sender = new MailSender(data["sender"]);
         }
