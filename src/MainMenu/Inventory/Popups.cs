@@ -242,12 +242,12 @@ public class PopupWindowManager : MonoBehaviourExt
 			{
 				oPopupClosed.Invoke();
 			}
-			// Destroy takes the ShopPanel component, not its GameObject, so the panel object stays
-			// in the scene; the null check on shopPanelInstance then sees a destroyed component
-			// and the next ShowShop instantiates another prefab.
+			// Destroy takes the panel's GameObject, so the panel leaves the scene; the null check
+			// on shopPanelInstance then sees a destroyed component and the next ShowShop
+			// instantiates another prefab.
 			if(shopPanelInstance && context.DestroyShopOnClose)
 			{
-				Destroy(shopPanelInstance);
+				Destroy(shopPanelInstance.gameObject);
 			}
 		}));
 	}
