@@ -106,9 +106,10 @@ public class MainMenuBlacksmithPanel : MainMenuPanelBase
 		// when they have no item to pass.
 		curContainer.SelectItemWithGuid(itemToUseGuid);		
 		inSwitchTransition = false;
-		curContainerType = typeForSwitch;
+		curContainerType = type;
 		// Cleared at the end so Update does not start the same switch again.
-		typeForSwitch = ContainerType.None;
+		if (typeForSwitch == type && itemForSwitch == itemToUseGuid)
+			typeForSwitch = ContainerType.None;
 	}
 		
 	private BlacksmithContainer GetContainer(ContainerType type)
