@@ -63,9 +63,9 @@ public class MainMenuRightPanel : MonoBehaviour
 		
 		bool hasNewMail = NavigationPanel.Instance.Mail.HasNewMail();
 		bool hasBtnDailyRewardsNotify = false;
-		bool hasBtnFriendsNotify = false;
+		bool hasBtnFriendsNotify = PlayerInfo.ActiveHero.HasFriendInvitions();
 
-		bool hasBtnAchievementsNotify = PlayerInfo.ActiveHero.HasFriendInvitions();
+		bool hasBtnAchievementsNotify = false;
 		AchievementsNewIndicator.SetActive(hasBtnAchievementsNotify);
 
 		MailsNewIndicator.SetActive(hasNewMail);
