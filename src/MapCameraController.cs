@@ -134,7 +134,7 @@ public class MapCameraController : MonoBehaviourExt
 	{
 	  curTime += Time.deltaTime;
 	  // k runs from 0 to 1 over animTime; e.g. animTime 0.5 and curTime 0.25 give k 0.5.
-	  float k = Mathf.InverseLerp(0, animTime, curTime);
+	  float k = animTime > 0f ? Mathf.InverseLerp(0, animTime, curTime) : 1f;
 	  WorldCamera.transform.position = startPos + path * k;
 	  // Rotation is reset to the start each frame, then SetZoom re-aims it with LookAt.
 	  WorldCamera.transform.rotation = startRot;
