@@ -102,6 +102,8 @@ namespace Miscellaneous.Scripts.Input
             }
             else
             {
+                if (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer)
+                    ProcessingMouse();
                 ProcessingTouches();
 
                 RemoveOutdatedPossibleDoubleTapManipulators();
