@@ -152,6 +152,7 @@ public class NavigationPanel : MonoBehaviour
         int tier = MainMenuMapLoader.Instance.CurrentTierIndex;
         if (missionInfo.Tier != tier)
         {
+            ShowPanel(PanelId.TierMap);
             missionRoutine = GoToMissionRoutine(missionInfo.Tier, MissionId);
             StartCoroutine(missionRoutine);
         }
