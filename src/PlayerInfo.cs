@@ -96,15 +96,14 @@ public class PlayerInfo
 	public string GetNearestActiveDiscount()
 	{
 		DateTime now = DateTime.Now;
-		DateTime nearest = now;
+		DateTime nearest = DateTime.MaxValue;
 		string chosen = null;
 
 		foreach (var pair in ActiveDiscounts)
 		{
-			// Because nearest starts at now, only future expiries count, and of those the one
-			// furthest away wins. Returns null when every discount has expired or the dictionary
-			// is empty.
-			if (pair.Value > nearest && pair.Value > now)
+			// Only future expiries count, and of those the one expiring soonest wins. Returns null
+			// when every discount has expired or the dictionary is empty.
+			if (pair.Value < nearest && pair.Value > now)
 			{
 				nearest = pair.Value;
 				chosen = pair.Key;
