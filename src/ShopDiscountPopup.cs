@@ -48,9 +48,8 @@ public class ShopDiscountPopup : MonoBehaviour
 		foreach( KeyValuePair<string, DateTime> discountPair in PlayerInfo.Instance.ActiveDiscounts )
 		{
 			ItemsDB.ShopDiscountInfo discountInfo = ItemsDB.GetShopDiscountInfo( discountPair.Key );
-			// GetShopDiscountInfo is not null-checked here, unlike in GetActiveDiscountToShow, so
-			// an active discount id unknown to ItemsDB reaches this comparison.
-			if( discountInfo.ShopItemId == shopItemId && discountPair.Value > DateTime.Now )
+			// An active discount id unknown to ItemsDB is skipped, as in GetActiveDiscountToShow.
+			if( discountInfo != null && discountInfo.ShopItemId == shopItemId && discountPair.Value > DateTime.Now )
 			{
 				if( activeDiscount == null || maxWeight < discountInfo.Weight )
 				{
