@@ -392,6 +392,7 @@ public static class StatsDB
         }
 
         Dictionary<string, int> headers = CsvReader.ReadHeaders(_hstatscsv);
+        ExperienceLvl = null;
 
         for (int i = _hstatscsv.GetLength(1) - 1; i >= 1; --i)
         {
@@ -585,8 +586,8 @@ public static class StatsDB
 
         return
             (constCoefs.Length > talentLvl ? constCoefs[talentLvl] : constCoefs[constCoefs.Length - 1]) +
-            (healthCoefs.Length > talentLvl ? healthCoefs[talentLvl] : healthCoefs[healthCoefs.Length - 1]) * atkFactor +
-            (atkCoefs.Length > talentLvl ? atkCoefs[talentLvl] : atkCoefs[atkCoefs.Length - 1]) * hpFactor;
+            (healthCoefs.Length > talentLvl ? healthCoefs[talentLvl] : healthCoefs[healthCoefs.Length - 1]) * hpFactor +
+            (atkCoefs.Length > talentLvl ? atkCoefs[talentLvl] : atkCoefs[atkCoefs.Length - 1]) * atkFactor;
     }
 
 }
