@@ -100,8 +100,9 @@ namespace StoryTailing
             }
             else //prepare dialog for skip
             {
-                // The pending timer is cancelled so the same message is not started twice.
+                // The pending timer and any queued step are cancelled so the same message is not started twice.
                 timerHoldMessage = -1f;
+                proccess = null;
                 StartCoroutine(ShowNext());
             }
         }
