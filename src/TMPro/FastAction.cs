@@ -38,12 +38,13 @@ namespace TMPro
 		}
 
 		public void Call() {
-			// Walks from First in insertion order and reads Next only after each call. An empty
-			// list calls nothing.
+			// Walks from First in insertion order and reads Next after each call, or the node that
+			// followed before the call if the current one was removed. An empty list calls nothing.
 			LinkedListNode<Action> current = delegates.First;
 			while (current != null) {
+				LinkedListNode<Action> next = current.Next;
 				current.Value();
-				current = current.Next;
+				current = current.List != null ? current.Next : next;
 			}
 
 
@@ -75,8 +76,9 @@ namespace TMPro
 		public void Call(A a) {
 			LinkedListNode<Action<A>> current = delegates.First;
 			while (current != null) {
+				LinkedListNode<Action<A>> next = current.Next;
 				current.Value(a);
-				current = current.Next;
+				current = current.List != null ? current.Next : next;
 			}
 		
 		
@@ -108,8 +110,9 @@ namespace TMPro
 		public void Call(A a, B b) {
 			LinkedListNode<Action<A,B>> current = delegates.First;
 			while (current != null) {
+				LinkedListNode<Action<A,B>> next = current.Next;
 				current.Value(a,b);
-				current = current.Next;
+				current = current.List != null ? current.Next : next;
 			}
 			
 			
@@ -141,8 +144,9 @@ namespace TMPro
 		public void Call(A a, B b, C c) {
 			LinkedListNode<Action<A,B,C>> current = delegates.First;
 			while (current != null) {
+				LinkedListNode<Action<A,B,C>> next = current.Next;
 				current.Value(a,b,c);
-				current = current.Next;
+				current = current.List != null ? current.Next : next;
 			}
 			
 			
