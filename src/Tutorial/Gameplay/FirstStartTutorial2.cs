@@ -198,6 +198,12 @@ namespace Tutorial.Gameplay
                 {
                     break;
                 }
+                if (IsSkipped)
+                {
+                    ConnectionManager.Instance.LogEvent("Tutorial", "GPTutorSkip", "Welcome Mission");
+                    yield return TutorialDone();
+                    yield break;
+                }
                 yield return CoroutineContinue;
             }
 
