@@ -45,6 +45,7 @@ namespace Tutorial
             if (IsSkipped)
             {
                 ConnectionManager.Instance.LogEvent("Tutorial", "GPTutorSkip", "Inventory");
+                Miscellaneous.Scripts.Input.InputManager.Instance.DisableInput = false;
                 yield return FinishTutorial(MenuTotorials.Inventory);
                 yield break;
             }
