@@ -26,6 +26,7 @@ namespace Tutorial
             }
             // Holds the state until the mission details window closes or skip is pressed.
             yield return WaitCondition.While(() => NavigationPanel.Instance.PanelTierMap.IsDetailsWindowShow && !IsSkipped);
+            SwitchMask(Mask.SurvivalMission, false);
         }
     }
 }
