@@ -35,6 +35,7 @@ namespace Tutorial
             if (IsSkipped)
             {
                 ConnectionManager.Instance.LogEvent("Tutorial", "GPTutorSkip", "Trainer", 0);
+                InputManager.Instance.DisableInput = false;
                 yield return FinishTutorial(MenuTotorials.Trainer);
                 yield break;
             }
@@ -104,7 +105,7 @@ namespace Tutorial
 
             FadeOutScreen.Instance.Hide();
 
-            // Input is re-enabled here and nowhere else in this state.
+            // Input is re-enabled here, or in the first-step skip branch above.
             InputManager.Instance.DisableInput = false;
 
             if (IsSkipped)
