@@ -117,7 +117,7 @@ namespace Tutorial
             // In the right or top tenth of the viewport, the arrow flips inward. For example, a
             // child at (0.95, 0.95) gets scale (-1,1,1) and a 90 degree rotation. A child at (0.5,
             // 0.95) gets -90 degrees.
-            Vector2 viewPortPosition = uiCamera.WorldToViewportPoint(MessagePopupAnchor.InverseTransformPoint(targetView.position));
+            Vector2 viewPortPosition = uiCamera.WorldToViewportPoint(targetView.position);
             if (viewPortPosition.x > 0.9f)
             {
                 TargetArrow.transform.localScale = new Vector3(-1f, 1f, 1f);
