@@ -131,7 +131,7 @@ namespace Tutorial
             {
                 if (registeredTutorial == null)
                 {
-                    return true;
+                    return typeof(T) == referenceTutorial.GetType();
                 }
 
                 if (registeredTutorial.GetType() == referenceTutorial.GetType())
