@@ -45,6 +45,7 @@ namespace Tutorial
 
             if (IsSkipped)
             {
+                Miscellaneous.Scripts.Input.InputManager.Instance.DisableInput = false;
                 ConnectionManager.Instance.LogEvent("Tutorial", "GPTutorSkip", "Upgrade");
                 yield return FinishTutorial(MenuTotorials.BlackSmithUpgrade);
                 yield break;
