@@ -80,7 +80,7 @@ public class VikingHenchmanAI : BaseHenchmanAI
     {
         var viking = (VikingHeroController)Hero;
         var level = viking.vikingStats.SwordOfVengeanceLevel;
-        if (level >= 0 && level < viking.VikingEffects.SwordOfVengeance.DamageWavesRadius.Length)
+        if (level > 0 && level <= viking.VikingEffects.SwordOfVengeance.DamageWavesRadius.Length)
         {
             return viking.VikingEffects.SwordOfVengeance.DamageWavesRadius[level - 1];
         }
@@ -156,7 +156,7 @@ public class VikingHenchmanAI : BaseHenchmanAI
         {
             var offset = TargetEnemy.Position - Hero.Position;
             var dSq = offset.sqrMagnitude;
-            if (dSq >= UseDashMinDistanceToTarget)
+            if (dSq >= UseDashMinDistanceToTarget * UseDashMinDistanceToTarget)
             {
                 // The dash direction is the raw offset to the target, including z.
                 Hero.SetDesiredDirection(offset);
