@@ -15,7 +15,7 @@ public class YetiRageStatus : CharacterStatusStatsModifier {
         Tag = RageStatusTag;
         // The first argument is the bonus minus 1. For example, a bonus of 1.5 gives 0.5.
         modifiers.Add(StatsDB.StatId.CritChance, new StatsDB.StatModifier(critChanceBonus-1.0f, 1f));
-        modifiers.Add(StatsDB.StatId.AttackSpeed, new StatsDB.StatModifier(critRateBonus, 1.0f));
+        modifiers.Add(StatsDB.StatId.AttackSpeed, new StatsDB.StatModifier(critRateBonus-1.0f, 1.0f));
 
         this.rageEffectPrefab = effectPrefab;
     }
