@@ -110,7 +110,7 @@ public class ArcherTrap : EffectPlayerBase
 
     /// <summary>
     /// Colliders without the chosen controller are dropped. A unit with several colliders on its
-    /// object is listed once per collider.
+    /// object is listed once.
     /// </summary>
     protected List<BaseUnitController> GetCorrectTargets(IEnumerable<Collider> rawTargets, bool isEnemyTarget)
     {
@@ -127,7 +127,7 @@ public class ArcherTrap : EffectPlayerBase
                 targetData = target.gameObject.GetComponent<BaseHeroController>();
             }
 
-            if (targetData != null)
+            if (targetData != null && !targets.Contains(targetData))
             {
                 targets.Add(targetData);
             }

@@ -87,8 +87,8 @@ public abstract class ExplosionEffect : OneShotEffect
                                                     ExplosionParametrs.ExplosionRadius);
             foreach (var rawTarget in rawTargets)
             {
-                // A unit with several colliders on its object is listed once per collider, and so
-                // damaged more than once.
+                // A unit with several colliders on its object is listed once per collider;
+                // GetCorrectTargets keeps it once.
                 if (rawTarget.GetComponent<BaseUnitController>() != null)
                 {
                     targets.Add(rawTarget.gameObject);
@@ -114,7 +114,7 @@ public abstract class ExplosionEffect : OneShotEffect
                 targetData = target.gameObject.GetComponent<BaseHeroController>();
             }
 
-            if (targetData && !targetData.IsDead())
+            if (targetData && !targetData.IsDead() && !targets.Contains(targetData))
             {
                 targets.Add(targetData);
             }
