@@ -2101,7 +2101,7 @@ namespace ConnectionLayer.Obsavo
 			protected override string GetRequestUrl(RemoveFriendContext context)
 			{
 				string requestUrl = string.Format("/remove_friend?player_id={0}&key={1}&revision={2}&other_player={3}&other_hero={4}&secret=", 
-				                                  Obsavo.PlayerId, Obsavo.RequestsCounter, Obsavo.ClientDataRevision, context.profile.player_id, context.profile.stats.HeroGuid);
+				                                  Obsavo.PlayerId, Obsavo.RequestsCounter, Obsavo.ClientDataRevision, context.profile.player_id, context.profile.hero_guid);
 				string url = HTTP_HOST_URL + requestUrl + Obsavo.GetSignature(requestUrl);
 				
                 return url;
@@ -2133,7 +2133,7 @@ namespace ConnectionLayer.Obsavo
 			protected override string GetRequestUrl(AddFriendContext context)
 			{
 				string requestUrl = string.Format("/add_friend?player_id={0}&key={1}&revision={2}&other_player={3}&other_hero={4}&secret=", 
-				                                  Obsavo.PlayerId, Obsavo.RequestsCounter, Obsavo.ClientDataRevision, context.profile.player_id, context.profile.stats.HeroGuid);
+				                                  Obsavo.PlayerId, Obsavo.RequestsCounter, Obsavo.ClientDataRevision, context.profile.player_id, context.profile.hero_guid);
 				string url = HTTP_HOST_URL + requestUrl + Obsavo.GetSignature(requestUrl);
 				
                 return url;
@@ -2165,7 +2165,7 @@ namespace ConnectionLayer.Obsavo
 			protected override string GetRequestUrl(FriendStatsContext context)
 			{
 				string requestUrl = string.Format("/friend_stats?player_id={0}&key={1}&revision={2}&other_player={3}&other_hero={4}&secret=", 
-				                                  Obsavo.PlayerId, Obsavo.RequestsCounter, Obsavo.ClientDataRevision, context.profile.player_id, context.profile.stats.HeroGuid);
+				                                  Obsavo.PlayerId, Obsavo.RequestsCounter, Obsavo.ClientDataRevision, context.profile.player_id, context.profile.hero_guid);
 				string url = HTTP_HOST_URL + requestUrl + Obsavo.GetSignature(requestUrl);
 				
                 return url;
@@ -2181,7 +2181,7 @@ namespace ConnectionLayer.Obsavo
 			protected override string GetRequestUrl(SendEnergyContext context)
 			{
 				string requestUrl = string.Format("/send_energy?player_id={0}&key={1}&revision={2}&other_player={3}&other_hero={4}&secret=", 
-				                                  Obsavo.PlayerId, Obsavo.RequestsCounter, Obsavo.ClientDataRevision, context.profile.player_id, context.profile.stats.HeroGuid);
+				                                  Obsavo.PlayerId, Obsavo.RequestsCounter, Obsavo.ClientDataRevision, context.profile.player_id, context.profile.hero_guid);
 				string url = HTTP_HOST_URL + requestUrl + Obsavo.GetSignature(requestUrl);
 				
                 return url;
