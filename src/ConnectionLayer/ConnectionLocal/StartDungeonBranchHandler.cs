@@ -51,7 +51,7 @@ namespace ConnectionLayer.ConnectionLocal
 
             LocalConnection.CurrentDungeonData = new GameLoader.StartDungeonData()
             {
-                DungeonGameGuid = new System.Guid().ToString(),
+                DungeonGameGuid = System.Guid.NewGuid().ToString(),
                 DungeonId = context.DungeonId,
                 BranchIdx = context.BranchIdx,
                 CurrentRoomIdx = 0,
