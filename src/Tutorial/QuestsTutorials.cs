@@ -56,6 +56,7 @@ namespace Tutorial
             // The mask, fade and info are cleared before the server round trip in TutorialDone.
             FadeOutScreen.SwitchMask(Mask.QuestButton, false);
             FadeOutScreen.Instance.Hide();
+            InputManager.Instance.DisableInput = false;
             HideInfo();
             yield return TutorialDone();
             // The quests panel opens only after the server confirms completion.
