@@ -289,7 +289,7 @@ public class BlacksmithUpgrade : BlacksmithContainerWithTable
 
             // The animation starts before the request so it runs while the answer is pending; the
             // answer settles its outcome.
-            ConnectionManager.Instance.UpgradeItem(new UpgradeItemContext(upgradingItem.ItemGuid, false, (HeroStats.ScrollType)(-1), OnUpgradeDone));
+            ConnectionManager.Instance.UpgradeItem(new UpgradeItemContext(upgradingItem.ItemGuid, false, HeroStats.ScrollTypeNone, OnUpgradeDone));
         }
     }
 
@@ -304,7 +304,7 @@ public class BlacksmithUpgrade : BlacksmithContainerWithTable
         {
             ShowProgressAnimation();
 
-            ConnectionManager.Instance.UpgradeItem(new UpgradeItemContext(upgradingItem.ItemGuid, true, (HeroStats.ScrollType)(-1), OnUpgradeDone));
+            ConnectionManager.Instance.UpgradeItem(new UpgradeItemContext(upgradingItem.ItemGuid, true, HeroStats.ScrollTypeNone, OnUpgradeDone));
         }
     }
 

@@ -367,7 +367,7 @@ public class GameResultsPopup : MonoBehaviourExt
 	{
 		if (result)
 		{
-			ItemsDB.ShopItemInfo tempItem = ItemsDB.GetShopItem("shop_survivalticket_small_pack");
+			ItemsDB.ShopItemInfo tempItem = ItemsDB.GetShopItem(ItemsDB.BuySurvivalTokenShopItemId);
 			int crystalsPrice = tempItem.CrystalsCost;
 			
 			if ( PlayerInfo.Instance.Crystals < crystalsPrice )
@@ -398,7 +398,7 @@ public class GameResultsPopup : MonoBehaviourExt
 			else
 			{
 				Connection.ConnectionManager.Instance.LogEvent("Mission", "MRNeedMoreSurvTokenBuy", CurrentMissionInfo.MissionId);
-				Connection.ConnectionManager.Instance.BuyItem(new Connection.BuyItemContext("shop_survivalticket_small_pack", OnBuySurvivalTokensComplete));
+				Connection.ConnectionManager.Instance.BuyItem(new Connection.BuyItemContext(ItemsDB.BuySurvivalTokenShopItemId, OnBuySurvivalTokensComplete));
 			}
 		}
 		else

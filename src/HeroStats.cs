@@ -1069,7 +1069,7 @@ public abstract class HeroStats : UnitStats {
 		
 		// quests
 		newHero.Quests = new Dictionary<string, Quest>();
-		foreach(KeyValuePair<string, JToken> pair in (heroData["quests"] as JObject)) {
+		foreach(KeyValuePair<string, JToken> pair in (heroData[jsonQuestsStr] as JObject)) {
 			newHero.Quests[pair.Key] = new Quest(pair.Value);
 		}
 
