@@ -149,8 +149,6 @@ public abstract class BaseHeroController : PlayersTeammate
 	/// </summary>
 	public void SetAITarget(BaseEnemyController targetEnemy, Vector3 targetPosition)
 	{
-		var gameObject = base.gameObject;
-
 		BaseHenchmanAI henchmanAIScript = gameObject.GetComponent<BaseHenchmanAI>();
 		if(henchmanAIScript)
 		{
@@ -166,8 +164,6 @@ public abstract class BaseHeroController : PlayersTeammate
 
 	public void OnEnemyTeleported(BaseEnemyController enemy)
 	{
-		var gameObject = base.gameObject;
-		
 		BaseHenchmanAI henchmanAIScript = gameObject.GetComponent<BaseHenchmanAI>();
 		if (henchmanAIScript)
 		{
@@ -183,8 +179,6 @@ public abstract class BaseHeroController : PlayersTeammate
 
 	public void ResetAITarget()
 	{
-		var gameObject = base.gameObject;
-		
 		BaseHenchmanAI henchmanAIScript = gameObject.GetComponent<BaseHenchmanAI>();
 		if(henchmanAIScript)
 		{

@@ -44,8 +44,8 @@ public class CutsceneBubble : MonoBehaviour
 		get
 		{
 			UIRoot root = NGUITools.FindInParents<UIRoot>(gameObject);
-			float pixelSize = (float) root.activeHeight / (float) NGUITools.screenSize.y;
-			return Mathf.Ceil((float) NGUITools.screenSize.x * pixelSize);
+			float pixelSize = (float) root.activeHeight / NGUITools.screenSize.y;
+			return Mathf.Ceil(NGUITools.screenSize.x * pixelSize);
 		}
 	}
 

@@ -159,7 +159,7 @@ public class CutsceneDirector : MonoBehaviour
     /// </summary>
     protected CutsceneActorHero AttachPlayerHero(bool auto = true)
     {
-        GameObject playerHeroGo = (GameObject) GameLoader.Game.SpawnedPlayer.gameObject;
+        GameObject playerHeroGo = GameLoader.Game.SpawnedPlayer.gameObject;
         if(playerHeroGo.GetComponent<CutsceneActorHero>())
         {
             Debug.LogError("Player's hero actor is already attached!");

@@ -119,9 +119,7 @@ public class EnemySpawnController : MonoBehaviour
 		}
 		// The count is also decremented in automatic mode, where it is ignored.
 		needWaveCount--;
-		List<PackInfo> list = packsToSpawn;
-		int num = nextWaveIndex++;
-		PackInfo packInfo = list[num];
+		PackInfo packInfo = packsToSpawn[nextWaveIndex++];
 		nextWaveMaxDelay = ((packInfo.MaxTime > 0f) ? packInfo.MaxTime : (-1f));
 		// The kill threshold accumulates across waves: previous threshold plus the previous pack's
 		// MinEnemies plus this pack's surplus. Example: pack A (5 members, MinEnemies 2) sets it
@@ -139,12 +137,11 @@ public class EnemySpawnController : MonoBehaviour
 	{
 		isSpawnerExists = false;
 		List<SpawnerInfo> list = new List<SpawnerInfo>(member.SpawnersIds.Length);
-		string[] spawnersIds = member.SpawnersIds;
-		foreach (string text in spawnersIds)
+		foreach (string text in member.SpawnersIds)
 		{
 			foreach (SpawnerInfo spawner in spawners)
 			{
-				if (!(spawner.Name == text))
+				if (spawner.Name != text)
 				{
 					continue;
 				}

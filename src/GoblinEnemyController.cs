@@ -440,7 +440,7 @@ public class GoblinEnemyController : BasicRangeController
         // The illusion has the caster's level and skin and spawns with no delay.
         var pack = new MissionsDB.PackMember() { EnemyId = IllusionEnemyId, Level = goblinStats.Level, SpawnDelaySeconds = 0, SkinName = BodyAnimator.SkinName };
 
-        BaseEnemyController newIllusion = GameLoader.Game.EnemySpawner.SpawnEnemy(pack, null, position) as BaseEnemyController;
+        BaseEnemyController newIllusion = GameLoader.Game.EnemySpawner.SpawnEnemy(pack, null, position);
         {
             if(newIllusion)
             {

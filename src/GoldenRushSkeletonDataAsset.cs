@@ -230,12 +230,9 @@ public class ResourcesLazyAttachmentLoader : AttachmentLoader
         if (casheSkinSettings.TryGetValue(skin.Name, out ret))
             return ret;
 
-        string skeletonResourcesPath = this.skeletonResourcesPath;
-        string skinName = skin.Name;
-
         // The skin name is both folder and asset name, e.g. root "Heroes/Knight" with skin "red"
         // gives "Heroes/Knight/red/red".
-        string path = String.Format("{0}/{1}/{1}", skeletonResourcesPath, skinName);
+        string path = String.Format("{0}/{1}/{1}", skeletonResourcesPath, skin.Name);
 
         GameObject gameObject = (GameObject)Resources.Load(path);
         // Misses are not cached, so a missing skin is looked up in Resources again on every

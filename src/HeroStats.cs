@@ -1008,7 +1008,7 @@ public abstract class HeroStats : UnitStats {
 			newHero.Talants[i] = (int)talants[i];
 		}
 
-		var equipmentData = Json.Deserialize(new System.IO.StringReader((string)heroData[jsonEquipmentDataString].ToString())) as Dictionary<string, object>;
+		var equipmentData = Json.Deserialize(new System.IO.StringReader(heroData[jsonEquipmentDataString].ToString())) as Dictionary<string, object>;
 		newHero.equipment.Deserialize(equipmentData);
 		newHero.UpdateStats();
 		
@@ -1061,10 +1061,10 @@ public abstract class HeroStats : UnitStats {
 			}
 		}
 		
-		var equipmentData = Json.Deserialize(new System.IO.StringReader((string)heroData[jsonEquipmentDataString].ToString())) as Dictionary<string, object>;
+		var equipmentData = Json.Deserialize(new System.IO.StringReader(heroData[jsonEquipmentDataString].ToString())) as Dictionary<string, object>;
 		newHero.equipment.Deserialize(equipmentData);
 		
-		var campaignData = Json.Deserialize(new System.IO.StringReader((string)heroData[jsonCampaignProgressDataString].ToString())) as Dictionary<string, object>;
+		var campaignData = Json.Deserialize(new System.IO.StringReader(heroData[jsonCampaignProgressDataString].ToString())) as Dictionary<string, object>;
 		newHero.CampaignInfo.Deserialize(campaignData);
 		
 		// quests
@@ -1086,7 +1086,7 @@ public abstract class HeroStats : UnitStats {
 				// Friend ids come from a two-level map, outer key then inner key, packed into one
 				// long by MakeId. Mail keys are parsed straight to long.
 				newHero.Friends[Utility.MakeId(Convert.ToInt32(part.Key), Convert.ToInt32(friend.Key))] = 
-					(FriendState)Utility.EnumFromString<FriendState>((string)friend.Value, FriendState.unknown);
+					Utility.EnumFromString<FriendState>((string)friend.Value, FriendState.unknown);
 			}
 		}
 
