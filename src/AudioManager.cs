@@ -121,18 +121,17 @@ public class AudioManager : MonoBehaviourExt
   {
     List<AudioClip> newMusicList = UISoundList.MusicList.GetAudioClips();
 
-    // Restarts only when the lists differ in length or in contents. The flag named equal is true
-    // when a difference is found.
+    // Restarts only when the lists differ in length or in contents.
     if (CurrentMusicList != null && newMusicList != null && CurrentMusicList.Count == newMusicList.Count) {
-      bool equal = false;
+      bool differs = false;
       foreach (AudioClip a in newMusicList) {
         if (!CurrentMusicList.Contains(a)) {
-          equal = true;
+          differs = true;
           break;
         }
       }
 
-      if (!equal) {
+      if (!differs) {
         return;
       }
     }

@@ -94,8 +94,8 @@ public class AzmadeaController : BaseBossController
 
 		// Keeps the runaway side matching the side the boss is already on, so it never runs
 		// through the target to reach the far point.
-		var azmadea2target = Position - Target.Position;
-		if (Mathf.Sign(azmadea2target.x) != Mathf.Sign(runawayDirection.x))
+		var target2azmadea = Position - Target.Position;
+		if (Mathf.Sign(target2azmadea.x) != Mathf.Sign(runawayDirection.x))
 			runawayDirection *= -1;
 		var desiredPosition = Target.Position + (runawayDirection * RunawaySafatyDistance);
 

@@ -350,9 +350,9 @@ public abstract class BaseEnemyController : BaseUnitController
 
     public override float Healing(float healValue)
     {
-        var fact = base.Healing(healValue);
+        var healed = base.Healing(healValue);
         // The heal effect plays only when some health was actually restored.
-        if (fact > float.Epsilon)
+        if (healed > float.Epsilon)
         {
             EffectsManager.PlayEffect(
                 EffectsManager.Instance.CommonEffects.HealEnemy,
@@ -360,7 +360,7 @@ public abstract class BaseEnemyController : BaseUnitController
                 new OneShotEffect.EffectParams(TurnedRight));
         }
 
-        return fact;
+        return healed;
     }
 
     public override void onDie()

@@ -42,26 +42,26 @@ public abstract class BaseItemSlot : MonoBehaviourExt
 
     protected virtual void Update()
     {
-        string si = ObservedItemId;
+        string itemId = ObservedItemId;
 
         // The icon changes only when the id changes. A different count or level under the same id
         // keeps the icon, and the labels are updated every frame below.
-        if (cachedItemId != si)
+        if (cachedItemId != itemId)
         {
-            cachedItemId = si;
+            cachedItemId = itemId;
 
             // Without an IconAnchor the id is still cached, so no icon is built later for that
             // same id.
             if (IconAnchor != null)
             {
-                if (string.IsNullOrEmpty(si))
+                if (string.IsNullOrEmpty(itemId))
                 {
                     Destroy(itemView);
                     SetEmptyView(true);
                 }
                 else
                 {
-                    SetView(si);
+                    SetView(itemId);
                 }
             }
         }
@@ -102,11 +102,11 @@ public abstract class BaseItemSlot : MonoBehaviourExt
     {
         if (CountLabel != null)
         {
-            int c = ObservedItemCount;
+            int count = ObservedItemCount;
             // A count of 1 or less hides the label.
-            if (c > 1)
+            if (count > 1)
             {
-                CountLabel.text = c.ToString();
+                CountLabel.text = count.ToString();
                 CountLabel.gameObject.SetActive(true);
             }
             else
@@ -117,11 +117,11 @@ public abstract class BaseItemSlot : MonoBehaviourExt
 
         if (LevelLabel != null)
         {
-            int l = ObservedItemLevel;
-            if (l > 0)
+            int level = ObservedItemLevel;
+            if (level > 0)
             {
                 // A level of 3 shows "+3". Level 0 hides the label.
-                LevelLabel.text = "+" + l.ToString();
+                LevelLabel.text = "+" + level.ToString();
                 LevelLabel.gameObject.SetActive(true);
             }
             else

@@ -131,19 +131,19 @@ public class BlacksmithUpgrade : BlacksmithContainerWithTable
 
         if (upgradingItem != null && upgradingItem.IsUpgradeable)
         {
-            ItemsDB.UpgradeSettings mergeSettings = upgradingItem != null ? ItemsDB.GetUpgradeSettings(upgradingItem.Level) : null;
+            ItemsDB.UpgradeSettings upgradeSettings = upgradingItem != null ? ItemsDB.GetUpgradeSettings(upgradingItem.Level) : null;
             // Each currency button is shown only for a positive cost, the same rule the gold check
             // applies.
-            CristallsButton.gameObject.SetActive(mergeSettings.Crystals > 0);
-            CristallsCostLabel.text = mergeSettings.Crystals.ToString(CultureInfo.InvariantCulture);
-            int itemCost = mergeSettings.Gold[upgradingItem.Rarity];
+            CristallsButton.gameObject.SetActive(upgradeSettings.Crystals > 0);
+            CristallsCostLabel.text = upgradeSettings.Crystals.ToString(CultureInfo.InvariantCulture);
+            int itemCost = upgradeSettings.Gold[upgradingItem.Rarity];
             GoldButton.gameObject.SetActive(itemCost > 0);
             // Chance is a fraction; for example 0.35 is shown as 35 in the localized text.
-            GoldChanceLabel.text = string.Format(Localization.LocalizedString("UI_BLACKSMITH_UPGRADE_ITEM_SUCCESS_CHANCE"), mergeSettings.Chance * 100f);
+            GoldChanceLabel.text = string.Format(Localization.LocalizedString("UI_BLACKSMITH_UPGRADE_ITEM_SUCCESS_CHANCE"), upgradeSettings.Chance * 100f);
             GoldCostLabel.text = itemCost.ToString(CultureInfo.InvariantCulture);
 
-            ResourceItemData smallestRes = ItemsDB.GetResourceItemData(mergeSettings.ResourceRarity);
-            ResourcesSlot.Init(new ResourceInfoSlotAdapter(smallestRes, mergeSettings.ResourceCount));
+            ResourceItemData smallestRes = ItemsDB.GetResourceItemData(upgradeSettings.ResourceRarity);
+            ResourcesSlot.Init(new ResourceInfoSlotAdapter(smallestRes, upgradeSettings.ResourceCount));
 
 
             // Preview of the result: a copy of the item, one level higher, shown next to the

@@ -27,8 +27,8 @@ public class ChooseAvatarPopup: MonoBehaviour
     //Init icons for choose
     private void Init()
     {
-        HeroStats playerInfo = PlayerInfo.ActiveHero;
-        string[] arrayIcons = AllIcons[playerInfo.HeroId];
+        HeroStats activeHero = PlayerInfo.ActiveHero;
+        string[] arrayIcons = AllIcons[activeHero.HeroId];
 
         for (int i = 0, count = this.Icons.Length; i < count; i++)
         {
@@ -41,10 +41,10 @@ public class ChooseAvatarPopup: MonoBehaviour
             }
 
             this.Icons[i].gameObject.SetActive(true);
-            HeroStats.LoadIcon(playerInfo.HeroId, arrayIcons[i], this.Icons[i].IconRoot);
+            HeroStats.LoadIcon(activeHero.HeroId, arrayIcons[i], this.Icons[i].IconRoot);
             UIToggle toggle = this.Icons[i].GetComponent<UIToggle>();
             // The toggle whose id matches the hero's current icon starts selected.
-            toggle.value = arrayIcons[i] == playerInfo.IconId;
+            toggle.value = arrayIcons[i] == activeHero.IconId;
         }
 
     }

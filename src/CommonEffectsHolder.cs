@@ -46,9 +46,9 @@ public class CommonEffectsHolder : BaseEffectsHolder
 		MissionDefeat.AddToCache();
 		ShieldUpStatus.AddToCache();
 		BlockHit.AddToCache();
-		foreach (var bl in BloodDrops)
+		foreach (var bloodDrop in BloodDrops)
 		{
-			bl.AddToCache();
+			bloodDrop.AddToCache();
 		}	
 	}
 }

@@ -44,13 +44,13 @@ public static class CsvReader
             return csvFile;
         }
 
-        var csvFile2 = Resources.Load<TextAsset>(GetEmbeddedAssetPath(assetName));
-        if (!csvFile2)
+        var embeddedAsset = Resources.Load<TextAsset>(GetEmbeddedAssetPath(assetName));
+        if (!embeddedAsset)
         {
             Debug.LogError("Setting resource '" + assetName + "' not found at path " + GetEmbeddedAssetPath(assetName) + "!");
             return null;
         }
-        return csvFile2.text;
+        return embeddedAsset.text;
     }
 
     /// <summary>

@@ -55,11 +55,11 @@ public class CutsceneBubble : MonoBehaviour
 	/// </summary>
 	private Vector2 GetScreenPosition(Vector3 worldPosition)
 	{
-		Vector2 vTempPos = (Vector2) Camera.main.WorldToViewportPoint(worldPosition);
+		Vector2 viewportPos = (Vector2) Camera.main.WorldToViewportPoint(worldPosition);
 		
 		Camera cam = NGUITools.FindCameraForLayer(gameObject.layer);
-		Vector3 vScreenPos = cam.ViewportToWorldPoint(vTempPos);
-		return transform.parent.InverseTransformPoint(vScreenPos);
+		Vector3 uiWorldPos = cam.ViewportToWorldPoint(viewportPos);
+		return transform.parent.InverseTransformPoint(uiWorldPos);
 	}
 
 	/// <summary>
@@ -85,7 +85,7 @@ public class CutsceneBubble : MonoBehaviour
 		float rightRectLeftBound = targetRightAligned - textHalfWidth;
 		float rightRectRightBound = targetRightAligned + textHalfWidth;
 
-		bool flipX;
+		bool rightAligned;
 		
 		// For a target right of centre, the right-aligned box is used if it fits or if the
 		// left-aligned one runs past the left edge. For a target left of centre, the same test is
@@ -94,13 +94,13 @@ public class CutsceneBubble : MonoBehaviour
 		{
 			if (rightRectRightBound < borderRight || leftRectLeftBound < -borderRight)
 			{
-				flipX = true;
+				rightAligned = true;
 				rightRectRightBound = Mathf.Min(rightRectRightBound, borderRight);
 				targetRightAligned = rightRectRightBound - textHalfWidth;
 			}
 			else
 			{
-				flipX = false;
+				rightAligned = false;
 				leftRectRightBound = Mathf.Min(leftRectRightBound, borderRight);
 				targetLeftAligned = leftRectRightBound - textHalfWidth;
 			}
@@ -109,22 +109,22 @@ public class CutsceneBubble : MonoBehaviour
 		{
 			if (leftRectLeftBound > -borderRight || rightRectRightBound > borderRight)
 			{
-				flipX = false;
+				rightAligned = false;
 				leftRectLeftBound = Mathf.Max(leftRectLeftBound, -borderRight);
 				targetLeftAligned = leftRectLeftBound + textHalfWidth;
 			}
 			else
 			{
-				flipX = true;
+				rightAligned = true;
 				rightRectLeftBound = Mathf.Max(rightRectLeftBound, -borderRight);
 				targetRightAligned = rightRectLeftBound + textHalfWidth;
 			}
 		}
 
-		// A true flipX leaves the sprite as drawn; false mirrors it horizontally.
-		BubbleBack.flip = (flipX ? UIBasicSprite.Flip.Nothing : UIBasicSprite.Flip.Horizontally);
+		// A true rightAligned leaves the sprite as drawn; false mirrors it horizontally.
+		BubbleBack.flip = (rightAligned ? UIBasicSprite.Flip.Nothing : UIBasicSprite.Flip.Horizontally);
 		// Only x is adjusted; y follows the target as is.
-		BubbleText.transform.localPosition = new Vector3 (flipX ? targetRightAligned : targetLeftAligned, targetPosition.y, 0);
+		BubbleText.transform.localPosition = new Vector3 (rightAligned ? targetRightAligned : targetLeftAligned, targetPosition.y, 0);
 	}
 
 	void Update()

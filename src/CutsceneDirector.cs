@@ -137,8 +137,8 @@ public class CutsceneDirector : MonoBehaviour
     protected IEnumerator ShowBubbleMessageForSeconds(string message, Transform targetAnchor, Vector3 targetOffset, bool followTarget, float duration, CutsceneBubble oldBubble = null)
     {
         var bubble = ShowBubbleMessage(message, targetAnchor, targetOffset, followTarget, oldBubble);
-        var t = Time.timeSinceLevelLoad;
-        while (Time.timeSinceLevelLoad < t + duration)
+        var startTime = Time.timeSinceLevelLoad;
+        while (Time.timeSinceLevelLoad < startTime + duration)
         {
             yield return 0;
         }
@@ -165,26 +165,26 @@ public class CutsceneDirector : MonoBehaviour
             Debug.LogError("Player's hero actor is already attached!");
             return playerHeroGo.GetComponent<CutsceneActorHero>();
         }
-        CutsceneActorHero animatorActor = playerHeroGo.AddComponent<CutsceneActorHero>();
-        animatorActor.Attach();
+        CutsceneActorHero heroActor = playerHeroGo.AddComponent<CutsceneActorHero>();
+        heroActor.Attach();
         if(auto)
         {
             // With auto false the caller owns the actor, and FreeAllActors will not destroy it.
-            AttachedActors.Add(animatorActor);
+            AttachedActors.Add(heroActor);
         }
-        return animatorActor;
+        return heroActor;
     }
 
     protected CutsceneActorBase SpawnActor(GameObject prefab, Vector3 position, Quaternion rotation, bool auto = true)
     {
-        GameObject heroGo =(GameObject) Instantiate(prefab, position, rotation);
-        CutsceneActorBase animatorActor = heroGo.GetComponent<CutsceneActorBase>();
-        animatorActor.Attach();
+        GameObject actorGo =(GameObject) Instantiate(prefab, position, rotation);
+        CutsceneActorBase actor = actorGo.GetComponent<CutsceneActorBase>();
+        actor.Attach();
         if (auto)
         {
-            AttachedActors.Add(animatorActor);
+            AttachedActors.Add(actor);
         }
-        return animatorActor;
+        return actor;
     }
 
     protected CutsceneActorEnemy SpawnEnemy(string enemyId, string skinName, int level, SpawnerInfo spawner, Vector3 spawnPositionOffset, bool excludedFromRewards = false, bool auto = true)
@@ -338,8 +338,8 @@ public class CutsceneDirector : MonoBehaviour
             var actor = hit.collider.GetComponent<CutsceneActorBase>();
             if(actor && actor.OnClick != null)
             {
-                var bounds = hit.collider.bounds.center;
-                var sqrMagnitude = (bounds - rayPoint).sqrMagnitude;
+                var colliderCenter = hit.collider.bounds.center;
+                var sqrMagnitude = (colliderCenter - rayPoint).sqrMagnitude;
                 // The actorToClick check makes sure the first candidate is taken even though
                 // minSqrDistance starts at zero.
                 if(!actorToClick || minSqrDistance > sqrMagnitude)

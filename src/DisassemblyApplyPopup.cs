@@ -108,28 +108,28 @@ public class DisassemblyApplyPopup : ModalWindow<DisassemblyApplyContext>, IItem
     /// </summary>
     private List<TType> ShuffleItems<TType>(IEnumerable<TType> sourceList)
     {
-        List<TType> result = new List<TType>();
+        List<TType> remaining = new List<TType>();
         foreach (var item in sourceList)
         {
-            result.Add(item);
+            remaining.Add(item);
         }
 
-        List<TType> res = new List<TType>();
-        for (int count = result.Count, i = 0; i < count; i++)
+        List<TType> result = new List<TType>();
+        for (int count = remaining.Count, i = 0; i < count; i++)
         {
-            int rand = UnityEngine.Random.Range(0, result.Count);
-            res.Add(result[rand]);
-            result.RemoveAt(rand);
+            int rand = UnityEngine.Random.Range(0, remaining.Count);
+            result.Add(remaining[rand]);
+            remaining.RemoveAt(rand);
         }
 
-        return res ;
+        return result ;
     }
 
     private IEnumerator StartShowAnimation()
     {
-        foreach (var obj in Questions)
+        foreach (var question in Questions)
         {
-            obj.SetActive(false);
+            question.SetActive(false);
         }
 
         foreach (var itemSlot in ItemSlots)
@@ -165,9 +165,9 @@ public class DisassemblyApplyPopup : ModalWindow<DisassemblyApplyContext>, IItem
             yield return 0;
         }
 
-        foreach (var obj in Questions)
+        foreach (var question in Questions)
         {
-            obj.SetActive(true);
+            question.SetActive(true);
         }
         yield return WaitSecond.Wait(0.2f);
 

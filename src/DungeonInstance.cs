@@ -284,14 +284,14 @@ public class DungeonInstance
         }
     }
 
-    public void HACK_SetBranchCleared(int checkpointId)
+    public void HACK_SetBranchCleared(int branchIdx)
     {
         // The counter is recomputed from the rooms by HACK_UpdateCachedValues below, so this
         // increment does not last.
         ClearedBrunchesCount++;
         foreach (var room in Rooms)
         {
-            if(room.BranchIdx == checkpointId)
+            if(room.BranchIdx == branchIdx)
                 room.IsCleared = true;
         }
         HACK_UpdateCachedValues();
@@ -378,8 +378,8 @@ public class DungeonInstance
         }
         if (CurrentState == DungeonState.Upgrading)
         {
-            var collapseTimeStr = serializedObject[jsonDungeonUpgradeFinishTimeKeyString] as string;
-            DungeonUpgradeFinishTime = DateTime.Parse(collapseTimeStr) - serverTimeDiff;
+            var upgradeFinishTimeStr = serializedObject[jsonDungeonUpgradeFinishTimeKeyString] as string;
+            DungeonUpgradeFinishTime = DateTime.Parse(upgradeFinishTimeStr) - serverTimeDiff;
         }
         else
         {
@@ -398,23 +398,23 @@ public class DungeonInstance
             {
                 var serializedRoom = serializedRooms[roomId] as Dictionary<string, object>;
                 var roomInfoId = serializedRoom[jsonRoomIdKeyString] as string;
-                var roomInfo = new Room();
-                roomInfo.RoomInfo = DungeonInfo.Rooms[roomInfoId];
-                roomInfo.RoomIdx = Utility.jsonReadInt(serializedRoom, jsonRoomIndexKeyString);
-                roomInfo.BranchIdx = Utility.jsonReadInt(serializedRoom, jsonBranchIndexKeyString);
-                roomInfo.Coords.X = Utility.jsonReadInt(serializedRoom, jsonRoomCoordsXKeyString, 0);
-                roomInfo.Coords.Y = Utility.jsonReadInt(serializedRoom, jsonRoomCoordsYKeyString, 0);
-                roomInfo.IsCleared = (bool)serializedRoom[jsonRoomClearedKeyString];
-                roomInfo.IsCheckpoint = (bool)serializedRoom[jsonRoomIsCheckpointKeyString];
-                roomInfo.IsLastRoom = (bool)serializedRoom[jsonRoomIsLastKeyString];
+                var room = new Room();
+                room.RoomInfo = DungeonInfo.Rooms[roomInfoId];
+                room.RoomIdx = Utility.jsonReadInt(serializedRoom, jsonRoomIndexKeyString);
+                room.BranchIdx = Utility.jsonReadInt(serializedRoom, jsonBranchIndexKeyString);
+                room.Coords.X = Utility.jsonReadInt(serializedRoom, jsonRoomCoordsXKeyString, 0);
+                room.Coords.Y = Utility.jsonReadInt(serializedRoom, jsonRoomCoordsYKeyString, 0);
+                room.IsCleared = (bool)serializedRoom[jsonRoomClearedKeyString];
+                room.IsCheckpoint = (bool)serializedRoom[jsonRoomIsCheckpointKeyString];
+                room.IsLastRoom = (bool)serializedRoom[jsonRoomIsLastKeyString];
                 var parentRoomId = Utility.jsonReadInt(serializedRoom, jsonParentCheckpointRoomIdxKeyString);
                 // Only parents with an index above 0 are linked, and the index must point to a
                 // room already read, since it looks into the list built so far.
                 if (parentRoomId > 0)
                 {
-                    roomInfo.ParentCheckpoint = rooms[parentRoomId];
+                    room.ParentCheckpoint = rooms[parentRoomId];
                 }
-                rooms.Add(roomInfo);
+                rooms.Add(room);
 
                 var nextRoomsDirsArray = serializedRoom[jsonNextRoomsDirsArrayKeyString] as List<object>;
                 var nextRoomsDirs = new List<Direction>(nextRoomsDirsArray.Count);

@@ -123,18 +123,18 @@ public class DungeonMapPopup : MonoBehaviour
     private GameObject AddTunnel(DungeonInstance.CellCoord coords, DungeonInstance.Direction dir)
     {
         // A direction outside the four values gives a null prefab, and Instantiate then fails.
-        GameObject ourTunnel = dir == DungeonInstance.Direction.Up ? TunnelUpPrefab : dir == DungeonInstance.Direction.Right ? TunnelRightPrefab : dir == DungeonInstance.Direction.Down ? TunnelDownPrefab : dir == DungeonInstance.Direction.Left ? TunnelLeftPrefab : null;
+        GameObject tunnelPrefab = dir == DungeonInstance.Direction.Up ? TunnelUpPrefab : dir == DungeonInstance.Direction.Right ? TunnelRightPrefab : dir == DungeonInstance.Direction.Down ? TunnelDownPrefab : dir == DungeonInstance.Direction.Left ? TunnelLeftPrefab : null;
         // Tunnels sit half a cell from the room toward the next one. A Right tunnel from (1, 0) is
         // placed at x = 1.5 * RoomsOffset.
-        Vector2 removeV = new Vector2(dir == DungeonInstance.Direction.Left ? -0.5f : dir == DungeonInstance.Direction.Right ? 0.5f : 0, dir == DungeonInstance.Direction.Down ? -0.5f : dir == DungeonInstance.Direction.Up ? 0.5f : 0);
+        Vector2 offset = new Vector2(dir == DungeonInstance.Direction.Left ? -0.5f : dir == DungeonInstance.Direction.Right ? 0.5f : 0, dir == DungeonInstance.Direction.Down ? -0.5f : dir == DungeonInstance.Direction.Up ? 0.5f : 0);
 
-        GameObject tunnel = (GameObject)Instantiate(ourTunnel);
+        GameObject tunnel = (GameObject)Instantiate(tunnelPrefab);
 
         Vector3 v = tunnel.transform.localScale;
 
         tunnel.transform.parent = MapContainer;
         tunnel.transform.localScale = v;
-        tunnel.transform.localPosition = new Vector3((coords.X + removeV.x) * RoomsOffset, (coords.Y + removeV.y) * RoomsOffset, 0);
+        tunnel.transform.localPosition = new Vector3((coords.X + offset.x) * RoomsOffset, (coords.Y + offset.y) * RoomsOffset, 0);
         return tunnel;
     }
 

@@ -25,12 +25,12 @@ public class DungeonMapRoom : MonoBehaviour
     public GameObject DisabledLastRoomIcon;
 
     private Action<int> OnClickDelegate;
-    private int CheckpointIndex;
+    private int BranchIndex;
 
     public void Init(DungeonInstance.Room room, Action<int> onClickDelegate)
     {
         // This holds the branch index. A click reports the room's branch, not the room itself.
-        CheckpointIndex = room.BranchIdx;
+        BranchIndex = room.BranchIdx;
         DifficultyLabel.text = room.RoomInfo.Difficulty.ToString();
         OnClickDelegate = onClickDelegate;
 
@@ -104,6 +104,6 @@ public class DungeonMapRoom : MonoBehaviour
     public void OnButtonClick()
     {
         if (OnClickDelegate != null)
-            OnClickDelegate(CheckpointIndex);
+            OnClickDelegate(BranchIndex);
     }
 }

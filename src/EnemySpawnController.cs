@@ -56,9 +56,9 @@ public class EnemySpawnController : MonoBehaviour
 		// spawn later.
 		packsToSpawn = GameLoader.CurrentMissionData.EnemiesPacks.Where((PackInfo x) => x.Room == roomIndex).ToList();
 		TotalEnemiesCount = 0;
-		foreach (PackInfo item in packsToSpawn)
+		foreach (PackInfo pack in packsToSpawn)
 		{
-			TotalEnemiesCount += item.Members.Count;
+			TotalEnemiesCount += pack.Members.Count;
 		}
 	}
 
@@ -136,12 +136,12 @@ public class EnemySpawnController : MonoBehaviour
 	public SpawnerInfo GetSuitableSpawner(MissionsDB.PackMember member, out bool isSpawnerExists)
 	{
 		isSpawnerExists = false;
-		List<SpawnerInfo> list = new List<SpawnerInfo>(member.SpawnersIds.Length);
-		foreach (string text in member.SpawnersIds)
+		List<SpawnerInfo> freeSpawners = new List<SpawnerInfo>(member.SpawnersIds.Length);
+		foreach (string spawnerId in member.SpawnersIds)
 		{
 			foreach (SpawnerInfo spawner in spawners)
 			{
-				if (spawner.Name != text)
+				if (spawner.Name != spawnerId)
 				{
 					continue;
 				}
@@ -150,15 +150,15 @@ public class EnemySpawnController : MonoBehaviour
 				// the same point at once.
 				if (!(spawner.LastSpawnedTime + 1f >= Time.timeSinceLevelLoad))
 				{
-					list.Add(spawner);
+					freeSpawners.Add(spawner);
 				}
 			}
 		}
-		if (list.Count == 0)
+		if (freeSpawners.Count == 0)
 		{
 			return null;
 		}
-		SpawnerInfo spawnerInfo = ((list.Count > 1) ? list[UnityEngine.Random.Range(0, list.Count)] : list[0]);
+		SpawnerInfo spawnerInfo = ((freeSpawners.Count > 1) ? freeSpawners[UnityEngine.Random.Range(0, freeSpawners.Count)] : freeSpawners[0]);
 		spawnerInfo.LastSpawnedTime = Time.timeSinceLevelLoad;
 		return spawnerInfo;
 	}
@@ -198,16 +198,16 @@ public class EnemySpawnController : MonoBehaviour
 		{
 			spawnPositionOffset += spawner.Position.position;
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(enemyPrefab, spawnPositionOffset, Quaternion.identity) as GameObject;
-		if (gameObject == null)
+		GameObject enemyObject = UnityEngine.Object.Instantiate(enemyPrefab, spawnPositionOffset, Quaternion.identity) as GameObject;
+		if (enemyObject == null)
 		{
 			Debug.LogError(string.Format("Instantiate failed enemyId: {0}", enemySetting.EnemyId));
 			return null;
 		}
-		BaseEnemyController component = gameObject.GetComponent<BaseEnemyController>();
-		InitializeSpawnedEnemy(component, enemySetting, spawner);
-		GameLoader.Game.onEnemySpawned(component);
-		return component;
+		BaseEnemyController enemy = enemyObject.GetComponent<BaseEnemyController>();
+		InitializeSpawnedEnemy(enemy, enemySetting, spawner);
+		GameLoader.Game.onEnemySpawned(enemy);
+		return enemy;
 	}
 
 	private void InitializeSpawnedEnemy(BaseEnemyController enemy, MissionsDB.PackMember enemySetting, SpawnerInfo spawner)
@@ -242,7 +242,7 @@ public class EnemySpawnController : MonoBehaviour
 		}
 		if (nextWaveIndex >= 0)
 		{
-			bool flag = GameLoader.Game.KilledEnemiesCount >= nextWaveMinMobs;
+			bool isNextWaveDue = GameLoader.Game.KilledEnemiesCount >= nextWaveMinMobs;
 			if (nextWaveMaxDelay >= 0f)
 			{
 				nextWaveMaxDelay -= Time.deltaTime;
@@ -250,12 +250,12 @@ public class EnemySpawnController : MonoBehaviour
 				// enemies have been killed.
 				if (nextWaveMaxDelay <= 0f)
 				{
-					flag = true;
+					isNextWaveDue = true;
 				}
 			}
 			// In manual mode a wave starts only while AllowStartWaves has left a positive count;
 			// StartNextWave decrements it.
-			if ((!ManualStartWaves || needWaveCount > 0) && flag)
+			if ((!ManualStartWaves || needWaveCount > 0) && isNextWaveDue)
 			{
 				StartNextWave();
 			}

@@ -7,7 +7,7 @@ public class GRAudioClip : GRAudioClipBase
   public List<AudioClip> Clips;
   public float VolumeDeviation;
   public bool ExludeLastAudioClip;
-  private readonly List<AudioClip> temp = new List<AudioClip>();
+  private readonly List<AudioClip> candidates = new List<AudioClip>();
 
   /// <summary>
   /// Returns exactly one clip. With ExludeLastAudioClip set, the previous pick is skipped unless it
@@ -21,22 +21,22 @@ public class GRAudioClip : GRAudioClipBase
     }
 
     // choose clip, but try not to play same effect twice in a row
-    temp.Clear();
+    candidates.Clear();
     foreach (AudioClip ac in Clips) {
       //exclude last audio clip if need
       if (ExludeLastAudioClip && last == ac) {
         continue;
       }
-      temp.Add(ac);
+      candidates.Add(ac);
     }
     //looks like all clips are excluded
-    if (temp.Count == 0) {
-      temp.Add(last);
+    if (candidates.Count == 0) {
+      candidates.Add(last);
     }
-    int id = Random.Range(0, temp.Count);
+    int id = Random.Range(0, candidates.Count);
 
-    last = temp[id];
-    return new List<AudioClip>() { temp[id] };
+    last = candidates[id];
+    return new List<AudioClip>() { candidates[id] };
   }
 
   public override float GetVolumeScale()

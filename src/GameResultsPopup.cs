@@ -243,10 +243,10 @@ public class GameResultsPopup : MonoBehaviourExt
 		{
 			// The bar animates from the hero's experience before the reward (current minus gained,
 			// floored at 0) up to the current value.
-			int expBarStartValue = Rewards.Experience;
+			int gainedExperience = Rewards.Experience;
 			int expBarEndValue = PlayerInfo.ActiveHero.Experience;
-			int expBarValue = Mathf.Max(0, expBarEndValue - expBarStartValue);
-			CampaignVictoryExpBar.StartAnimate(expBarValue, expBarEndValue);
+			int expBarStartValue = Mathf.Max(0, expBarEndValue - gainedExperience);
+			CampaignVictoryExpBar.StartAnimate(expBarStartValue, expBarEndValue);
 		}
 	}
 
@@ -367,8 +367,8 @@ public class GameResultsPopup : MonoBehaviourExt
 	{
 		if (result)
 		{
-			ItemsDB.ShopItemInfo tempItem = ItemsDB.GetShopItem(ItemsDB.BuySurvivalTokenShopItemId);
-			int crystalsPrice = tempItem.CrystalsCost;
+			ItemsDB.ShopItemInfo ticketsShopItem = ItemsDB.GetShopItem(ItemsDB.BuySurvivalTokenShopItemId);
+			int crystalsPrice = ticketsShopItem.CrystalsCost;
 			
 			if ( PlayerInfo.Instance.Crystals < crystalsPrice )
 			{

@@ -108,14 +108,14 @@ public class GoblinArrowEffect : ParticlesEffectBase
         // left-flying arrows.
         var arrowAngle = flyingDirectionSign * Mathf.Cos(factor * Mathf.PI) * 30f;
         // Height offset is 0 at both ends and peaks at 1 unit mid-flight, which gives the arc.
-        var venueAngle = -Mathf.Sin(factor * Mathf.PI);
+        var heightOffset = -Mathf.Sin(factor * Mathf.PI);
 
         Quaternion newRotation = Quaternion.AngleAxis(arrowAngle, new Vector3(0, 0, 1));
 
         transform.rotation = newRotation;
 
         // Position is rebuilt from the target each frame, so the arc does not accumulate drift.
-        currentPosition =  effectParams.targetPosition - targetOffsetCurrent + Vector3.up * venueAngle;
+        currentPosition =  effectParams.targetPosition - targetOffsetCurrent + Vector3.up * heightOffset;
 
         if (endTarget)
         {

@@ -5,12 +5,12 @@ using UnityEngine;
 /// </summary>
 public class GoblinPowershotArrowEffect : LineShellEffect
 {
-    private PowershotEffectParams EffectParams;
+    private PowershotEffectParams powershotParams;
 
     protected override void InitializeInternal(EffectPlayerBase.EffectParamsBase prms)
     {
         base.InitializeInternal(prms);
-        EffectParams = prms as PowershotEffectParams;
+        powershotParams = prms as PowershotEffectParams;
 
         // The muzzle flash comes from the sender's goblin effects, so the sender must be a
         // GoblinEnemyController.
@@ -29,7 +29,7 @@ public class GoblinPowershotArrowEffect : LineShellEffect
         // Only a hit that dealt damage stuns; zero-damage hits do not.
         if (damageReceived > 0f)
         {
-            target.StatusesContainer.AttachStatus(new StunStatus(EffectParams.StunDuration));
+            target.StatusesContainer.AttachStatus(new StunStatus(powershotParams.StunDuration));
         }
 
         return damageReceived;

@@ -146,10 +146,10 @@ public class HeroEquipment
 		// items.
 		initializeEmpty();	//clear all slots
 		
-		var inventory = serializedObject[jsonSlotsDictString] as Dictionary<string, object>;
-		var potions = serializedObject[jsonPotionsDictString] as Dictionary<string, object>;
+		var slotsData = serializedObject[jsonSlotsDictString] as Dictionary<string, object>;
+		var potionsData = serializedObject[jsonPotionsDictString] as Dictionary<string, object>;
 		
-		foreach( var kv in inventory )
+		foreach( var kv in slotsData )
 		{
 			string		slotString			= kv.Key;
 			if( !Enum.IsDefined( typeof(EquipmentSlot.SlotType), slotString ) )
@@ -169,7 +169,7 @@ public class HeroEquipment
 			slots[ inventorySlotType ].Item = EquipmentItem.DeserializeEquipmentItem( ref itemCollection );
 		}
 		
-		foreach( var kv in potions )
+		foreach( var kv in potionsData )
 		{
 			string		slotString			= kv.Key;
 			if( !Enum.IsDefined( typeof(EquipmentSlot.PotionSlotType), slotString ) )

@@ -633,10 +633,10 @@ public abstract class HeroStats : UnitStats {
 			if(entry.Value == FriendState.mutual) {
 				// A mate with no use time counts as a full cooldown, so it is available. Times are
 				// compared against server time, not the local clock.
-				TimeSpan remain = MatesUsed.ContainsKey(entry.Key) ?
+				TimeSpan sinceUsed = MatesUsed.ContainsKey(entry.Key) ?
 					now - PlayerInfo.ActiveHero.MatesUsed[entry.Key] :
 					StatsDB.HenchmanCooldown;
-				if(StatsDB.HenchmanCooldown <= remain) {
+				if(StatsDB.HenchmanCooldown <= sinceUsed) {
 					return true;
 				}
 			}

@@ -61,14 +61,14 @@ public class HudPotionButton : MonoBehaviour
                     Destroy(child.gameObject);
                 }
             }
-            GameObject obj = (GameObject)Resources.Load(string.Format("Equipment/InventoryPrefabs/{0}", itemId));
-            if (obj == null)
+            GameObject iconPrefab = (GameObject)Resources.Load(string.Format("Equipment/InventoryPrefabs/{0}", itemId));
+            if (iconPrefab == null)
             {
                 Debug.LogError("Failed to load potion icon for itemId='" + itemId + "'!");
             }
             else
             {
-                GameObject newIconObj = (GameObject)Instantiate(obj);
+                GameObject newIconObj = (GameObject)Instantiate(iconPrefab);
                 // The prefab's scale is kept because reparenting under the container would
                 // otherwise change it.
                 Vector3 scale = newIconObj.transform.localScale;
