@@ -1575,8 +1575,8 @@ public class ItemsDB
 
             // Same -1 fallback test as for special types. Rows whose type does not resolve are
             // skipped.
-            var boostType = Utility.EnumFromString(boostTypeStr, (HeroStats.ScrollType) (-1));
-            if (boostType == (HeroStats.ScrollType) (-1))
+            var boostType = Utility.EnumFromString(boostTypeStr, HeroStats.ScrollTypeNone);
+            if (boostType == HeroStats.ScrollTypeNone)
             {
                 Debug.LogWarning("Unknown boost type '" + boostType + "' in file '" +
                     csvBoostsFile + "' at line#" + line + " (skipped)!");

@@ -104,7 +104,7 @@ class LocalNotification
                                     period = notifyDate - curTime;
                                 }
 
-                                SendNotification(3, (long)period.TotalSeconds, CymeVik.Localization.LocalizedString("LOCAL_NOTIFICATION_SURVIVAL_TITLE"), CymeVik.Localization.LocalizedString("LOCAL_NOTIFICATION_SURVIVAL_TEXT"), new Color32(0x00, 0x00, 0x00, 0xFF), true, true, true, string.Empty, "app_icon");
+                                SendNotification((int)NotificationId.survival, (long)period.TotalSeconds, CymeVik.Localization.LocalizedString("LOCAL_NOTIFICATION_SURVIVAL_TITLE"), CymeVik.Localization.LocalizedString("LOCAL_NOTIFICATION_SURVIVAL_TEXT"), new Color32(0x00, 0x00, 0x00, 0xFF), true, true, true, string.Empty, "app_icon");
                             }
                         }
                     }

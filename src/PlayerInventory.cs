@@ -97,27 +97,27 @@ public class PlayerInventory {
 				return false;
 			}
 
-			if (rewardItem.RewardData.RewardItemId == "gold") { 
+			if (rewardItem.RewardData.RewardItemId == ItemsDB.GoldRewardItemId) { 
 				PlayerInfo.Instance.HACK_AddGold (rewardItem.Count);
 				return true;
 			}
-			else if (rewardItem.RewardData.RewardItemId == "cristall") { 
+			else if (rewardItem.RewardData.RewardItemId == ItemsDB.CrystalsRewardItemId) { 
 				PlayerInfo.Instance.HACK_AddCrystals (rewardItem.Count);
 				return true;
 			}
-			else if (rewardItem.RewardData.RewardItemId == "experience") { 
+			else if (rewardItem.RewardData.RewardItemId == ItemsDB.ExperienceRewardItemId) { 
 				PlayerInfo.ActiveHero.HACK_AddExperience (rewardItem.Count);
 				return true;
 			}
-			else if (rewardItem.RewardData.RewardItemId == "surv_token") { 
+			else if (rewardItem.RewardData.RewardItemId == ItemsDB.SurvivalTokenItemId) { 
 				PlayerInfo.ActiveHero.HACK_AddSurvivalTokens (rewardItem.Count);
 				return true;
 			}
-			else if (rewardItem.RewardData.RewardItemId == "energy_token") { 
+			else if (rewardItem.RewardData.RewardItemId == ItemsDB.EnergyRewardItemId) { 
 				PlayerInfo.ActiveHero.HACK_AddEnergy (rewardItem.Count);
 				return true;
 			}
-			else if (rewardItem.RewardData.RewardItemId == "energy_token_full") { 
+			else if (rewardItem.RewardData.RewardItemId == ItemsDB.EnergyRewardFullItemId) { 
 				PlayerInfo.ActiveHero.HACK_RefreshEnergy ();
 				return true;
 			}

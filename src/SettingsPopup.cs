@@ -141,7 +141,7 @@ public class SettingsPopup : MonoBehaviour
         CreditsContainer.SetActive(section == Section.Credits);
         
         // Changing hero is disabled while already in the CharacterSelect scene.
-        ChangeHeroButton.isEnabled = Application.loadedLevelName != "CharacterSelect";
+        ChangeHeroButton.isEnabled = Application.loadedLevelName != SceneLoader.CharacterSelectSceneName;
     }
 
     private void InitAccountInfo()
@@ -251,7 +251,7 @@ public class SettingsPopup : MonoBehaviour
     {
         // -1 before leaving for hero selection, so no tier is left set to load from this session.
         MainMenuMapLoader.CurrentTierToLoad = -1;
-        SceneLoader.LoadScene("CharacterSelect");
+        SceneLoader.LoadScene(SceneLoader.CharacterSelectSceneName);
     }
     
     public void OnFeedbackButtonClick()
@@ -316,7 +316,7 @@ public class SettingsPopup : MonoBehaviour
 
     private void onLoggedOut(ConnectionHandlerContext ctx)
     {
-        SceneLoader.LoadScene("LoginScreen");
+        SceneLoader.LoadScene(SceneLoader.LoginScreenSceneName);
     }
     
     #endregion

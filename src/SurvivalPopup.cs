@@ -199,7 +199,7 @@ public class SurvivalPopup : MonoBehaviour
 		}
 		
 		RewardItemData rewardItemData = ItemsDB.GetItemData(shopItem.Rewards[0].ItemId) as RewardItemData;
-		if (rewardItemData == null || !rewardItemData.RewardItemId.Equals("surv_token"))
+		if (rewardItemData == null || !rewardItemData.RewardItemId.Equals(ItemsDB.SurvivalTokenItemId))
 		{
 			Debug.LogError("Shop item reward is not a survival token item! (shopItemId= 'shop_survivalticket_small_pack', rewardItemId='" + shopItem.Rewards[0].ItemId + "')");
 			return;

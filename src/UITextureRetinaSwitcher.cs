@@ -20,7 +20,7 @@ public class UITextureRetinaSwitcher : UITexture
 
     private void LoadTexture()
     {
-        string path = mTextureName + (Utility.IsRetina ? "_hd" : "_sd");
+        string path = mTextureName + (Utility.IsRetina ? Utility.HD_SUFFIX : Utility.SD_SUFFIX);
         Texture tx = Resources.Load<Texture>(path);
 
         mainTexture = tx;

@@ -113,7 +113,7 @@ public class VikingSkeletonAnimation : HeroSkeletonAnimation
         // Base handlers run before the special-start event is raised.
         base.DoAnimationEvent(eventState, eventDirection, eventContext);
 
-        if (eventContext.Data.Name == "animEventDoSpecialAttack1Start")
+        if (eventContext.Data.Name == CharacterAnimationNameTranslator.AnimationEventOnSpecialAttack1Start)
         {
             OnAnimEventOnSpecial1Start();
             return;
