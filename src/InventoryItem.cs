@@ -75,8 +75,7 @@ public class InventoryItem
 		// shared counter.
 		if (this.ItemGuid <= 0) 
 		{
-			var inventory = PlayerInfo.Inventory; 
-			this.ItemGuid = ++inventory.HACK_LastItemGuid;
+			this.ItemGuid = ++PlayerInfo.Inventory.HACK_LastItemGuid;
 		}
 	}
 	

@@ -115,7 +115,7 @@ class LocalNotification
                     // Energy and talent ids hold ten heroes, so heroes past index 9 get none.
                     if (heroIter < 10 && fulEnergySeconds > 0)
                     {
-                        TimeSpan period = new TimeSpan(0, 0, (int)fulEnergySeconds);
+                        TimeSpan period = new TimeSpan(0, 0, fulEnergySeconds);
                         DateTime notifyDate = curTime + period;
                         double totalMinutes = period.TotalMinutes;
                         // Reminds no sooner than one hour ahead: 20 minutes to full gives 60
@@ -148,8 +148,7 @@ class LocalNotification
                 {
                     if (heroIter < 10 && hero.IsUpgradingTalent())
                     {
-                        int remainingTmp = hero.UpgradingTalantRemainingTime();
-                        TimeSpan remaining = new TimeSpan(0, 0, remainingTmp);
+                        TimeSpan remaining = new TimeSpan(0, 0, hero.UpgradingTalantRemainingTime());
                         // Talent upgrades with five minutes or less left are not announced.
                         if (remaining.TotalMinutes > 5)
                         {

@@ -97,7 +97,7 @@ public class MainMenuCharacterSelectPanel : MonoBehaviour
             // count. Example: with 2 heroes and 3 slots, index 2 shows create and index 3 shows
             // buy.
             HeroContainers[i].Setup(heroStats, this.selectedHeroIndex == heroIndex,
-                heroStats == null && !(heroIndex < slotsCount)
+                heroStats == null && heroIndex >= slotsCount
                 );
         }
 
