@@ -1583,13 +1583,13 @@ public class ItemsDB
                 continue;
             }
 
-            var value = new BoostInfo
+            var boostInfo = new BoostInfo
             {
                 Value = CsvReader.csvValueToFloat(tokens[csvHeader["Value"]], 0),
                 GoldCost = CsvReader.csvValueToInt(tokens[csvHeader["GoldCost"]], 0),
                 CrystalsCost = CsvReader.csvValueToInt(tokens[csvHeader["CrystalsCost"]], 0),
             };
-            BoostsDB.Add(boostType, value);
+            BoostsDB.Add(boostType, boostInfo);
         }
 
         return true;

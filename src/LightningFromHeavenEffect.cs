@@ -59,10 +59,10 @@ public class LightningFromHeavenEffect : OneShotEffect
                 {
                     continue;
                 }
-                var damageData = rawTarget.GetComponent<BaseUnitController>();
-                if (damageData != null && !targets.Contains(damageData))
+                var unit = rawTarget.GetComponent<BaseUnitController>();
+                if (unit != null && !targets.Contains(unit))
                 {
-                    targets.Add(damageData);
+                    targets.Add(unit);
                 }
             }
         }

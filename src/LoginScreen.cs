@@ -59,18 +59,18 @@ public class LoginScreen : MonoBehaviour
     {
         // The event tag comes from the context type; anything not Facebook or guest is logged as
         // AutoLogin.
-        string value = (context is Connection.LoginFacebookContext) ?
+        string loginType = (context is Connection.LoginFacebookContext) ?
             "Facebook" : (context is Connection.RegisterGuestContext) ? "Guest" : "AutoLogin";
 
         if (context.Success)
         {
-            Connection.ConnectionManager.Instance.LogEvent("Login", "LoginSuccess", value, 0);
+            Connection.ConnectionManager.Instance.LogEvent("Login", "LoginSuccess", loginType, 0);
                 
             onLoginFinish(true);
         }
         else
         {
-            Connection.ConnectionManager.Instance.LogEvent("Login", "LoginFailed", value, 0);
+            Connection.ConnectionManager.Instance.LogEvent("Login", "LoginFailed", loginType, 0);
 
             // Any failed login falls back to letting the player choose a login type.
             ShowLoginTypePopup();

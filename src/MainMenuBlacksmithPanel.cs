@@ -87,19 +87,19 @@ public class MainMenuBlacksmithPanel : MainMenuPanelBase
 		// On the first switch there is nothing to hide.
 		if (curContainer != null)
 		{
-			OperationControl control = OperationsManager.GetNew();
-			curContainer.Hide(control);
+			OperationControl hideControl = OperationsManager.GetNew();
+			curContainer.Hide(hideControl);
 
-			while (control.Finished == false)
+			while (hideControl.Finished == false)
 				yield return 0;
 		}
 				
-		OperationControl control2 = OperationsManager.GetNew();
+		OperationControl showControl = OperationsManager.GetNew();
 		curContainer = GetContainer(type);
 		ScreenNameLabel.text = curContainer.ContainerName;
-		curContainer.Show(control2, ItemsTable, SelectedItemInfoContainer);
+		curContainer.Show(showControl, ItemsTable, SelectedItemInfoContainer);
 
-		while (control2.Finished == false)
+		while (showControl.Finished == false)
 			yield return 0;
 
 		// The item is selected only after the show operation reports Finished. Callers pass -1

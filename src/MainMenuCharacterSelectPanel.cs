@@ -267,20 +267,20 @@ public class MainMenuCharacterSelectPanel : MonoBehaviour
 
     public void OnHeroSelected(MainMenuCharacterSelectHeroContainer sender)
     {
-        // Linear search. If the sender is not found, heroIndex ends at Length and is rejected
+        // Linear search. If the sender is not found, containerIndex ends at Length and is rejected
         // below.
-        int heroIndex = 0;
-		for (int cnt = HeroContainers.Length; heroIndex < cnt; heroIndex++)
-			if (HeroContainers[heroIndex] == sender)
+        int containerIndex = 0;
+		for (int cnt = HeroContainers.Length; containerIndex < cnt; containerIndex++)
+			if (HeroContainers[containerIndex] == sender)
 				break;
 
-        if (heroIndex < 0 || heroIndex >= HeroContainers.Length)
+        if (containerIndex < 0 || containerIndex >= HeroContainers.Length)
         {
-            Debug.LogError("Wrong player index (" + heroIndex + ")!");
+            Debug.LogError("Wrong player index (" + containerIndex + ")!");
             return;
         }
 
-        int entryIndex = heroIndex + firstVisibleHeroIndex;
+        int entryIndex = containerIndex + firstVisibleHeroIndex;
 
         // A slot past the last hero opens the create popup when it is already owned, and the buy
         // flow otherwise.

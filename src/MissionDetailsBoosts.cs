@@ -294,22 +294,22 @@ public class MissionDetailsBoosts : MonoBehaviour
     {
         if(boosts.Count > 0 || Henchman != null)
         {
-            string locKey = null;
+            string message = null;
             ItemsDB.ShopCategory category = ItemsDB.ShopCategory.None;
 		    if (usedGold > PlayerInfo.Instance.Gold)
 		    {
                 category = ItemsDB.ShopCategory.Gold;
-                locKey = CymeVik.Localization.LocalizedString("UI_NOT_ENOUGH_GOLD_MESSAGE");
+                message = CymeVik.Localization.LocalizedString("UI_NOT_ENOUGH_GOLD_MESSAGE");
             }
             else if (usedCristalls > PlayerInfo.Instance.Crystals)
             {
                 category = ItemsDB.ShopCategory.Crystals;
-                locKey = CymeVik.Localization.LocalizedString("UI_NOT_ENOUGH_CRYSTALS_MESSAGE");
+                message = CymeVik.Localization.LocalizedString("UI_NOT_ENOUGH_CRYSTALS_MESSAGE");
             }
-		    if (locKey != null)
+		    if (message != null)
 		    {
                 PopupWindowManager.Instance.ConfirmationPopup.Show(new ConfirmationPopUp.ConfirmationPopUpContext(CymeVik.Localization.LocalizedString("UI_NOT_ENOUGH_CURRENCY_POPUP_HEADER"),
-                                                                                          locKey,
+                                                                                          message,
                                                                                           (result) =>
 		        {
 		            if (result)

@@ -273,20 +273,20 @@ public class MissionsDB
     /// </summary>
     public List<MissionRewardsData.DropItemInfo> GetRewards(string missionId, bool shuffle = false)
     {
-        var rew = GetMissionRewardsData(missionId);
-        if (rew != null)
+        var rewardsData = GetMissionRewardsData(missionId);
+        if (rewardsData != null)
         {
             List<MissionRewardsData.DropItemInfo> all = new List<MissionRewardsData.DropItemInfo>();
             List<MissionRewardsData.DropItemInfo> groups = new List<MissionRewardsData.DropItemInfo>();
-            foreach (var rr in rew.PossibleItems)
+            foreach (var dropItem in rewardsData.PossibleItems)
             {
-                if (rewardGroupsDB.ContainsKey(rr.ItemId))
+                if (rewardGroupsDB.ContainsKey(dropItem.ItemId))
                 {
-                    groups.AddRange(rewardGroupsDB[rr.ItemId]);
+                    groups.AddRange(rewardGroupsDB[dropItem.ItemId]);
                 }
                 else
                 {
-                    all.Add(rr);    
+                    all.Add(dropItem);    
                 }
             }
             if (shuffle)
@@ -765,7 +765,7 @@ public class MissionsDB
                 continue;
             }
 
-            var dropItemInfos = new List<ItemsDB.RewardItemInfo>();
+            var rewardItems = new List<ItemsDB.RewardItemInfo>();
             
             // Each reward takes three cells, starting at RewardItemId: id, count, rarity. For
             // example, with RewardItemId in column 1 and 7 cells, rewards are read at columns 1
@@ -777,7 +777,7 @@ public class MissionsDB
                 {
                     continue;
                 }
-                dropItemInfos.Add(new ItemsDB.RewardItemInfo
+                rewardItems.Add(new ItemsDB.RewardItemInfo
                 {
                     ItemId = itemId,
                     Count = CsvReader.csvValueToInt(vars[index + 1]),
@@ -786,7 +786,7 @@ public class MissionsDB
                 
             }
             // A later row for the same mission replaces the earlier one.
-            rewards[missionId] = dropItemInfos;
+            rewards[missionId] = rewardItems;
         }
         
         return true;
@@ -902,7 +902,7 @@ public class MissionsDB
                 continue;
             }
 
-            var pack = new PackMember
+            var member = new PackMember
             {
                 EnemyId = vars[headers["enemy"], i],
                 Level = CsvReader.csvValueToInt(vars[headers["lvl"], i]),
@@ -915,20 +915,20 @@ public class MissionsDB
             // Problems are all logged before the unit is dropped, so one row can report several
             // faults.
             bool skipUnit = false;
-            if (pack.SpawnersIds == null || pack.SpawnersIds.Length == 0)
+            if (member.SpawnersIds == null || member.SpawnersIds.Length == 0)
             {
-                Debug.LogWarning("No spawners assigned to unit '" + pack.EnemyId + "' in pack '" + packId + "' (line #" + i + ")");
+                Debug.LogWarning("No spawners assigned to unit '" + member.EnemyId + "' in pack '" + packId + "' (line #" + i + ")");
                 skipUnit = true;
             }
-            if (pack.Level < 0)
+            if (member.Level < 0)
             {
-                Debug.LogWarning("Wrong level is assigned for unit '" + pack.EnemyId + "' in pack '" + packId + "' (line #" + i + ")");
+                Debug.LogWarning("Wrong level is assigned for unit '" + member.EnemyId + "' in pack '" + packId + "' (line #" + i + ")");
                 skipUnit = true;
             }
 
             if (skipUnit)
             {
-                pack = null;
+                member = null;
                 continue;
             }
 
@@ -936,7 +936,7 @@ public class MissionsDB
             {
                 packsInfo.Add(packId, new List<PackMember>());
             }
-            packsInfo[packId].Add(pack);
+            packsInfo[packId].Add(member);
         }
 
         AllPacksCache.Add(csvPacksFileName, packsInfo);

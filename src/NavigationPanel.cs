@@ -264,14 +264,14 @@ public class NavigationPanel : MonoBehaviour
     {
         string discountId = PlayerInfo.Instance.GetNearestActiveDiscount();
         ItemsDB.ShopDiscountInfo discount = String.IsNullOrEmpty(discountId) ? null : ItemsDB.GetShopDiscountInfo(discountId);
-        ItemsDB.ShopItemInfo sii = discount != null ? ItemsDB.GetShopItem(discount.ShopItemId) : null;
+        ItemsDB.ShopItemInfo shopItem = discount != null ? ItemsDB.GetShopItem(discount.ShopItemId) : null;
         // Opens on the category of the item in the nearest active discount, or on Packs when there
         // is no discount, or its info or shop item is not found.
-        ItemsDB.ShopCategory cat = sii != null ? sii.Category : ItemsDB.ShopCategory.Packs;
+        ItemsDB.ShopCategory category = shopItem != null ? shopItem.Category : ItemsDB.ShopCategory.Packs;
 
         TopPanel.ShowTokensPanel(false);
         
-        ShowShopInCategory(cat, false);
+        ShowShopInCategory(category, false);
     }
 
     public void ShowShopInCategory(ItemsDB.ShopCategory cat, bool locked = false)

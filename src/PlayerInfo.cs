@@ -405,8 +405,8 @@ public class PlayerInfo
 		// The server stores the active hero by HeroGuid, not by list position; GetHeroIndex turns
 		// it into an index, giving -1 when no hero matches, which HasActiveHero then reports as no
 		// active hero.
-		int heroId = (int) playerData[PlayerInfo.jsonActiveHeroIdString];
-		info.ActiveHeroIndex = info.GetHeroIndex(heroId);
+		int activeHeroGuid = (int) playerData[PlayerInfo.jsonActiveHeroIdString];
+		info.ActiveHeroIndex = info.GetHeroIndex(activeHeroGuid);
 
 		// The inventory is re-parsed from its JSON text with Spine's reader so PlayerInventory
 		// receives the same Dictionary and List shapes it gets from a saved record.

@@ -120,12 +120,12 @@ public class QuestsPopup : MainMenuPanelBase
 	private void CreateQuestCard(string child)
 	{
 		GameObject card = (GameObject)Instantiate(ItemPrefab);
-		Vector3 temp = card.transform.localScale;
+		Vector3 localScale = card.transform.localScale;
 
 		//assign parent
 		card.transform.parent = ItemsContainer.transform;
 		// Reparenting keeps the world scale, so the prefab's local scale is restored afterwards.
-		card.transform.localScale = temp;
+		card.transform.localScale = localScale;
 		// Cards stack downward; Offset is the total height of the cards above plus their margins.
 		card.transform.localPosition = new Vector3(0, -Offset, 0);
 		
@@ -252,13 +252,13 @@ public class QuestsPopup : MainMenuPanelBase
     {
         if (QuestId != null && PlayerInfo.Instance != null && PlayerInfo.ActiveHero != null)
         {
-            Quest mainquest = PlayerInfo.ActiveHero.Quests[QuestId];
+            Quest rootQuest = PlayerInfo.ActiveHero.Quests[QuestId];
 
-            Quest quest = PlayerInfo.ActiveHero.Quests[mainquest.Quests[0]];
-            if (quest.State == Quest.QuestState.active)
+            Quest mainQuest = PlayerInfo.ActiveHero.Quests[rootQuest.Quests[0]];
+            if (mainQuest.State == Quest.QuestState.active)
             {
                 CompletedMark.SetActive(false);
-                if (quest.IsCompleted())
+                if (mainQuest.IsCompleted())
                 {
                     Progress.gameObject.SetActive(false);
                     Button.SetActive(true);
@@ -269,17 +269,17 @@ public class QuestsPopup : MainMenuPanelBase
                     Progress.gameObject.SetActive(true);
 				
                     int k = 0;
-                    foreach (var ch in quest.Quests)
+                    foreach (var ch in mainQuest.Quests)
                     {
                         if (PlayerInfo.ActiveHero.Quests[ch].State == Quest.QuestState.finished)
                         {
                             k++;
                         }
                     }
-                    Progress.text = string.Format(CymeVik.Localization.LocalizedString("UI_DAILY_QUESTS_POPUP_CURRENT_PROGRESS"), k, quest.Quests.Count);
+                    Progress.text = string.Format(CymeVik.Localization.LocalizedString("UI_DAILY_QUESTS_POPUP_CURRENT_PROGRESS"), k, mainQuest.Quests.Count);
                 }
             }
-            else if (quest.State == Quest.QuestState.finished)
+            else if (mainQuest.State == Quest.QuestState.finished)
             {
                 Progress.gameObject.SetActive(false);
                 Button.SetActive(false);
@@ -317,14 +317,14 @@ public class QuestsPopup : MainMenuPanelBase
     /// </summary>
     public void ButtonPressed()
     {
-		Quest mainquest = PlayerInfo.ActiveHero.Quests[QuestId];
+		Quest rootQuest = PlayerInfo.ActiveHero.Quests[QuestId];
 		
-		Quest quest = PlayerInfo.ActiveHero.Quests[mainquest.Quests[0]];
-		if (quest.State == Quest.QuestState.active && quest.IsCompleted())
+		Quest mainQuest = PlayerInfo.ActiveHero.Quests[rootQuest.Quests[0]];
+		if (mainQuest.State == Quest.QuestState.active && mainQuest.IsCompleted())
 		{
             Connection.ConnectionManager.Instance.LogEvent("Menu", "QuestClaimAll");
 			Connection.ConnectionManager.Instance.FinishQuest(
-					new Connection.FinishQuestContext(quest.QuestId, ClaimQuestDone));
+					new Connection.FinishQuestContext(mainQuest.QuestId, ClaimQuestDone));
 		}
 		
     }

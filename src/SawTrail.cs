@@ -103,15 +103,15 @@ public class SawTrail : MonoBehaviourExt
             }
         }
 
-        var showDone = false;
-        while (!showDone)
+        var hideDone = false;
+        while (!hideDone)
         {
-            showDone = true;
+            hideDone = true;
             foreach (var trailPart in trailParts)
             {
                 if (trailPart.State != SawTrailPart.SawPartState.Inactive)
                 {
-                    showDone = false;
+                    hideDone = false;
                     break;
                 }
             }

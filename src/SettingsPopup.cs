@@ -306,10 +306,10 @@ public class SettingsPopup : MonoBehaviour
 
     private void DoForceLoginFacebook()
     {
-        ConnectionManager.Instance.LoginFacebook(new LoginFacebookContext(OnFacebookLoginDone2, true));
+        ConnectionManager.Instance.LoginFacebook(new LoginFacebookContext(OnForcedFacebookLoginDone, true));
     }
 
-    private void OnFacebookLoginDone2(ConnectionHandlerContext ctx)
+    private void OnForcedFacebookLoginDone(ConnectionHandlerContext ctx)
     {
         InitAccountInfo();
     }

@@ -173,9 +173,9 @@ public class ShamanEnemyController : BasicRangeController
                 var directionToTarget = Target.Position - Position;
                 // Squared distance is compared with squared bounds. For example, min 3 and max 10
                 // accept 9 to 100.
-                var distance = directionToTarget.sqrMagnitude;
-                if (distance >= ShamanStats.Special1MinDistance *ShamanStats.Special1MinDistance
-                    && distance <= ShamanStats.Special1MaxDistance * ShamanStats.Special1MaxDistance)
+                var sqrDistance = directionToTarget.sqrMagnitude;
+                if (sqrDistance >= ShamanStats.Special1MinDistance *ShamanStats.Special1MinDistance
+                    && sqrDistance <= ShamanStats.Special1MaxDistance * ShamanStats.Special1MaxDistance)
                 {
                     UpdateTargetDirection(directionToTarget);
                     CancelMovement();

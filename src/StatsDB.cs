@@ -458,7 +458,7 @@ public static class StatsDB
         Dictionary<string, string> dict = new Dictionary<string, string>();
         try
         {
-            for (int i = 0, columnCount = settingsmap.GetLength(1); i < columnCount; ++i)
+            for (int i = 0, rowCount = settingsmap.GetLength(1); i < rowCount; ++i)
             {
                 string key = settingsmap[0, i];
                 string value = settingsmap[1, i];

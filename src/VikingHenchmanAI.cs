@@ -95,7 +95,7 @@ public class VikingHenchmanAI : BaseHenchmanAI
         var maxDist = Mathf.Pow(GetSoVRadius() * UseSwordOfVegancyMaxDistanceFactor, 2);
         if (!special1PressedByUser)
         {
-            int count1 = 0, count2 = 0;
+            int leftCount = 0, rightCount = 0;
             foreach (var enemy in GameLoader.Game.AllEnemies)
             {
                 if (IsValidTarget(enemy) && !enemy.isInvulnerable())
@@ -105,15 +105,15 @@ public class VikingHenchmanAI : BaseHenchmanAI
                     {
                         // Enemies are counted per side of the hero. An enemy at the same x counts
                         // as the left side.
-                        if (offset.x > 0) count2++;
-                        else count1++;
+                        if (offset.x > 0) rightCount++;
+                        else leftCount++;
                     }
                 }
             }
-            special1PressedByUser = (count2 + count1) >= UseSwordOfVegancyMinEnemies;
+            special1PressedByUser = (rightCount + leftCount) >= UseSwordOfVegancyMinEnemies;
             // The hero turns toward the busier side, and a tie faces left. The direction is set
             // even when the sword is not cast.
-            Hero.SetDesiredDirection(new Vector3(count2 > count1 ? 1 : -1, 0, 0));
+            Hero.SetDesiredDirection(new Vector3(rightCount > leftCount ? 1 : -1, 0, 0));
         }
         if (special1PressedByUser)
         {
@@ -133,8 +133,8 @@ public class VikingHenchmanAI : BaseHenchmanAI
                 // Any living, non-invulnerable enemy counts here, not only valid targets.
                 if (!enemy.IsDead() && !enemy.isInvulnerable())
                 {
-                    var edd = enemy.Position - Hero.Position;
-                    if (edd.sqrMagnitude < UseJuggerMinEnemyDistanceSq)
+                    var offset = enemy.Position - Hero.Position;
+                    if (offset.sqrMagnitude < UseJuggerMinEnemyDistanceSq)
                         ++count;
                 }
             }

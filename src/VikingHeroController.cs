@@ -213,9 +213,9 @@ public class VikingHeroController : BaseHeroController
 
     protected override void makeAttack()
     {
-        // isCritic marks the first enemy that took positive damage. The critical effect also
+        // hitAny marks the first enemy that took positive damage. The critical effect also
         // requires nextAttackIsCritical.
-        bool isCritic = false;
+        bool hitAny = false;
         var criticalHitPosition = Vector3.zero;
         foreach (var enemy in GameLoader.Game.AllEnemies)
         {
@@ -223,20 +223,20 @@ public class VikingHeroController : BaseHeroController
             {
                 var damage = rollDamage(Stats.StatValue(StatsDB.StatId.AttackPower), Stats.StatValue(StatsDB.StatId.AttackBonus));
                 float realDamage = enemy.ReceiveDamage(BaseUnitController.DamageType.Physical, damage, nextAttackIsCritical, this, BaseUnitController.DamageAttackType.BaseAttack);
-                if (realDamage > 0f && !isCritic)
+                if (realDamage > 0f && !hitAny)
                 {
-                    isCritic = true;
+                    hitAny = true;
                     criticalHitPosition = enemy.Position;
                 }
             }
         }
 
-        if (isCritic && nextAttackIsCritical)
+        if (hitAny && nextAttackIsCritical)
         {
             EffectsManager.PlayEffect(EffectsManager.Instance.CommonEffects.HeroCriticalHit, criticalHitPosition, null);
         }
 
-        if (isCritic)
+        if (hitAny)
             heroStats.OnAttackHit(this);
 
         base.makeAttack();
@@ -244,7 +244,7 @@ public class VikingHeroController : BaseHeroController
 
     protected override void makeComboFinishAttack()
     {
-        bool isCritic = false;
+        bool hitAny = false;
         var criticalHitPosition = Vector3.zero;
         // The finisher reaches a circle of ComboFinishAttackDistance, limited to the half in front
         // of the hero.
@@ -260,9 +260,9 @@ public class VikingHeroController : BaseHeroController
                     var realDamage = enemy.ReceiveDamage(BaseUnitController.DamageType.Physical, damage, nextAttackIsCritical, this, BaseUnitController.DamageAttackType.ComboFinishAttack);
                     if (realDamage > 0f)
                     {
-                        if (!isCritic)
+                        if (!hitAny)
                         {
-                            isCritic = true;
+                            hitAny = true;
                             criticalHitPosition = enemy.Position;
                         }
 
@@ -280,7 +280,7 @@ public class VikingHeroController : BaseHeroController
             }
         }
 
-        if (isCritic && nextAttackIsCritical)
+        if (hitAny && nextAttackIsCritical)
         {
             EffectsManager.PlayEffect(EffectsManager.Instance.CommonEffects.HeroCriticalHit, criticalHitPosition, null);
         }
