@@ -38,7 +38,7 @@ public class BlacksmithTests : Game
 
     UpgradeItemContext Upgrade(InventoryItem item, bool withCrystals)
     {
-        return Request(new UpgradeItemContext(item.ItemGuid, withCrystals, (HeroStats.ScrollType)(-1), OnFinished), Server.UpgradeItem);
+        return Request(new UpgradeItemContext(item.ItemGuid, withCrystals, HeroStats.ScrollTypeNone, OnFinished), Server.UpgradeItem);
     }
 
     /// <summary>Seeds the engine's random numbers so that the next roll is at least 0.9.</summary>
@@ -125,7 +125,7 @@ public class BlacksmithTests : Game
         Assert.Equal(ErrorCode.CantUpgradeItem, Upgrade(armor, true).ErrorCode);
         // A resource is not equipment; an unknown guid is no item.
         Assert.Equal(ErrorCode.UnknownId, Upgrade(Item("res_common"), false).ErrorCode);
-        Assert.Equal(ErrorCode.UnknownId, Request(new UpgradeItemContext(9999, false, (HeroStats.ScrollType)(-1), OnFinished), Server.UpgradeItem).ErrorCode);
+        Assert.Equal(ErrorCode.UnknownId, Request(new UpgradeItemContext(9999, false, HeroStats.ScrollTypeNone, OnFinished), Server.UpgradeItem).ErrorCode);
 
         Assert.Equal(0, armor.Level);
         Assert.Equal(5, Count("res_common"));

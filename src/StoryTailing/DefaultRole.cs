@@ -22,7 +22,7 @@ namespace StoryTailing
 
         private void LoadDefaultAvatar()
         {
-            string path = string.Format("{0}{1}", "DialogAvatars/", "DefaultAvatar");
+            string path = string.Format("{0}{1}", DialogManager.ResourceParhToAvatars, "DefaultAvatar");
             defaultAvatar = Resources.Load<GameObject>(path);
             if (defaultAvatar == null)
             {

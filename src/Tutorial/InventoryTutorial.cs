@@ -51,7 +51,7 @@ namespace Tutorial
             }
 
             // Waits one frame after the inventory panel opens before looking up the item slot.
-            yield return 0;
+            yield return CoroutineContinue;
 
             var targetItem = GetTargetItem();
             // targetItem is used without a null check. It relies on the GetTargetItem check made

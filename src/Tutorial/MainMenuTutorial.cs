@@ -203,7 +203,7 @@ namespace Tutorial
 
             // Needs mission "story0_7" accomplished and at least one non-Common equipment item in
             // the bag.
-            if (!TutorialConnectionWraper.MissionIsComplete("story0_7"))
+            if (!TutorialConnectionWraper.MissionIsComplete(TutorialManager.MissionForUnlockDissaembleItem))
             {
                 return false;
             }
@@ -281,7 +281,7 @@ namespace Tutorial
             }
             
             // Offered once mission "story0_8" is accomplished.
-            return TutorialConnectionWraper.MissionIsComplete("story0_8");
+            return TutorialConnectionWraper.MissionIsComplete(TutorialManager.MissionForUnlockReplayMission);
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace Tutorial
                 // breaks. CloseMessageWindow in TutorialDone closes the last one.
                 if (IsSkipped)
                     break;
-                yield return 0;
+                yield return CoroutineContinue;
             }
             
             iter = ShowMessageWindow(String.Empty, CymeVik.Localization.LocalizedString("UI_TUTORIAL_MENU_QUESTS_2"));
@@ -38,7 +38,7 @@ namespace Tutorial
             {
                 if (IsSkipped)
                     break;
-                yield return 0;
+                yield return CoroutineContinue;
             }
 
             iter = ShowMessageWindow(String.Empty, CymeVik.Localization.LocalizedString("UI_TUTORIAL_MENU_QUESTS_3"));
@@ -46,7 +46,7 @@ namespace Tutorial
             {
                 if (IsSkipped)
                     break;
-                yield return 0;
+                yield return CoroutineContinue;
             }
 
             if (IsSkipped)

@@ -24,7 +24,7 @@ namespace Tutorial
             {
                 if (IsSkipped)
                     break;
-                yield return 0;
+                yield return CoroutineContinue;
             }
             SwitchMask(Mask.SurvivalMission, false);
             // Completion is reported only after the player closes the mission details window, or

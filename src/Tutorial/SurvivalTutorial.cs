@@ -22,7 +22,7 @@ namespace Tutorial
             {
                 if (IsSkipped)
                     break;
-                yield return 0;
+                yield return CoroutineContinue;
             }
             // Holds the state until the mission details window closes or skip is pressed.
             yield return WaitCondition.While(() => NavigationPanel.Instance.PanelTierMap.IsDetailsWindowShow && !IsSkipped);

@@ -41,11 +41,11 @@ namespace Tutorial
             }
 
             // The arrow target and the Passive1 check below must refer to the same talent.
-            Context.ShowInfo(new TutorialMessagePopup.TutorialMessageContext(String.Empty, CymeVik.Localization.LocalizedString("UI_TUTORIAL_MENU_TRAINER1_TALENTS"), null, false), NavigationPanel.Instance.PanelTrainer.Talants[3].transform);
+            Context.ShowInfo(new TutorialMessagePopup.TutorialMessageContext(String.Empty, CymeVik.Localization.LocalizedString("UI_TUTORIAL_MENU_TRAINER1_TALENTS"), null, false), NavigationPanel.Instance.PanelTrainer.Talants[(int)TargetTalentId].transform);
 
             FadeOutScreen.Instance.Show();
             Context.TrainerSlide1.Visibility = true;
-            yield return WaitCondition.While(() => NavigationPanel.Instance.PanelTrainer.SelectedTalant != HeroStats.TalantId.Passive1 && !IsSkipped);
+            yield return WaitCondition.While(() => NavigationPanel.Instance.PanelTrainer.SelectedTalant != TargetTalentId && !IsSkipped);
 
             HideInfo();
             Context.ShowInfo(new TutorialMessagePopup.TutorialMessageContext(String.Empty, CymeVik.Localization.LocalizedString("UI_TUTORIAL_MENU_TRAINER2_TRAIN_BUTTON"), null, false), NavigationPanel.Instance.PanelTrainer.TutorialPivotTrainForGoldButton.transform);

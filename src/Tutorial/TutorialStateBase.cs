@@ -57,7 +57,7 @@ namespace Tutorial
 
             while (!IsCompleteCallback)
             {
-                yield return 0;
+                yield return CoroutineContinue;
             }
         }
 
@@ -111,7 +111,7 @@ namespace Tutorial
             // Ends only through ClosePopupCallback. Callers add their own skip check.
             while (!IsPopupClose)
             {
-                yield return 0;
+                yield return CoroutineContinue;
             }
         }
 

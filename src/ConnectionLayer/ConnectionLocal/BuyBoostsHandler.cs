@@ -70,7 +70,7 @@ namespace ConnectionLayer.ConnectionLocal
                 PlayerInfo.ActiveHero.HACK_AddBoostScrolls(scrollType, -1);
             }
 
-            PlayerInfo.ActiveHero.FreeBoost = (HeroStats.ScrollType)(-1);
+            PlayerInfo.ActiveHero.FreeBoost = HeroStats.ScrollTypeNone;
 
             LocalConnection.SavePlayerLocal();
             context.Success = true;

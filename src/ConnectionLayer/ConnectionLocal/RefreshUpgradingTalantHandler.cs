@@ -12,7 +12,7 @@ namespace ConnectionLayer.ConnectionLocal
         {
             yield return LocalConnection.EmulateConnectionLatency();
             // Saves only when something changed.
-            if (PlayerInfo.ActiveHero.UpgradingTalantId != (HeroStats.TalantId) (-1) && PlayerInfo.ActiveHero.UpgradingTalantRemainingTime() == 0)
+            if (PlayerInfo.ActiveHero.UpgradingTalantId != HeroStats.TalantIdNone && PlayerInfo.ActiveHero.UpgradingTalantRemainingTime() == 0)
             {
                 PlayerInfo.ActiveHero.HACK_FinishUpgradingTalant(PlayerInfo.ActiveHero.UpgradingTalantId);
                 LocalConnection.SavePlayerLocal();

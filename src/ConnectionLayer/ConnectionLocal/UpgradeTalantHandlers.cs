@@ -10,7 +10,7 @@ namespace ConnectionLayer.ConnectionLocal
             yield return LocalConnection.EmulateConnectionLatency();
             // -1 cast to TalantId means no upgrade is running; only one talent can upgrade at a
             // time.
-            if (PlayerInfo.ActiveHero.UpgradingTalantId != (HeroStats.TalantId)(-1) || !PlayerInfo.ActiveHero.CanUpgradeTalant(context.TalantId))
+            if (PlayerInfo.ActiveHero.UpgradingTalantId != HeroStats.TalantIdNone || !PlayerInfo.ActiveHero.CanUpgradeTalant(context.TalantId))
             {
                 context.ErrorCode = ErrorCode.CantUpgradeTalant;
                 yield break;

@@ -471,7 +471,7 @@ namespace ConnectionLayer.Obsavo
 			switch (CurrentAuthType)
 			{
 				case ConnectionManager.AuthType.Guest:
-					url = HTTPS_HOST_URL + string.Format("/guest?ver={0}&os={1}&abgroup={2}&locale={3}", 37, ClientOs, ABValues, CymeVik.Localization.LOCALE);
+					url = HTTPS_HOST_URL + string.Format("/guest?ver={0}&os={1}&abgroup={2}&locale={3}", ClientVersion, ClientOs, ABValues, CymeVik.Localization.LOCALE);
 					if (!string.IsNullOrEmpty(CurrentGuestId))
 					{
 						url += "&guest_id=" + CurrentGuestId;
@@ -481,7 +481,7 @@ namespace ConnectionLayer.Obsavo
 				case ConnectionManager.AuthType.Email:
 					if (!CurrentHasEmailAccount)
 					{
-						url = HTTPS_HOST_URL + string.Format("/reg?ver={0}&os={1}&abgroup={2}&locale={3}&email={4}&password={5}", 37, ClientOs, ABValues, CymeVik.Localization.LOCALE, WWW.EscapeURL(CurrentAccountName), WWW.EscapeURL(CurrentAccountPassword));
+						url = HTTPS_HOST_URL + string.Format("/reg?ver={0}&os={1}&abgroup={2}&locale={3}&email={4}&password={5}", ClientVersion, ClientOs, ABValues, CymeVik.Localization.LOCALE, WWW.EscapeURL(CurrentAccountName), WWW.EscapeURL(CurrentAccountPassword));
 						if (!string.IsNullOrEmpty(CurrentGuestId))
 						{
 							url += "&guest_id=" + CurrentGuestId;
@@ -489,13 +489,13 @@ namespace ConnectionLayer.Obsavo
 					}
 					else
 					{
-						url = HTTPS_HOST_URL + string.Format("/auth?ver={0}&os={1}&abgroup={2}&locale={3}&email={4}&password={5}", 37, ClientOs, ABValues, CymeVik.Localization.LOCALE, WWW.EscapeURL(CurrentAccountName), WWW.EscapeURL(CurrentAccountPassword));
+						url = HTTPS_HOST_URL + string.Format("/auth?ver={0}&os={1}&abgroup={2}&locale={3}&email={4}&password={5}", ClientVersion, ClientOs, ABValues, CymeVik.Localization.LOCALE, WWW.EscapeURL(CurrentAccountName), WWW.EscapeURL(CurrentAccountPassword));
 					}
 					break;
 				
 				case ConnectionManager.AuthType.Facebook:
 					DebugLog(false, "fb login token received");
-					url = HTTPS_HOST_URL + string.Format("/fb_auth?ver={0}&os={1}&abgroup={2}&locale={3}&access_token={4}", 37, ClientOs, ABValues, CymeVik.Localization.LOCALE, WWW.EscapeURL(CurrentFbToken));
+					url = HTTPS_HOST_URL + string.Format("/fb_auth?ver={0}&os={1}&abgroup={2}&locale={3}&access_token={4}", ClientVersion, ClientOs, ABValues, CymeVik.Localization.LOCALE, WWW.EscapeURL(CurrentFbToken));
 					if (!string.IsNullOrEmpty(CurrentGuestId))
 					{
 						url += "&guest_id=" + CurrentGuestId;
@@ -1735,7 +1735,7 @@ namespace ConnectionLayer.Obsavo
 				context.StartMissionData.Boosts = new Dictionary<HeroStats.ScrollType, int>(boosts.Count);
 				foreach (var boost in boosts)
 				{
-					var boostType = Utility.EnumFromString<HeroStats.ScrollType>(boost.Key, (HeroStats.ScrollType)(-1));
+					var boostType = Utility.EnumFromString<HeroStats.ScrollType>(boost.Key, HeroStats.ScrollTypeNone);
 					var boostCount = boost.Value.Value<int>();
 					context.StartMissionData.Boosts.Add(boostType, boostCount);
 				}

@@ -38,7 +38,7 @@ namespace Tutorial.Gameplay
 					CloseMessageWindow();
 					break;
 				}
-				yield return 0;
+				yield return CoroutineContinue;
 			}
 
 

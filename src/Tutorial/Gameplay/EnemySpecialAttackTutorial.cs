@@ -44,7 +44,7 @@ namespace Tutorial.Gameplay
 					CloseMessageWindow();
 					break;
 				}
-				yield return 0;
+				yield return CoroutineContinue;
 			}
 
 			SwitchMask(Mask.Hero, false);

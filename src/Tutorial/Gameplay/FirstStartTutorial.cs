@@ -29,7 +29,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
                 yield return TutorialDone();
                 yield break;
             }
-            yield return 0;
+            yield return CoroutineContinue;
         }
 
         if (GameLoader.Game.UI.HUD.SelectedControllMode == GamepadController.ControllMode.Joystick)
@@ -46,7 +46,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
         // The marker is enabled one frame before the masks are switched on, which gives it a frame
         // to be placed before they are shown.
         Context.MovePoint.SetActive(true);
-        yield return 0;
+        yield return CoroutineContinue;
         SwitchMask(Mask.Hero, true);
         SwitchMask(Mask.MovePoint, true);
         if (GameLoader.Game.UI.HUD.SelectedControllMode == GamepadController.ControllMode.Joystick)
@@ -86,7 +86,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
                 yield return TutorialDone();
                 yield break;
             }
-            yield return 0;
+            yield return CoroutineContinue;
         }
 
         yield return WaitSecond.Wait(0.5f);
@@ -127,7 +127,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
                     yield return TutorialDone();
                     yield break;
                 }
-                yield return 0;
+                yield return CoroutineContinue;
             }
 
             SwitchMask(Mask.AttackButton, false);
@@ -181,7 +181,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
                     yield return TutorialDone();
                     yield break;
                 }
-                yield return 0;
+                yield return CoroutineContinue;
             }
 
             SwitchMask(Mask.AttackButton, false);
@@ -192,7 +192,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
         
 
         GameLoader.Game.EnemySpawner.StartNextWave();
-        yield return 0;
+        yield return CoroutineContinue;
 
         // Two waits in a row: the first waits until the wave started above has actually spawned
         // something, so the second cannot see an empty list and finish before any enemy exists.
@@ -205,7 +205,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
                 yield return TutorialDone();
                 yield break;
             }
-            yield return 0;
+            yield return CoroutineContinue;
         }
 
         enumerator = WaitCondition.While(() => GameLoader.Game.AllEnemies.Count > 0);
@@ -217,7 +217,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
                 yield return TutorialDone();
                 yield break;
             }
-            yield return 0;
+            yield return CoroutineContinue;
         }
 
         yield return WaitSecond.Wait(0.3f);
@@ -237,7 +237,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
                 yield return TutorialDone();
                 yield break;
             }
-            yield return 0;
+            yield return CoroutineContinue;
         }
         GameLoader.Game.UI.HUD.Gamepad.Disable = false;
         SwitchMask(new Mask[3] { Mask.Special1Button, Mask.Special2Button, Mask.Special3Button }, false);
@@ -249,7 +249,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
         {
             GameLoader.Game.SpawnedPlayer.GetComponent<PlayerInputCommandpad>().TutorialAutoaimDisabled = false;
         }
-        yield return 0;
+        yield return CoroutineContinue;
 
         while (GameLoader.Game.AllEnemies.Count > 0)
         {
@@ -269,7 +269,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
                 yield return TutorialDone();
                 yield break;
             }
-            yield return 0;
+            yield return CoroutineContinue;
         }
         // Immunity is switched off only after the battle, and the player is then kept alive so
         // nothing can kill them while the screen fades out.
@@ -289,7 +289,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
                 yield return TutorialDone();
                 yield break;
             }
-            yield return 0;
+            yield return CoroutineContinue;
         }
 
         enumerator = ShowMessageWindow("FIRST GAME", CymeVik.Localization.LocalizedString("UI_TUTORIAL_GAMEPLAY_FIRST_START_END"), 1f);
@@ -303,7 +303,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
                 // call below covers both the skipped and the normal ending.
                 break;
             }
-            yield return 0;
+            yield return CoroutineContinue;
         }
         yield return TutorialDone();
         yield break;
@@ -316,7 +316,7 @@ public class FirstStartTutorial : TutorialStateBase<GamePlayTutorial, GameTutori
     private IEnumerator TutorialDone()
     {
         yield return FinishTutorial(GameTutorial.FirstStart);
-        TierMapPanel.LastMissionId = "welcom_mission";
+        TierMapPanel.LastMissionId = TierMapPanel.WelcomeDialogMissionId;
         GameLoader.EndWelcomeLevel();
         NextGameState = new EmptyState();
         yield break;

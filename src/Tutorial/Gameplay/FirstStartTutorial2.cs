@@ -652,7 +652,7 @@ namespace Tutorial.Gameplay
         {
             yield return FinishTutorial(GameTutorial.FirstStart);
 
-            TierMapPanel.LastMissionId = "welcom_mission";
+            TierMapPanel.LastMissionId = TierMapPanel.WelcomeDialogMissionId;
 
             GameLoader.EndWelcomeLevel();
 
