@@ -47,7 +47,7 @@ namespace Connection
 
             Instance = this;
             DontDestroyOnLoad(ConnectionRoot);
-            Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
             Advertisements = GetComponent<Advertisements>();
             Advertisements.Init();

@@ -67,7 +67,7 @@ namespace Tutorial
         /// </summary>
         public static bool IsFistTutorialPassed()
         {
-            return !(PlayerPrefs.GetInt("firstTutorPassed", 0) == 0);
+            return PlayerPrefs.GetInt("firstTutorPassed", 0) != 0;
         }
 
         public static void SetFistTutorialPassed()

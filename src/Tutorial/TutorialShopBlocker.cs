@@ -18,8 +18,7 @@ public class TutorialShopBlocker : MainMenuButtonBlocker
     {
         var shopItems = ItemsDB.GetAllShopItems();
 
-        var result = (shopItems.Count != 0);
-        return !result;
+        return shopItems.Count == 0;
     }
 }
 }

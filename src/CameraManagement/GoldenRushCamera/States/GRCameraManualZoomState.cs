@@ -38,15 +38,14 @@ namespace CameraManagement.GoldenRushCamera.States
                 {
                     yield return 0;
                 }
-                float zoomOffset = newZoomOffset;
                 // Pinching together raises the scale and spreading lowers it, since the offset is
                 // old minus new distance.
-                float newScale = Mathf.Clamp01(Context.Controller.Scale + zoomOffset);
+                float newScale = Mathf.Clamp01(Context.Controller.Scale + newZoomOffset);
                 Vector3 maxNearPoint = Context.Controller.GetMaxNearPoint(toWorldPoint, newScale);
                 Context.Controller.SetPosition(maxNearPoint);
                 Context.Controller.SetScale(newScale);
                 curDistance = newDistance;
-                zoomDirection = zoomOffset;
+                zoomDirection = newZoomOffset;
                 yield return 0;
             }
             // When either finger lifts, the camera snaps fully to 1 or 0 depending on the last

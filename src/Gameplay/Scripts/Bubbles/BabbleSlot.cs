@@ -44,8 +44,7 @@ namespace Gameplay.Scripts.Bubbles
 
         private Babble InstantiateBubble(Babble prefabBabble)
         {
-            var babble = (Babble)Instantiate(prefabBabble);
-            return babble;
+            return (Babble)Instantiate(prefabBabble);
         }
 
         private void InitBabbale(Babble babble)
