@@ -142,16 +142,16 @@ namespace Connection
 
         private void RollAutoCreateHeroABValue()
         {
-            var itemCalledUmaAbVyalue = PlayerPrefs.GetInt(PlayerPrefs_AutoCreateHeroABGroup, -1);
+            var autoCreateHeroValue = PlayerPrefs.GetInt(PlayerPrefs_AutoCreateHeroABGroup, -1);
 
-            if (itemCalledUmaAbVyalue == -1)
+            if (autoCreateHeroValue == -1)
             {
-                itemCalledUmaAbVyalue = 0; // disable auto hero creation
-                LogEvent("Login", "SelectAutoCreateHeroABGroup", string.Empty, itemCalledUmaAbVyalue);
-                PlayerPrefs.SetInt(PlayerPrefs_AutoCreateHeroABGroup, itemCalledUmaAbVyalue);
+                autoCreateHeroValue = 0; // disable auto hero creation
+                LogEvent("Login", "SelectAutoCreateHeroABGroup", string.Empty, autoCreateHeroValue);
+                PlayerPrefs.SetInt(PlayerPrefs_AutoCreateHeroABGroup, autoCreateHeroValue);
             }
 
-            SetABGroupValue(ABGroups.AutoCreateHero, itemCalledUmaAbVyalue != 0 ? true : false);
+            SetABGroupValue(ABGroups.AutoCreateHero, autoCreateHeroValue != 0 ? true : false);
         }
 
         private void RollSkipIntroABValue()

@@ -112,12 +112,12 @@ namespace StoryTailing
         // Private methods
         private Dialog InstantiatePopup(Dialog prefab)
         {
-            Dialog instance = Instantiate(prefab) as Dialog;
-            instance.transform.parent = this.transform;
-            instance.transform.localPosition = Vector3.zero;
-            instance.transform.localRotation = Quaternion.identity;
-            instance.transform.localScale = Vector3.one;
-            return instance;
+            Dialog dialog = Instantiate(prefab) as Dialog;
+            dialog.transform.parent = this.transform;
+            dialog.transform.localPosition = Vector3.zero;
+            dialog.transform.localRotation = Quaternion.identity;
+            dialog.transform.localScale = Vector3.one;
+            return dialog;
         }
     }
 }

@@ -91,18 +91,18 @@ namespace Tutorial
 			if (GameLoader.Game.SpawnedPlayer == null)
 				return false;
 
-			// numSlot counts empty slots too, so slot matches the potion button index. It stays -1
-			// with no health potion equipped.
-			int slot = -1;
-			int numSlot = -1;
+			// slotIndex counts empty slots too, so healthPotionSlot matches the potion button index.
+			// It stays -1 with no health potion equipped.
+			int healthPotionSlot = -1;
+			int slotIndex = -1;
 
 			foreach (var potion in GameLoader.Game.SpawnedPlayer.EquippedPotions)
 			{
-				++numSlot;
+				++slotIndex;
 
 				if (potion != null && potion.PotionData.Type == PotionItemData.PotionType.Health)
 				{
-					slot = numSlot;
+					healthPotionSlot = slotIndex;
 					break;
 				}
 			}
@@ -110,7 +110,7 @@ namespace Tutorial
 			// A PotionTutorHealthLevel of 0.1 means health must be under a tenth of max.
 			return !CheckTutorialPassed(GameTutorial.Potion) &&
 			       GameLoader.Game.SpawnedPlayer.Health/GameLoader.Game.SpawnedPlayer.MaxHealth < PotionTutorHealthLevel && 
-			       slot != -1;
+			       healthPotionSlot != -1;
 		}
 
 		private bool CheckEnemySpecialAttackTutorCondition()

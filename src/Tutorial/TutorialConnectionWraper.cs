@@ -26,9 +26,9 @@ namespace Tutorial
             }
 
             GameFlags = new Dictionary<GameTutorial, CompleteGameTutorialHash>();
-            foreach (GameTutorial gameTutorialHash in Enum.GetValues(typeof(GameTutorial)))
+            foreach (GameTutorial gameTutorial in Enum.GetValues(typeof(GameTutorial)))
             {
-                GameFlags.Add(gameTutorialHash, new CompleteGameTutorialHash(gameTutorialHash));
+                GameFlags.Add(gameTutorial, new CompleteGameTutorialHash(gameTutorial));
             }
         }
 

@@ -156,7 +156,7 @@ namespace Tutorial
             base.Cleanup(); ;
         }
 
-        private void ItemUpgradeDone(EquipmentItem obj)
+        private void ItemUpgradeDone(EquipmentItem upgradedItem)
         {
             upgradeDone = true;
         }

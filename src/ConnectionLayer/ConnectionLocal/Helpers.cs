@@ -412,8 +412,8 @@ namespace ConnectionLayer.ConnectionLocal
 						resourceRarity += 1;
 					}
 					var resourceItemData = ItemsDB.GetResourceItemData(resourceRarity);
-					float count1 = settings.ResourcesCount[disassemblingItem.EquipmentData.Tier];
-					float count = value*count1;
+					float tierMultiplier = settings.ResourcesCount[disassemblingItem.EquipmentData.Tier];
+					float count = value*tierMultiplier;
 					if (rewardInfoId == "res x3") {
 						count *= 3f;
 					}

@@ -42,7 +42,7 @@ namespace ConnectionLayer.ConnectionLocal
             resourcesCount = settings.ResourceCount;
             while(resourcesCount > 0)
             {
-                bool check = false;
+                bool found = false;
                 for (int i = 0, itemsCount = PlayerInfo.Inventory.AvailableItemsCount; i < itemsCount; i++)
                 {
                     var item = PlayerInfo.Inventory[i];
@@ -58,12 +58,12 @@ namespace ConnectionLayer.ConnectionLocal
                             item.Count -= resourcesCount;
                             resourcesCount = 0;
                         }
-                        check = true;
+                        found = true;
                         break;
                     }
                 }
 
-                if (!check && !check)
+                if (!found && !found)
                 {
                     Debug.LogError("Achtung! Player's data were corrupted!!");
                     context.ErrorCode = ErrorCode.InternalError;

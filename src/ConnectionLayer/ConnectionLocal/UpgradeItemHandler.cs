@@ -47,7 +47,7 @@ namespace ConnectionLayer.ConnectionLocal
             var requiredResItemId = ItemsDB.GetResourceItemData(settings.ResourceRarity).ItemId;
             while (resourcesCount > 0)
             {
-                bool check = false;
+                bool found = false;
                 for (int i = 0, itemsCount = PlayerInfo.Inventory.AvailableItemsCount; i < itemsCount; i++)
                 {
                     var invItem = PlayerInfo.Inventory[i];
@@ -63,12 +63,12 @@ namespace ConnectionLayer.ConnectionLocal
                             resourcesCount -= invItem.Count;
                             PlayerInfo.Inventory.HACK_RemoveItem(invItem);
                         }
-                        check = true;
+                        found = true;
                         break;
                     }
                 }
 
-                if (!check)
+                if (!found)
                 {
                     Debug.LogError("Achtung! Player's data were corrupted!!");
                     context.ErrorCode = ErrorCode.InternalError;

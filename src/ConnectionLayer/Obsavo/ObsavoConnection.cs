@@ -921,8 +921,8 @@ namespace ConnectionLayer.Obsavo
 		public string GetSignature(string strRequest)
 		{
 			var bytesRequest = Encoding.UTF8.GetBytes(strRequest);
-			var hashstring = new HMACMD5(SessionKey);
-			byte[] hash = hashstring.ComputeHash(bytesRequest);
+			var hmac = new HMACMD5(SessionKey);
+			byte[] hash = hmac.ComputeHash(bytesRequest);
 
 			var strBuilder = new StringBuilder();
 			for (int i = 0; i < hash.Length; i++) {
@@ -1684,14 +1684,14 @@ namespace ConnectionLayer.Obsavo
 				context.StartMissionData.RewardItems = new List<KeyValuePair<int, ItemsDB.RewardItemInfo>>(rewardItems.Count);
 				foreach (var rewardItem in rewardItems)
 				{
-					var chance = rewardItem[1];
+					var rewardInfo = rewardItem[1];
 					
-					int dropChance = rewardItem[0].Value<int>();
-					string itemId = chance["ItemId"].Value<string>();
-					int count = chance["Count"].Value<int>();
-					ItemsDB.Rarity rarity = (ItemsDB.Rarity)chance["Rarity"].Value<int>();
+					int dropKillIndex = rewardItem[0].Value<int>();
+					string itemId = rewardInfo["ItemId"].Value<string>();
+					int count = rewardInfo["Count"].Value<int>();
+					ItemsDB.Rarity rarity = (ItemsDB.Rarity)rewardInfo["Rarity"].Value<int>();
 					
-					context.StartMissionData.RewardItems.Add(new KeyValuePair<int, ItemsDB.RewardItemInfo>(dropChance, new ItemsDB.RewardItemInfo() { ItemId = itemId, Count = count, Rarity = rarity }));
+					context.StartMissionData.RewardItems.Add(new KeyValuePair<int, ItemsDB.RewardItemInfo>(dropKillIndex, new ItemsDB.RewardItemInfo() { ItemId = itemId, Count = count, Rarity = rarity }));
 				}
 				
 				context.StartMissionData.EnemiesPacks = new List<EnemySpawnController.PackInfo>();

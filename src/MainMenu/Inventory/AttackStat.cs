@@ -54,23 +54,23 @@ public class AttackStat : MonoBehaviour
 
         // These are half-widths of each range. E.g. ranges 100-200 and 100-300 give 50 and 100, so
         // the increment bar shows 0.5.
-        float center1 = (maxValue1 - minValue1) / 2f;
-        float center2 = (maxValue2 - minValue2) / 2f;
+        float halfWidth1 = (maxValue1 - minValue1) / 2f;
+        float halfWidth2 = (maxValue2 - minValue2) / 2f;
 
         // The increment bar is shown when the new range is wider, and the decrement bar otherwise,
         // including for equal widths.
-        bool current = center1 < center2;
+        bool isWider = halfWidth1 < halfWidth2;
 
-        ProgressBar.foregroundWidget = current ? IncrementForeground : DecrimentForeground;
-        IncrementForeground.gameObject.SetActive(current);
-        DecrimentForeground.gameObject.SetActive(!current);
-        if (current)
+        ProgressBar.foregroundWidget = isWider ? IncrementForeground : DecrimentForeground;
+        IncrementForeground.gameObject.SetActive(isWider);
+        DecrimentForeground.gameObject.SetActive(!isWider);
+        if (isWider)
         {
-            ProgressBar.value = Mathf.Clamp01(Mathf.Abs(center2 - center1) / center2);
+            ProgressBar.value = Mathf.Clamp01(Mathf.Abs(halfWidth2 - halfWidth1) / halfWidth2);
         }
         else
         {
-            ProgressBar.value = Mathf.Clamp01(Mathf.Abs(center2 - center1) / center1);
+            ProgressBar.value = Mathf.Clamp01(Mathf.Abs(halfWidth2 - halfWidth1) / halfWidth1);
         }
     }
 

@@ -79,10 +79,10 @@ namespace MainMenu.Inventory
             // Attack runs from AttackPower to AttackPower plus AttackBonus. E.g. 100 and 20 give
             // 100-120.
             float activeAttackMin = activeHero.StatValue(StatsDB.StatId.AttackPower);
-            float activeAttackRatio = activeHero.StatValue(StatsDB.StatId.AttackBonus);
+            float activeAttackBonus = activeHero.StatValue(StatsDB.StatId.AttackBonus);
             float dummyAttackMin = dummyStats.StatValue(StatsDB.StatId.AttackPower);
-            float dummyAttackRatio = dummyStats.StatValue(StatsDB.StatId.AttackBonus);
-            AttackPower.SetValue(activeAttackMin, activeAttackMin + activeAttackRatio, dummyAttackMin, dummyAttackMin + dummyAttackRatio);
+            float dummyAttackBonus = dummyStats.StatValue(StatsDB.StatId.AttackBonus);
+            AttackPower.SetValue(activeAttackMin, activeAttackMin + activeAttackBonus, dummyAttackMin, dummyAttackMin + dummyAttackBonus);
 
             MoveSpeed.SetValue(activeHero.StatValue(StatsDB.StatId.MoveSpeed), dummyStats.StatValue(StatsDB.StatId.MoveSpeed));
             AttackSpeed.SetValue(activeHero.StatValue(StatsDB.StatId.AttackSpeed), dummyStats.StatValue(StatsDB.StatId.AttackSpeed));

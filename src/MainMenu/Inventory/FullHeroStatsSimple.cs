@@ -38,9 +38,9 @@ namespace MainMenu.Inventory
             // Attack runs from AttackPower to AttackPower plus AttackBonus. E.g. 80 and 40 give
             // 80-120.
             float activeAttackMin = stats.StatValue(StatsDB.StatId.AttackPower);
-            float activeAttackRatio = stats.StatValue(StatsDB.StatId.AttackBonus);
+            float activeAttackBonus = stats.StatValue(StatsDB.StatId.AttackBonus);
 
-            AttackPower.SetValue(activeAttackMin, activeAttackMin + activeAttackRatio);
+            AttackPower.SetValue(activeAttackMin, activeAttackMin + activeAttackBonus);
 
             MoveSpeed.SetValue(stats.StatValue(StatsDB.StatId.MoveSpeed));
             AttackSpeed.SetValue(stats.StatValue(StatsDB.StatId.AttackSpeed));

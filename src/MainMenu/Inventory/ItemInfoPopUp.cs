@@ -136,8 +136,8 @@ namespace MainMenu.Inventory
 
 				// This line and the two stats lines read equipmentInventoryItem without a null
 				// check, so they assume an Upgradeable item is an EquipmentItem.
-				var skiHero = (equipmentInventoryItem.EquipmentData.SuitableHeroes & PlayerInfo.ActiveHero.HeroId) != 0;
-				if (!skiHero)
+				var suitsActiveHero = (equipmentInventoryItem.EquipmentData.SuitableHeroes & PlayerInfo.ActiveHero.HeroId) != 0;
+				if (!suitsActiveHero)
 					SuitableHeroesLabel.text = "[c][ff0000]" + SuitableHeroesLabel.text + "[-]";
 
 				StatsLabel.text = equipmentInventoryItem.StatsString;

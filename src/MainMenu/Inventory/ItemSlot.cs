@@ -37,9 +37,9 @@ namespace MainMenu.Inventory
                 // Everything else reports 0 and the label hides.
                 if (cachedItem != null && (cachedItem.Data.ItemType & InventoryItem.Type.Upgradeable) != 0)
                 {
-                    EquipmentItem ei = cachedItem as EquipmentItem;
-                    if (ei != null)
-                        return ei.Level;
+                    EquipmentItem equipmentItem = cachedItem as EquipmentItem;
+                    if (equipmentItem != null)
+                        return equipmentItem.Level;
                 }
 
                 return 0;

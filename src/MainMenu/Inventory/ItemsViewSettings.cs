@@ -28,8 +28,8 @@ namespace MainMenu.Inventory
             {
                 if (!instance)
                 {
-                    GameObject obj = Resources.Load<GameObject>("Prefabs/ItemViewsSetting");
-                    instance = obj.GetComponent<ItemsViewSettings>();
+                    GameObject prefab = Resources.Load<GameObject>("Prefabs/ItemViewsSetting");
+                    instance = prefab.GetComponent<ItemsViewSettings>();
                     if (!instance)
                     {
                         Debug.LogError("ItemsViewSettings access to instance before initialization!");

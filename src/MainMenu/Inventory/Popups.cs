@@ -289,17 +289,16 @@ public class PopupWindowManager : MonoBehaviourExt
     /// </summary>
     private T InstantiatePopup<T>(GameObject prefab) where T : MonoBehaviour
     {
-        // The local named instance hides the static singleton field inside this method.
-        GameObject instance = (GameObject)GameObject.Instantiate(prefab);
+        GameObject popupObject = (GameObject)GameObject.Instantiate(prefab);
 
         // Assigning transform.parent keeps world position, so the local values are reset right
         // after.
-        instance.transform.parent = context.PopupAnchors;
-        instance.transform.localPosition = Vector3.zero;
-        instance.transform.localRotation = Quaternion.identity;
-        instance.transform.localScale = Vector3.one;
+        popupObject.transform.parent = context.PopupAnchors;
+        popupObject.transform.localPosition = Vector3.zero;
+        popupObject.transform.localRotation = Quaternion.identity;
+        popupObject.transform.localScale = Vector3.one;
 
-        return instance.GetComponent<T>();
+        return popupObject.GetComponent<T>();
     }
 }
 
@@ -571,13 +570,13 @@ namespace MainMenu.Inventory
 			RequirementLabel.text = string.Empty;
 			SuitableHeroesLabel.text = string.Empty;
 
-			var item = ItemsDB.GetItemData(reward.ItemId);
+			var itemData = ItemsDB.GetItemData(reward.ItemId);
 
-			if ((item.ItemType & InventoryItem.Type.Upgradeable) != 0)
+			if ((itemData.ItemType & InventoryItem.Type.Upgradeable) != 0)
 			{
-				var equipmentItem = item as EquipmentItemData;
+				var equipmentData = itemData as EquipmentItemData;
 				// Copied so that applying bonuses leaves the shared item data unchanged.
-				var stats = new Dictionary<StatsDB.StatId, StatsDB.StatModifier>(equipmentItem.BaseStats);
+				var stats = new Dictionary<StatsDB.StatId, StatsDB.StatModifier>(equipmentData.BaseStats);
 
 				EquipmentItem.ApplyBonusesToItemStats(stats, 0, reward.Rarity);
 
@@ -595,19 +594,19 @@ namespace MainMenu.Inventory
 					SpecialLabel.text = "UI_REWARD_INFO_POPUP_ITEM_ADD_1_SPECIAL".LocalizedString();
 				}
 			}
-			else if ((item.ItemType & InventoryItem.Type.Potions) != 0)
+			else if ((itemData.ItemType & InventoryItem.Type.Potions) != 0)
 			{
-				var potionItem = item as PotionItemData;
+				var potionData = itemData as PotionItemData;
 
 				StatSection.SetActive(true);
-				StatsLabel.text = potionItem.StatsString;
+				StatsLabel.text = potionData.StatsString;
 
-				if (potionItem.MinLevel > 0)
+				if (potionData.MinLevel > 0)
 				{
 					// MinLevel is zero-based in data, so MinLevel 4 is shown as level 5.
-					RequirementLabel.text = string.Format("UI_INVENTORY_ITEM_REQUIREMENTS".LocalizedString(), potionItem.MinLevel + 1);
+					RequirementLabel.text = string.Format("UI_INVENTORY_ITEM_REQUIREMENTS".LocalizedString(), potionData.MinLevel + 1);
 
-					if (potionItem.MinLevel > PlayerInfo.ActiveHero.Level)
+					if (potionData.MinLevel > PlayerInfo.ActiveHero.Level)
 					{
 						// NGUI colour tags turn the text red when the active hero's level is below
 						// MinLevel.

@@ -65,19 +65,19 @@ namespace MainMenu.Inventory
         {
             base.UpdateLabel();
 
-            InventoryItem o = ObservedItem;
-            EquipmentItem ei = o as EquipmentItem;
+            InventoryItem item = ObservedItem;
+            EquipmentItem equipmentItem = item as EquipmentItem;
 
             if (MoreCombatPointIcon && LessCombatPointIcon)
             {
-                if (ei == null)
+                if (equipmentItem == null)
                 {
                     MoreCombatPointIcon.SetActive(false);
                     LessCombatPointIcon.SetActive(false);
                 }
                 else if (PlayerInfo.Instance.GetActiveHeroVersion() != cachedCPHeroVersion)
                 {
-                    int cpDiff = InventoryPanel.GetItemCPDiffIfEquip(ei);
+                    int cpDiff = InventoryPanel.GetItemCPDiffIfEquip(equipmentItem);
                     MoreCombatPointIcon.SetActive(cpDiff > 0);
                     LessCombatPointIcon.SetActive(cpDiff < 0);
                     cachedCPHeroVersion = PlayerInfo.Instance.GetActiveHeroVersion();
@@ -91,16 +91,16 @@ namespace MainMenu.Inventory
 
             if (NotSuitableIndicator)
             {
-                NotSuitableIndicator.SetActive(o != null && !PlayerInfo.ActiveHero.IsSuitableItem(o.Data));
+                NotSuitableIndicator.SetActive(item != null && !PlayerInfo.ActiveHero.IsSuitableItem(item.Data));
             }
 
             if (MinLevelLabel)
             {
-                PotionItem potionItem = o as PotionItem;
+                PotionItem potionItem = item as PotionItem;
 
                 // Minimum level comes from the equipment or potion data. Any other item uses 0.
-                int minLevel = (ei != null)
-                    ? ei.EquipmentData.MinLevel
+                int minLevel = (equipmentItem != null)
+                    ? equipmentItem.EquipmentData.MinLevel
                     : (potionItem != null ? potionItem.PotionData.MinLevel : 0);
                 // Shown only above the hero's level, with one added to the displayed number. For
                 // example, MinLevel 9 against hero level 5 shows "10".
@@ -110,7 +110,7 @@ namespace MainMenu.Inventory
 
             if (EquippedIndicator)
             {
-                EquippedIndicator.SetActive(o != null && PlayerInfo.ActiveHero.IsItemEquipped(o));
+                EquippedIndicator.SetActive(item != null && PlayerInfo.ActiveHero.IsItemEquipped(item));
             }
         }
 

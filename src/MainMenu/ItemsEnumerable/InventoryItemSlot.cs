@@ -94,8 +94,8 @@ namespace MainMenu.ItemsEnumerable
 
     protected override void UpdateInfo()
     {
-      var equipItem = CachedItem;
-      if (equipItem == null)
+      var item = CachedItem;
+      if (item == null)
         return;
 
       // обновляем количество предметов

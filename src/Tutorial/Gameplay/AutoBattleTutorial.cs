@@ -26,9 +26,9 @@ namespace Tutorial.Gameplay
 
 			SwitchMask(Mask.AutoBattleButton, true);
 
-			var tmp = ShowMessageWindow(string.Empty, Localization.LocalizedString("UI_TUTORIAL_GAMEPLAY_AUTOBATTLE_1"));
+			var messageWindow = ShowMessageWindow(string.Empty, Localization.LocalizedString("UI_TUTORIAL_GAMEPLAY_AUTOBATTLE_1"));
 			// The message coroutine is stepped by hand so that a skip can be checked every frame.
-			while (tmp.MoveNext())
+			while (messageWindow.MoveNext())
 			{
 				if (IsSkipped)
 				{

@@ -33,8 +33,8 @@ namespace Tutorial.Gameplay
 			// use mask for hero
 			SwitchMask(Mask.Hero, true);
 
-			var tmp = ShowMessageWindow(string.Empty, Localization.LocalizedString("UI_TUTORIAL_GAMEPLAY_ENEMY_SPECIAL_1"));
-			while (tmp.MoveNext())
+			var messageWindow = ShowMessageWindow(string.Empty, Localization.LocalizedString("UI_TUTORIAL_GAMEPLAY_ENEMY_SPECIAL_1"));
+			while (messageWindow.MoveNext())
 			{
 				if (IsSkipped)
 				{

@@ -210,8 +210,8 @@ namespace Tutorial.Gameplay
             var Position = GameLoader.Game.SpawnedPlayer.Position;
             // The totem is placed 3 units from the player toward the room centre, at a fixed z of
             // -3; a player at x=2 with the centre at x=10 gives x=5.
-            System.Single Clap = 3f * ((GameLoader.Game.CurrentRoom.RoomCenter.position.x > Position.x) ? 1f : -1f);
-            Position.x = Position.x + Clap;
+            System.Single offsetX = 3f * ((GameLoader.Game.CurrentRoom.RoomCenter.position.x > Position.x) ? 1f : -1f);
+            Position.x = Position.x + offsetX;
             Position.z = -3f;
         
             GameLoader.Instance.LoadEnemyPrefab("Totem");
