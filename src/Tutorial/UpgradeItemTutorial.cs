@@ -68,7 +68,7 @@ namespace Tutorial
             FadeOutScreen.SwitchMask(Mask.UpgradeItemTableSlot, false);
             HideInfo();
             // Info popups are unblocked only for the gold-upgrade step, so the player can inspect
-            // the item or the resources. They are blocked again at 576.
+            // the item or the resources. They are blocked again after the loop below.
             PopupWindowManager.BlockInfoPopups = false;
 
             // Repeats until the upgrade event fires. If an item or resource info popup opens, the
