@@ -63,7 +63,7 @@ namespace ConnectionLayer.ConnectionLocal
                     }
                 }
 
-                if (!found && !found)
+                if (!found)
                 {
                     Debug.LogError("Achtung! Player's data were corrupted!!");
                     context.ErrorCode = ErrorCode.InternalError;
