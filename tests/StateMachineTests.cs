@@ -50,4 +50,23 @@ public class StateMachineTests : World
         Assert.Equal("cleanup 100", log[log.Count - 1]);
         Assert.Equal(8, log.Count);
     }
+
+    [Fact]
+    public void TheOrthographicCameraWaitsAfterItsStartAndThenCarriesOutAForcedMove()
+    {
+        var go = new GameObject("camera");
+        go.SetActive(false);
+        var controller = go.AddComponent<Common.CameraManagement.Orthogonal.OrthoCameraController>();
+        controller.Camera = go.AddComponent<Camera>();
+        controller.MinZoom = 2;
+        controller.MaxZoom = 6;
+        controller.XYBounds = new Rect(-50, -50, 100, 100);
+        go.SetActive(true);
+        PlayerLoop.Run(5);
+
+        controller.MoveTo(new Vector3(10, 5, 0));
+        Assert.True(PlayerLoop.RunUntil(() => !controller.IsForceMove, 200));
+        Assert.Equal(10, controller.Position.x, 3);
+        Assert.Equal(5, controller.Position.y, 3);
+    }
 }

@@ -13,12 +13,12 @@ namespace Common.CameraManagement.Orthogonal.States
 
 
         /// <summary>
-        /// Starts fully zoomed out, then ends the machine with an empty state.
+        /// Starts fully zoomed out, then waits for a follow, a forced move or disabling.
         /// </summary>
         public override IEnumerator DoWork()
         {
             Context.SetScale(1);
-            NextGameState = new EmptyState();
+            NextGameState = new CameraWaitState(Context);
             yield break;
         }
     }
