@@ -92,7 +92,7 @@ public class VikingHeroController : BaseHeroController
             if (!enemy.IsDead())
             {
                 var offs = enemy.Position - Position;
-                if (Mathf.Abs(offs.x) <= attackDistanceX && Mathf.Abs(offs.z) <= attackDistanceX)
+                if (Mathf.Abs(offs.x) <= attackDistanceX && Mathf.Abs(offs.z) <= attackDistanceZ)
                 {
                     var damage = rollDamage(vikingStats.StatValue(StatsDB.StatId.AttackPower) * vikingStats.JuggerAttackRate, vikingStats.StatValue(StatsDB.StatId.AttackBonus));
                     enemy.ReceiveDamage(BaseUnitController.DamageType.Physical, damage, false, this, BaseUnitController.DamageAttackType.Special2Attack);
@@ -286,7 +286,7 @@ public class VikingHeroController : BaseHeroController
         }
 
         // This effect plays even when nothing was hit.
-        EffectsManager.PlayEffect(VikingEffects.ComboFinishHit, attackPoint.transform.position, new BerserkerComboFinishHit.BerserkerComboFinishHitParams(rightDirection: true, position: attackPoint.transform.position));
+        EffectsManager.PlayEffect(VikingEffects.ComboFinishHit, attackPoint.transform.position, new BerserkerComboFinishHit.BerserkerComboFinishHitParams(rightDirection: turnedRight, position: attackPoint.transform.position));
 
         base.makeComboFinishAttack();
     }
