@@ -316,13 +316,15 @@ public class DungeonInstance
 
     public Dictionary<string, object> Serialize()
     {
+        // Times are stored in server clock time, matching the conversion done in Deserialize.
+        var serverTimeDiff = Connection.ConnectionManager.Instance.GetServerTime() - DateTime.Now;
         var result = new Dictionary<string, object>
         {
             {jsonDungeonIdKeyString, DungeonInfo.DungeonId}, 
             {jsonLevelKeyString, Level}, 
             {jsonCurrentStateKeyString, CurrentState.ToString()}, 
-            {jsonDungeonCollapseTimeKeyString, DungeonCollapseTime.ToString()}, 
-            {jsonDungeonUpgradeFinishTimeKeyString, DungeonUpgradeFinishTime.ToString()}, 
+            {jsonDungeonCollapseTimeKeyString, (DungeonCollapseTime + serverTimeDiff).ToString()}, 
+            {jsonDungeonUpgradeFinishTimeKeyString, (DungeonUpgradeFinishTime + serverTimeDiff).ToString()}, 
         };
 
         var roomsList = new List<Dictionary<string, object>>();
@@ -340,7 +342,7 @@ public class DungeonInstance
                     {jsonRoomClearedKeyString, room.IsCleared}, 
                     {jsonRoomIsCheckpointKeyString, room.IsCheckpoint}, 
                     {jsonRoomIsLastKeyString, room.IsLastRoom}, 
-                    {jsonParentCheckpointRoomIdxKeyString, room.ParentCheckpoint != null ? room.ParentCheckpoint.RoomIdx : -1},
+                    {jsonParentCheckpointRoomIdxKeyString, room.ParentCheckpoint != null ? Rooms.IndexOf(room.ParentCheckpoint) : -1},
                 };
                 var dirsArray = new List<object>();
                 foreach (var p in room.NextRooms.Keys)
@@ -408,9 +410,9 @@ public class DungeonInstance
                 room.IsCheckpoint = (bool)serializedRoom[jsonRoomIsCheckpointKeyString];
                 room.IsLastRoom = (bool)serializedRoom[jsonRoomIsLastKeyString];
                 var parentRoomId = Utility.jsonReadInt(serializedRoom, jsonParentCheckpointRoomIdxKeyString);
-                // Only parents with an index above 0 are linked, and the index must point to a
+                // The parent is stored as its place in the room list, -1 for none, and must be a
                 // room already read, since it looks into the list built so far.
-                if (parentRoomId > 0)
+                if (parentRoomId >= 0)
                 {
                     room.ParentCheckpoint = rooms[parentRoomId];
                 }

@@ -110,6 +110,35 @@ public class DungeonTests : Game
     }
 
     [Fact]
+    public void AReloadKeepsEachRoomsParentCheckpointAndTheCollapseTimeOutsideUtc()
+    {
+        string zone = System.Environment.GetEnvironmentVariable("TZ");
+        System.Environment.SetEnvironmentVariable("TZ", "Etc/GMT-5");
+        System.TimeZoneInfo.ClearCachedData();
+        try
+        {
+            Dungeon.HACK_SetLevel(1);
+            Assert.True(Reset(false).Success);
+            var collapse = Dungeon.DungeonCollapseTime;
+            // A branch off the entrance's first room, and one off another branch's checkpoint.
+            Dungeon.GetRoom(1, 0).ParentCheckpoint = Dungeon.GetRoom(0, 0);
+            Dungeon.GetRoom(2, 0).ParentCheckpoint = Dungeon.GetRoom(1, 1);
+            LocalConnection.SavePlayerLocal();
+
+            Assert.True(Request(new AutoLoginContext(OnFinished), Server.AutoLogin).Success);
+            Assert.True(Request(new SetActiveHeroContext(Player.Heroes.Single().HeroGuid, OnFinished), Server.SetActiveHero).Success);
+            Assert.Same(Dungeon.GetRoom(0, 0), Dungeon.GetRoom(1, 0).ParentCheckpoint);
+            Assert.Same(Dungeon.GetRoom(1, 1), Dungeon.GetRoom(2, 0).ParentCheckpoint);
+            Assert.InRange((Dungeon.DungeonCollapseTime - collapse).TotalSeconds, -1, 1);
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("TZ", zone);
+            System.TimeZoneInfo.ClearCachedData();
+        }
+    }
+
+    [Fact]
     public void ABranchStartsOnlyInAGeneratedDungeonForItsGoldAndOnce()
     {
         AddGold(40);
