@@ -827,8 +827,9 @@ public class MissionsDB
             }
             var packs = new List<MinibossInfo.SummonPackInfo>();
             // Summons come in three cells starting at SummonConditionType: condition type, value,
-            // pack name. A blank or unknown type drops only that summon.
-            for (int index = headers["SummonConditionType"]; index < vars.Length; index += 3)
+            // pack name. A blank or unknown type, or a last summon short of its three cells,
+            // drops only that summon.
+            for (int index = headers["SummonConditionType"]; index + 2 < vars.Length; index += 3)
             {
                 if (!string.IsNullOrEmpty(vars[index]))
                 {

@@ -40,6 +40,16 @@ public class CsvReaderTests : World
     }
 
     [Fact]
+    public void AMinibossRowEndingInAShortSummonKeepsTheWholeSummonsBeforeIt()
+    {
+        WriteDownloadedTable("Maps/Waves/minibosses", "MinibossId;SummonConditionType;ConditionValue;SpawnPackName\nTrollMiniboss;Health;0.5;goblins_2;Health;0.25\n");
+
+        Assert.True(MissionsDB.Instance.Reload());
+        var summon = Assert.Single(MissionsDB.Instance.GetMinibossInfo("TrollMiniboss").PacksToSpawn);
+        Assert.Equal("goblins_2", summon.SpawnPackName);
+    }
+
+    [Fact]
     public void ATableWithOnlyItsHeaderOrMissingIsNoTable()
     {
         WriteDownloadedTable("Empty", "Id;Name");
